@@ -269,7 +269,7 @@ namespace Zalvavio.Core.Diagnostics {
             _file.Close();
             _file = null;
 
-            var directory = Path.GetDirectoryName(_fileFullPath + "\\");
+            var directory = Path.GetDirectoryName(_fileFullPath) + Path.DirectorySeparatorChar;
             var fileName = Path.GetFileNameWithoutExtension(_fileFullPath);
             var extension = Path.GetExtension(_fileFullPath);
             var dated = DateTime.Now.ToString(" - MM.dd.yyyy - mm.ss");

@@ -45,7 +45,7 @@ namespace Zalvavio.GraphicsCore
         /// </summary>
         /// <param name="polygonSilhouette">The array of 2D points that compose the polygon.</param>
         /// <returns>Computed signed area of a polygon.</returns>
-        public static double ComputePolygonSignedArea(System.Windows.Point[] polygonSilhouette)
+        public static double ComputePolygonSignedArea(this System.Windows.Point[] polygonSilhouette)
         {
             var area = 0.0;
 
