@@ -1,0 +1,9 @@
+// Stands in for the HelixToolkit-side viewport that hands 007's command buckets to the renderer: it names the
+// render technique whose effect the buckets' shader commands set.
+namespace HelixToolkit.Wpf.SharpDX
+{
+    public class BackendRendererViewport3DX
+    {
+        public RenderTechnique RenderTechnique { get; set; }
+    }
+}
