@@ -6,13 +6,10 @@ using Xbim.Common;
 using Xbim.Ifc;
 using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc2x3.ExternalReferenceResource;
-using Xbim.Ifc2x3.MeasureResource;
 using Xbim.Ifc4.GeometricConstraintResource;
 using Xbim.Ifc4.GeometricModelResource;
 using Xbim.Ifc4.ProfileResource;
-using Xbim.Ifc4.QuantityResource;
 using Xbim.Ifc4.SharedBldgElements;
-using Xbim.Ifc4.StructuralAnalysisDomain;
 using Xbim.Ifc4.MeasureResource;
 using System.Windows.Media.Media3D;
 using Xbim.Ifc4.Kernel;
@@ -30,7 +27,7 @@ namespace Zalvavio.Bim
         /// <summary>
         /// Find the Ifc storey classified as ground floor
         /// </summary>
-        public static IIfcBuildingStorey GetGroundFloor(IfcStore model)
+        public static IIfcBuildingStorey GetGroundFloor(this IfcStore model)
         {
             // Takes the first element with the ground-floor classification, or null if none has
             // it.
@@ -324,7 +321,7 @@ namespace Zalvavio.Bim
         /// Returns one entry per ObjectType, with only typeGroup and countTypes set. countResidence
         /// is the total number of residence groups.
         /// </summary>
-        public static List<GroupStruct> GetCountResidenceTypes(IfcStore model, out int countResidence, out List<IIfcGroup> listGroupReturn)
+        public static List<GroupStruct> GetCountResidenceTypes(this IfcStore model, out int countResidence, out List<IIfcGroup> listGroupReturn)
         {
             var structReturn = new List<GroupStruct>();
             var listGroup = ObjectRepository.GetListElementByClassification(
@@ -463,7 +460,7 @@ namespace Zalvavio.Bim
             return string.Format(culture ?? _defaultCulture, "{0:N}", value);
         }
 
-        public static string FormatDoubleWithUnits(double value, FormatDoubleType format = FormatDoubleType.None)
+        public static string FormatDoubleWithUnits(this double value, FormatDoubleType format = FormatDoubleType.None)
         {
             var valueText = XbimExtensions.FormatDouble(value);
 
@@ -492,7 +489,7 @@ namespace Zalvavio.Bim
         /// "Sala" because the first part is numeric, and "Sala:12" becomes "Sala". Null gives an
         /// empty string.
         /// </summary>
-        public static string FormatUILabelText(string value, bool keepRight = false)
+        public static string FormatUILabelText(this string value, bool keepRight = false)
         {
             if (value == null) return "";
             var splitedValue = value.Split(':');
@@ -510,7 +507,7 @@ namespace Zalvavio.Bim
             return value;
         }
 
-        public static IIfcBuildingStorey GetIfcObjectStorey(IIfcProduct product)
+        public static IIfcBuildingStorey GetIfcObjectStorey(this IIfcProduct product)
         {
             // Throws when the product has no aggregation parent that is a storey, because
             // FirstOrDefault yields null here.
@@ -541,5 +538,9 @@ namespace Zalvavio.Bim
         Metter,
         MetterSquares,
         Volume,
+        Index,
+        Area = MetterSquares,
+        AREA = MetterSquares,
+        Square = MetterSquares,
     }
 }

@@ -1,6 +1,5 @@
 using Fluent;
 using Zalvavio.Bim;
-using Zalvavio.Bim.Custom;
 using HelixToolkit.Wpf.SharpDX;
 using Zalvavio.Profiling.Desktop;
 using Zalvavio.Services.Bim.Api;
@@ -28,7 +27,6 @@ using Xbim.Ifc;
 using Xbim.Ifc2x3.Kernel;
 using Xbim.Ifc4.Interfaces;
 using Xbim.IO;
-using Xbim.IO.Esent;
 using Xbim.ModelGeometry.Scene;
 using Xbim.Presentation;
 using Xbim.Presentation.FederatedModel;
@@ -43,7 +41,7 @@ using XbimXplorer.Explorer.WebApi.Commands;
 using Zalvavio.Core;
 using Zalvavio.Core.Extensions;
 using System.Drawing;
-using Zalvavio.Winforms;
+using Zalvavio.WinForms;
 using System.Threading;
 using Xbim.Presentation.BackendRendering;
 
@@ -131,6 +129,9 @@ namespace XbimXplorer
             SetupBlueprintDrawingControl(0);
 
             LoggedEvents = new ObservableCollection<EventViewModel>();
+            _appender = new EventAppender();
+            _appender.Logged += appender_Logged;
+            log4net.Config.BasicConfigurator.Configure(_appender);
 
             BuildWorkflowParametersJson.xbimXplorer = this;
         }
@@ -150,9 +151,10 @@ namespace XbimXplorer
         {
             switch (progressData.Type)
             {
-                case BimEngineProgressType.Started:
+                case BimEngineProgressType.Ready:
                     break;
-                case BimEngineProgressType.InProgress:
+                case BimEngineProgressType.StepStart:
+                case BimEngineProgressType.StepProgress:
                     if (progressData.Operation.Contains("GetPermeabilityData"))
                     {
                         if (_dialogWindow == null || (_dialogWindow != null && !_dialogWindow.WindowOpenByName("IP")))
@@ -199,9 +201,9 @@ namespace XbimXplorer
 
 
                     break;
-                case BimEngineProgressType.Canceling:
+                case BimEngineProgressType.Step:
                     break;
-                case BimEngineProgressType.Canceled:
+                case BimEngineProgressType.StepFinish:
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -499,6 +501,7 @@ namespace XbimXplorer
 
                 if (WebApiCommand.PendingLoadIfcCompletionTask != null)
                     WebApiCommand.PendingLoadIfcCompletionTask.SetResult(new Result(ErrorCode.Error));
+                WebApiCommand.PendingLoadIfcCompletionTask = null;
 
             }
         }
@@ -592,6 +595,7 @@ namespace XbimXplorer
 
                 WebApiCommand.PendingLoadIfcCompletionTask
                     .SetResult(new Result().SetSuccess(ifcMetaData));
+                WebApiCommand.PendingLoadIfcCompletionTask = null;
             }
             
             
@@ -1067,7 +1071,6 @@ namespace XbimXplorer
             {
                 DrawingControl.ViewModel.SpacesVisibility = false;
                 DrawingControl.ViewModel.MsaaLevel = _msaaLevel;
-                DrawingControl._onProgressChangeAdded = true;
             }
 
 

@@ -81,10 +81,19 @@ namespace Microsoft.Owin.Hosting
 
 namespace System.Web.Http
 {
+    using System.Web.Http.Controllers;
+    using System.Web.Http.Dispatcher;
+
     public static class WebApiAppBuilderExtensions
     {
         public static IAppBuilder UseWebApi(this IAppBuilder app, HttpConfiguration configuration)
         {
+            // Where WPF is absent (Mono), looking into a type built on WPF throws; such a type is no controller.
+            configuration.Services.Replace(typeof(IHttpControllerTypeResolver), new DefaultHttpControllerTypeResolver(type =>
+            {
+                try { return type.IsClass && type.IsVisible && !type.IsAbstract && typeof(IHttpController).IsAssignableFrom(type) && type.Name.EndsWith("Controller"); }
+                catch (TypeLoadException) { return false; }
+            }));
             var server = new HttpMessageInvoker(new HttpServer(configuration));
             return app.Use(async (context, next) =>
             {

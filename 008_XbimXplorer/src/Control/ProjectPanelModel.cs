@@ -12,6 +12,7 @@ using Xbim.Ifc4.StructuralLoadResource;
 using System.Windows.Media.Media3D;
 using Xbim.Ifc4.MaterialResource;
 using Zalvavio.Core;
+using Zalvavio.Wpf;
 
 namespace XbimXplorer.Control
 {

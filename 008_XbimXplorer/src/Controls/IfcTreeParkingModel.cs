@@ -4,7 +4,7 @@ using System.Linq;
 using Aga.Controls.Tree;
 using Xbim.Common;
 using Xbim.Ifc4.Interfaces;
-using Xbim.Presentation.DrawingControlGlobalCaches;
+using static Xbim.Presentation.DrawingControlGlobalCaches;
 
 namespace XbimXplorer.Controls
 {

@@ -10,7 +10,7 @@ using Xbim.Ifc;
 using Xbim.Ifc4.Interfaces;
 using Xbim.IO;
 using Xbim.Presentation;
-using Xbim.Presentation.DrawingControlGlobalCaches;
+using static Xbim.Presentation.DrawingControlGlobalCaches;
 
 namespace XbimXplorer.Controls
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Xbim.Common;
 using Xbim.Common.Federation;
 using Xbim.Ifc4.Interfaces;
-using XbimXplorer.Dialogs;
 
 namespace XbimXplorer.LogViewer
 {

@@ -1,0 +1,39 @@
+namespace XbimXplorer.Properties
+{
+    /// <summary>
+    /// Strongly-typed access to the images in Resources.resx.
+    /// </summary>
+    internal class Resources
+    {
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        private static global::System.Globalization.CultureInfo resourceCulture;
+
+        internal static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (object.ReferenceEquals(resourceMan, null))
+                {
+                    resourceMan = new global::System.Resources.ResourceManager("XbimXplorer.Properties.Resources", typeof(Resources).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+
+        internal static System.Drawing.Bitmap Expand_all
+        {
+            get { return ((System.Drawing.Bitmap)(ResourceManager.GetObject("Expand_all", resourceCulture))); }
+        }
+
+        internal static System.Drawing.Bitmap Default_all
+        {
+            get { return ((System.Drawing.Bitmap)(ResourceManager.GetObject("Default_all", resourceCulture))); }
+        }
+
+        internal static System.Drawing.Bitmap Default_Grey_all
+        {
+            get { return ((System.Drawing.Bitmap)(ResourceManager.GetObject("Default_Grey_all", resourceCulture))); }
+        }
+    }
+}

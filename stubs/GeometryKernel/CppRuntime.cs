@@ -1,0 +1,64 @@
+// Stands in for the C++ runtime glue that the C++/CLI compiler links into the geometry engine
+// (standard library types, the CRT startup state, the module load/unload support classes):
+// declarations only, so that 009's Module1 compiles.
+using System;
+
+public enum __scrt_native_startup_state
+{
+    uninitialized
+}
+
+// The gcroot holding LanguageSupport's failure message (a GCHandle in its first 8 bytes).
+public struct hw { }
+
+namespace std
+{
+    public struct an { }
+    public struct cz { }
+    public struct da
+    {
+        public struct _Bxty { }
+    }
+}
+
+namespace b
+{
+    public struct LanguageSupport { }
+
+    public enum Progress
+    {
+        NotStarted
+    }
+
+    // Its Module is the engine's module (Module1.bdi).
+    public class ThisModule { }
+
+    public class ModuleLoadException : Exception
+    {
+        public ModuleLoadException(string message) : base(message) { }
+
+        public ModuleLoadException(string message, Exception innerException) : base(message, innerException) { }
+    }
+
+    public class ModuleLoadExceptionHandlerException : ModuleLoadException
+    {
+        public ModuleLoadExceptionHandlerException(string message, Exception innerException, Exception nestedException) : base(message, innerException)
+        {
+            NestedException = nestedException;
+        }
+
+        public Exception NestedException { get; }
+    }
+
+    // Runs the handlers registered through Module1.bby when the module is unloaded.
+    public class ModuleUninitializer
+    {
+        public static readonly ModuleUninitializer _ModuleUninitializer = new ModuleUninitializer();
+
+        public void AddHandler(EventHandler handler)
+        {
+            AppDomain.CurrentDomain.DomainUnload += handler;
+            AppDomain.CurrentDomain.ProcessExit += handler;
+        }
+    }
+}
