@@ -539,8 +539,5 @@ namespace Zalvavio.Bim
         MetterSquares,
         Volume,
         Index,
-        Area = MetterSquares,
-        AREA = MetterSquares,
-        Square = MetterSquares,
     }
 }

@@ -10,6 +10,9 @@ using System.Windows.Media.Media3D;
 using HelixToolkit.Wpf.SharpDX;
 using Xbim.Common;
 using Zalvavio.SharpDX;
+using GeometryModel3D = HelixToolkit.Wpf.SharpDX.GeometryModel3D;
+using OrthographicCamera = HelixToolkit.Wpf.SharpDX.OrthographicCamera;
+using PerspectiveCamera = HelixToolkit.Wpf.SharpDX.PerspectiveCamera;
 using FragmentEmphasis = Xbim.Presentation.IfcProductMeshGeometryFragment3D.FragmentEmphasis;
 
 namespace Xbim.Presentation

@@ -84,7 +84,7 @@ namespace XbimXplorer.Control
                 {
                     PropertySetName = _basicInfoText,
                     Name = "Área Útil Total",
-                    Value = tempArea.FormatDoubleWithUnits(FormatDoubleType.AREA)
+                    Value = tempArea.FormatDoubleWithUnits(FormatDoubleType.MetterSquares)
                 });
 
             this._currentDataSet.Add(new PropertyItem

@@ -209,7 +209,7 @@ namespace XbimXplorer.Control
             // row, the percentage difference and the fallback text after a failed edit all use
             // this value.
             var originalTopographicArea = calculatedGlobals.Site.scriptureArea ?? calculatedGlobals.Site.topologyArea;
-            var originalTopographicAreaValue = XbimExtensions.FormatDoubleWithUnits(originalTopographicArea, FormatDoubleType.Area);
+            var originalTopographicAreaValue = XbimExtensions.FormatDoubleWithUnits(originalTopographicArea, FormatDoubleType.MetterSquares);
 
             _currentDataSet.Add(
                 new PropertyItem()
@@ -227,7 +227,7 @@ namespace XbimXplorer.Control
                         {
                             var onlyNumbers = new string(value.Where(c => Char.IsDigit(c) || c == '.' || c == ',').ToArray());
                             var newValue = Convert.ToDouble(onlyNumbers.Replace(",", "."));
-                            var formattedValue = XbimExtensions.FormatDoubleWithUnits(newValue, FormatDoubleType.Area);
+                            var formattedValue = XbimExtensions.FormatDoubleWithUnits(newValue, FormatDoubleType.MetterSquares);
 
                             _drawingControl.SetScriptureAreaAndRecalculateCaches(newValue);
 
@@ -249,7 +249,7 @@ namespace XbimXplorer.Control
                 {
                     PropertySetName = _areasText,
                     Name = "Área da Poligonal",
-                    Value = XbimExtensions.FormatDoubleWithUnits(calculatedGlobals.Polygonal.Area, FormatDoubleType.Area)
+                    Value = XbimExtensions.FormatDoubleWithUnits(calculatedGlobals.Polygonal.Area, FormatDoubleType.MetterSquares)
                 }
             );
 
@@ -267,7 +267,7 @@ namespace XbimXplorer.Control
                 {
                     PropertySetName = _areasText,
                     Name = "Área Ocupada Computável",
-                    Value = XbimExtensions.FormatDoubleWithUnits(calculatedGlobals.Built.occupationArea.Area, FormatDoubleType.Area)
+                    Value = XbimExtensions.FormatDoubleWithUnits(calculatedGlobals.Built.occupationArea.Area, FormatDoubleType.MetterSquares)
                 }
             );
 
@@ -341,7 +341,7 @@ namespace XbimXplorer.Control
                     {
                         PropertySetName = _testadasText,
                         Name = "      Alargamento da Calçada",
-                        Value = XbimExtensions.FormatDoubleWithUnits(frontlet.EnlargementArea, FormatDoubleType.Area)
+                        Value = XbimExtensions.FormatDoubleWithUnits(frontlet.EnlargementArea, FormatDoubleType.MetterSquares)
                     }
                 );
 
@@ -383,7 +383,7 @@ namespace XbimXplorer.Control
                     {
                         PropertySetName = _storeysTotalAreaText,
                         Name = storeyName,
-                        Value = XbimExtensions.FormatDoubleWithUnits(pavArea, FormatDoubleType.Area)
+                        Value = XbimExtensions.FormatDoubleWithUnits(pavArea, FormatDoubleType.MetterSquares)
 
                     };
 
@@ -404,7 +404,7 @@ namespace XbimXplorer.Control
                     {
                         PropertySetName = _storeysBuiltAreaText,
                         Name = storeyName,
-                        Value = XbimExtensions.FormatDoubleWithUnits(storey.BuiltArea, FormatDoubleType.Area)
+                        Value = XbimExtensions.FormatDoubleWithUnits(storey.BuiltArea, FormatDoubleType.MetterSquares)
                     };
 
                     if (groundFloorDataItem?.EntityLabel == ifcStorey.EntityLabel)
@@ -419,7 +419,7 @@ namespace XbimXplorer.Control
                     {
                         PropertySetName = _storeysBuiltExceptionAreaText,
                         Name = storeyName,
-                        Value = XbimExtensions.FormatDoubleWithUnits(storey.ExceptionBuiltArea, FormatDoubleType.Area)
+                        Value = XbimExtensions.FormatDoubleWithUnits(storey.ExceptionBuiltArea, FormatDoubleType.MetterSquares)
                     };
 
                     if (groundFloorDataItem?.EntityLabel == ifcStorey.EntityLabel)
@@ -435,7 +435,7 @@ namespace XbimXplorer.Control
                     {
                         PropertySetName = _storeyAccAreaText,
                         Name = storeyName,
-                        Value = XbimExtensions.FormatDoubleWithUnits(accArea, FormatDoubleType.Area)
+                        Value = XbimExtensions.FormatDoubleWithUnits(accArea, FormatDoubleType.MetterSquares)
                     };
 
                     if (groundFloorDataItem?.EntityLabel == ifcStorey.EntityLabel)
@@ -451,7 +451,7 @@ namespace XbimXplorer.Control
                     {
                         PropertySetName = _storeysCoveredAreaText,
                         Name = storeyName,
-                        Value = XbimExtensions.FormatDoubleWithUnits(storey.CoveredArea, FormatDoubleType.Area)
+                        Value = XbimExtensions.FormatDoubleWithUnits(storey.CoveredArea, FormatDoubleType.MetterSquares)
 
                     };
 
@@ -477,7 +477,7 @@ namespace XbimXplorer.Control
                 {
                     PropertySetName = _storeysTotalAreaText,
                     Name = "Total",
-                    Value = XbimExtensions.FormatDoubleWithUnits(totalPavArea, FormatDoubleType.Area)
+                    Value = XbimExtensions.FormatDoubleWithUnits(totalPavArea, FormatDoubleType.MetterSquares)
 
                 });
 
@@ -485,28 +485,28 @@ namespace XbimXplorer.Control
                 {
                     PropertySetName = _storeysBuiltAreaText,
                     Name = "Total",
-                    Value = XbimExtensions.FormatDoubleWithUnits(totalBuiltArea, FormatDoubleType.Area)
+                    Value = XbimExtensions.FormatDoubleWithUnits(totalBuiltArea, FormatDoubleType.MetterSquares)
                 });
 
                 storeysDataSetCacheLocal.Add(new PropertyItem()
                 {
                     PropertySetName = _storeysBuiltExceptionAreaText,
                     Name = "Total",
-                    Value = XbimExtensions.FormatDoubleWithUnits(totalBuiltExceptionArea, FormatDoubleType.Area)
+                    Value = XbimExtensions.FormatDoubleWithUnits(totalBuiltExceptionArea, FormatDoubleType.MetterSquares)
                 });
 
                 storeysDataSetCacheLocal.Add(new PropertyItem()
                 {
                     PropertySetName = _storeyAccAreaText,
                     Name = "Total",
-                    Value = XbimExtensions.FormatDoubleWithUnits(totalAccArea, FormatDoubleType.Area)
+                    Value = XbimExtensions.FormatDoubleWithUnits(totalAccArea, FormatDoubleType.MetterSquares)
                 });
 
                 storeysDataSetCacheLocal.Add(new PropertyItem()
                 {
                     PropertySetName = _storeysCoveredAreaText,
                     Name = "Total",
-                    Value = XbimExtensions.FormatDoubleWithUnits(totalCoveredArea, FormatDoubleType.Area)
+                    Value = XbimExtensions.FormatDoubleWithUnits(totalCoveredArea, FormatDoubleType.MetterSquares)
 
                 });
 
@@ -542,7 +542,7 @@ namespace XbimXplorer.Control
                         {
                             PropertySetName = _garagesText,
                             Name = (ifcStorey.Name.HasValue ? (string)ifcStorey.Name.Value : null).FormatUILabelText(),
-                            Value = XbimExtensions.FormatDoubleWithUnits(sgd.Value.TotalArea, FormatDoubleType.Area)
+                            Value = XbimExtensions.FormatDoubleWithUnits(sgd.Value.TotalArea, FormatDoubleType.MetterSquares)
                         };
 
                         // "(Somente Garagem)" marks storeys whose floor is used only as a garage.
@@ -604,35 +604,35 @@ namespace XbimXplorer.Control
             {
                 PropertySetName = _ipText,
                 Name = "Área Não-permeável",
-                Value = XbimExtensions.FormatDoubleWithUnits(calculatedGlobals.IP.NonPermeableArea, FormatDoubleType.Area)
+                Value = XbimExtensions.FormatDoubleWithUnits(calculatedGlobals.IP.NonPermeableArea, FormatDoubleType.MetterSquares)
             });
 
             _currentDataSet.Add(new PropertyItem()
             {
                 PropertySetName = _ipText,
                 Name = "Área Semi-permeável",
-                Value = XbimExtensions.FormatDoubleWithUnits(calculatedGlobals.IP.SemiPermeableArea, FormatDoubleType.Area)
+                Value = XbimExtensions.FormatDoubleWithUnits(calculatedGlobals.IP.SemiPermeableArea, FormatDoubleType.MetterSquares)
             });
 
             _currentDataSet.Add(new PropertyItem()
             {
                 PropertySetName = _ipText,
                 Name = "Área Não Pavimentada",
-                Value = XbimExtensions.FormatDoubleWithUnits(calculatedGlobals.IP.UnpavedArea, FormatDoubleType.Area)
+                Value = XbimExtensions.FormatDoubleWithUnits(calculatedGlobals.IP.UnpavedArea, FormatDoubleType.MetterSquares)
             });
 
             _currentDataSet.Add(new PropertyItem()
             {
                 PropertySetName = _ipText,
                 Name = "Área Permeável Computável",
-                Value = XbimExtensions.FormatDoubleWithUnits(calculatedGlobals.IP.ComputablePermeableArea, FormatDoubleType.Area)
+                Value = XbimExtensions.FormatDoubleWithUnits(calculatedGlobals.IP.ComputablePermeableArea, FormatDoubleType.MetterSquares)
             });
             // The total area here is the polygonal site area, never the deed area.
             _currentDataSet.Add(new PropertyItem()
             {
                 PropertySetName = _ipText,
                 Name = "Área Total",
-                Value = XbimExtensions.FormatDoubleWithUnits(calculatedGlobals.Site.polygonalArea, FormatDoubleType.Area)
+                Value = XbimExtensions.FormatDoubleWithUnits(calculatedGlobals.Site.polygonalArea, FormatDoubleType.MetterSquares)
             });
 
             // This is a header row with an empty value. It is followed by one row per
@@ -651,7 +651,7 @@ namespace XbimXplorer.Control
                 {
                     PropertySetName = _ipText,
                     Name = semiPermeableData.Value.Absorption.ToString(),
-                    Value = XbimExtensions.FormatDoubleWithUnits(semiPermeableData.Value.Area, FormatDoubleType.Area)
+                    Value = XbimExtensions.FormatDoubleWithUnits(semiPermeableData.Value.Area, FormatDoubleType.MetterSquares)
                 });
             }
         }
@@ -723,7 +723,7 @@ namespace XbimXplorer.Control
                         {
                             PropertySetName = _lvText,
                             Name = "      Área do Muro",
-                            Value = XbimExtensions.FormatDoubleWithUnits(sealingDataItem.impermArea, FormatDoubleType.Area)
+                            Value = XbimExtensions.FormatDoubleWithUnits(sealingDataItem.impermArea, FormatDoubleType.MetterSquares)
                         }
                     );
 
@@ -732,7 +732,7 @@ namespace XbimXplorer.Control
                         {
                             PropertySetName = _lvText,
                             Name = "      Elemento Com Permeabilidade Visual",
-                            Value = XbimExtensions.FormatDoubleWithUnits(sealingDataItem.permArea, FormatDoubleType.Area)
+                            Value = XbimExtensions.FormatDoubleWithUnits(sealingDataItem.permArea, FormatDoubleType.MetterSquares)
                         }
                     );
 
@@ -821,13 +821,13 @@ namespace XbimXplorer.Control
                     {
                         PropertySetName = _ucText,
                         Name = "Área do Terreno Escriturada",
-                        Value = XbimExtensions.FormatDoubleWithUnits(siteArea, FormatDoubleType.Area)
+                        Value = XbimExtensions.FormatDoubleWithUnits(siteArea, FormatDoubleType.MetterSquares)
                     }
                 );
             }
             else
             {
-                i.Value = XbimExtensions.FormatDoubleWithUnits(siteArea, FormatDoubleType.Area);
+                i.Value = XbimExtensions.FormatDoubleWithUnits(siteArea, FormatDoubleType.MetterSquares);
             }
 
             // This test reuses the lookup for the deed-area row. The three built-area totals are
@@ -840,7 +840,7 @@ namespace XbimXplorer.Control
                     {
                         PropertySetName = _ucText,
                         Name = "Área Construída Total",
-                        Value = XbimExtensions.FormatDoubleWithUnits(builtTotalArea, FormatDoubleType.Area)
+                        Value = XbimExtensions.FormatDoubleWithUnits(builtTotalArea, FormatDoubleType.MetterSquares)
                     }
                 );
 
@@ -849,7 +849,7 @@ namespace XbimXplorer.Control
                     {
                         PropertySetName = _ucText,
                         Name = "Área Construída de Exceção Total",
-                        Value = XbimExtensions.FormatDoubleWithUnits(exceptionBuiltTotalArea, FormatDoubleType.Area)
+                        Value = XbimExtensions.FormatDoubleWithUnits(exceptionBuiltTotalArea, FormatDoubleType.MetterSquares)
                     }
                 );
 
@@ -858,7 +858,7 @@ namespace XbimXplorer.Control
                     {
                         PropertySetName = _ucText,
                         Name = "Área Construída Computável Total",
-                        Value = XbimExtensions.FormatDoubleWithUnits(accTotalArea, FormatDoubleType.Area)
+                        Value = XbimExtensions.FormatDoubleWithUnits(accTotalArea, FormatDoubleType.MetterSquares)
                     }
                 );
             }

@@ -386,7 +386,7 @@ namespace XbimXplorer.Controls
             return elements;
         }
 
-        private string FormatValue(double value) => XbimExtensions.FormatDoubleWithUnits(value, FormatDoubleType.Square);
+        private string FormatValue(double value) => XbimExtensions.FormatDoubleWithUnits(value, FormatDoubleType.MetterSquares);
         
 
         public override TreeNodeAdv GetOrLoadTreeNode(TreeViewAdv tree, IIfcObject ifcObject)
