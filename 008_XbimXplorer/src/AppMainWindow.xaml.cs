@@ -18,7 +18,6 @@ using System.Windows.Input;
 using Xbim.Common;
 using Xbim.Ifc4.Interfaces;
 using Xbim.Presentation;
-using Xbim.Presentation.Extensions;
 using MessageBox = System.Windows.MessageBox;
 using RibbonWindow = Fluent.RibbonWindow;
 using MenuItem = System.Windows.Controls.MenuItem;

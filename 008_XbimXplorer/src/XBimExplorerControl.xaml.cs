@@ -500,7 +500,7 @@ namespace XbimXplorer
                 FileLoadCompletedFinish(s, args);
 
                 if (WebApiCommand.PendingLoadIfcCompletionTask != null)
-                    WebApiCommand.PendingLoadIfcCompletionTask.SetResult(new Result(ErrorCode.Error));
+                    WebApiCommand.PendingLoadIfcCompletionTask.SetResult(new Result(Zalvavio.Core.ErrorCode.Error));
                 WebApiCommand.PendingLoadIfcCompletionTask = null;
 
             }

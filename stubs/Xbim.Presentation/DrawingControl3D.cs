@@ -74,6 +74,7 @@ namespace Xbim.Presentation
 
         private DrawingControlTypes _drawingControlType;
         private IIfcBuildingStorey _selectedStorey;
+        private bool _storeySelected;
         private List<IIfcProduct> _productBillboards = new List<IIfcProduct>();
         private SharpDX.Color _primaryBackgroundColor = DefaultPrimaryColor;
         private SharpDX.Color _secondaryBackgroundColor = DefaultSecondaryColor;
@@ -141,7 +142,7 @@ namespace Xbim.Presentation
         public void LoadModel(IfcStore model, XbimRect3D modelBounds, XbimVector3D modelTranslation, XbimModelPositioningCollection modelPositions, IfcProductsGeometries geometries)
         {
             ViewModel.LoadScene(geometries);
-            _selectedStorey = null;
+            _storeySelected = false;
             _heightChartVisible = false;
             _setbackGeometries.Clear();
             _heightChartGeometries.Clear();
@@ -195,9 +196,9 @@ namespace Xbim.Presentation
         #endregion
 
         #region Storeys
-        private int StoreyIndex(IPersistEntity product)
+        private int StoreyIndex(List<IPersistEntity> storeys, IPersistEntity product)
         {
-            return Cache.ProductStorey.TryGetValue(product, out var storey) ? Cache.Storeys.Full.Keys.ToList().IndexOf(storey) : -1;
+            return Cache.ProductStorey.TryGetValue(product, out var storey) ? storeys.IndexOf(storey) : -1;
         }
 
         /// <summary>
@@ -205,7 +206,8 @@ namespace Xbim.Presentation
         /// </summary>
         public void ClipToStorey(IfcStore model, int storeyIndex)
         {
-            ViewModel.ActOverIfcProducts(f => f.IsRendering = (!f.IsSpace || ViewModel.SpacesVisibility) && StoreyIndex(f.IfcEntities.First()) <= storeyIndex, null, true);
+            var storeys = Cache.Storeys.Full.Keys.ToList();
+            ViewModel.ActOverIfcProducts(f => f.IsRendering = (!f.IsSpace || ViewModel.SpacesVisibility) && StoreyIndex(storeys, f.IfcEntities.First()) <= storeyIndex, null, true);
         }
 
         /// <summary>
@@ -213,19 +215,22 @@ namespace Xbim.Presentation
         /// </summary>
         public void Slide(double x, double y, double z)
         {
+            var storeys = Cache.Storeys.Full.Keys.ToList();
             foreach (var mesh in ViewModel.SceneGeometry.OfType<IfcProductMeshGeometry3D>())
             {
-                var index = Math.Max(0, StoreyIndex(mesh.IfcEntities.First()));
+                var index = Math.Max(0, StoreyIndex(storeys, mesh.IfcEntities.First()));
                 mesh.Transform = new TranslateTransform3D(index * x, index * y, index * z);
             }
             InvalidateRender(true);
         }
 
-        public bool IsSelectedStorey(IIfcBuildingStorey storey) => _selectedStorey == storey;
+        /// <summary>False for every storey (null too) until one is set after a load.</summary>
+        public bool IsSelectedStorey(IIfcBuildingStorey storey) => _storeySelected && _selectedStorey == storey;
 
         public void SetSelectedStorey(IIfcBuildingStorey storey)
         {
             _selectedStorey = storey;
+            _storeySelected = true;
         }
         #endregion
 

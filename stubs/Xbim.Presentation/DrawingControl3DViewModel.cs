@@ -85,7 +85,7 @@ namespace Xbim.Presentation
         public GeometryMeasure _selectedProductsGeometryMeasure;
 
         /// <summary>How the whole scene is emphasised (see DrawingControl3D.SetSceneEmphasis); null when it is not.</summary>
-        public FragmentEmphasis? SceneEmphasis { get; internal set; }
+        internal FragmentEmphasis? SceneEmphasis { get; set; }
 
         internal IEnumerable<IfcProductMeshGeometryFragment3D> Fragments => _fragments;
 

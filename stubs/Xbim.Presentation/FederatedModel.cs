@@ -1,11 +1,12 @@
 // Stands in for the presentation library's federation helpers: a referenced model's view model that adds the
-// model file to a federation (through the Xbim stand-in's IfcStore.AddModelReference), and the dialog that lists
-// the federation's referenced models.
+// model file to a federation (through the Xbim stand-in's IfcStore.AddModelReference) with its geometry built, and
+// the dialog that lists the federation's referenced models.
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Xbim.Ifc;
+using Xbim.ModelGeometry.Scene;
 
 namespace Xbim.Presentation.FederatedModel
 {
@@ -22,7 +23,9 @@ namespace Xbim.Presentation.FederatedModel
         {
             if (string.IsNullOrWhiteSpace(Name) || !File.Exists(Name))
                 return false;
-            federation.AddModelReference(Name, OrganisationName, OrganisationRole);
+            var reference = federation.AddModelReference(Name, OrganisationName, OrganisationRole);
+            if (reference.Model.GeometryStore.IsEmpty)
+                new Xbim3DModelContext(reference.Model).CreateContext();
             return true;
         }
     }

@@ -1,6 +1,7 @@
 // Stands in for the presentation library's scene geometry: the product meshes a layer styler builds from the
 // model's geometry store (IfcProductsGeometries, IfcProductMeshGeometry3D and its fragments), the hoverable display
-// models of the decorations (projections, frontlets, setbacks, height chart) and the loaded models' positioning.
+// model of the decorations (projections, frontlets, setbacks, height chart) — HoverableGeometryModel3D, a concrete
+// ExposedMaterialGeometryModel3D in 007's namespace Zalvavio.SharpDX — and the loaded models' positioning.
 // Meshes keep their triangles in metres, in model coordinates, for the caches' projections and measures; nothing
 // is drawn.
 using System.Collections.Generic;
@@ -21,7 +22,7 @@ namespace Zalvavio.SharpDX
     /// </summary>
     public class HoverableGeometryModel3D : ExposedMaterialGeometryModel3D
     {
-        public double LineDiameter { get; set; }
+        internal double LineDiameter { get; set; }
 
         protected override global::SharpDX.Direct3D11.RasterizerState CreateRasterState() => null;
 
@@ -68,23 +69,23 @@ namespace Xbim.Presentation
             IsBlueprintValidGeometry = source.IsBlueprintValidGeometry;
         }
 
-        public IfcProductMeshGeometry3D Mesh { get; }
+        internal IfcProductMeshGeometry3D Mesh { get; }
         public IEnumerable<IPersistEntity> IfcEntities => Mesh.IfcEntities;
-        public Point3D[] Positions { get; }
-        public int[] TriangleIndices { get; }
-        public bool IsTranslucent { get; }
-        public bool IsSpace => IfcEntities.Any(e => e is IIfcSpace);
+        internal Point3D[] Positions { get; }
+        internal int[] TriangleIndices { get; }
+        internal bool IsTranslucent { get; }
+        internal bool IsSpace => IfcEntities.Any(e => e is IIfcSpace);
         public bool IsBlueprintValidGeometry { get; }
         public bool IsRendering { get; set; } = true;
-        public bool IsSelected { get; set; }
-        public FragmentEmphasis? Emphasis { get; internal set; }
+        internal bool IsSelected { get; set; }
+        internal FragmentEmphasis? Emphasis { get; set; }
 
         public void SetEmphasis(bool emphasis, FragmentEmphasis fragmentEmphasis)
         {
             Emphasis = emphasis ? fragmentEmphasis : (FragmentEmphasis?)null;
         }
 
-        public IEnumerable<Point3D[]> Triangles()
+        internal IEnumerable<Point3D[]> Triangles()
         {
             for (var i = 0; i + 2 < TriangleIndices.Length; i += 3)
                 yield return new[] { Positions[TriangleIndices[i]], Positions[TriangleIndices[i + 1]], Positions[TriangleIndices[i + 2]] };
@@ -111,10 +112,10 @@ namespace Xbim.Presentation
         }
 
         public IEnumerable<IPersistEntity> IfcEntities { get; }
-        public List<IfcProductMeshGeometryFragment3D> Fragments { get; } = new List<IfcProductMeshGeometryFragment3D>();
-        public IEnumerable<Point3D[]> Triangles => Fragments.SelectMany(f => f.Triangles());
+        internal List<IfcProductMeshGeometryFragment3D> Fragments { get; } = new List<IfcProductMeshGeometryFragment3D>();
+        internal IEnumerable<Point3D[]> Triangles => Fragments.SelectMany(f => f.Triangles());
 
-        public Rect3D Bounds
+        internal Rect3D Bounds
         {
             get
             {
@@ -167,8 +168,8 @@ namespace Xbim.Presentation
     /// </summary>
     public class XbimModelPositioning
     {
-        public IModel Model { get; internal set; }
-        public XbimRect3D BoundsInMeters { get; internal set; }
+        internal IModel Model { get; set; }
+        internal XbimRect3D BoundsInMeters { get; set; }
         public XbimMatrix3D Transform { get; internal set; }
     }
 

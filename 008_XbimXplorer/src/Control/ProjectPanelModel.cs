@@ -7,10 +7,7 @@ using Xbim.Presentation;
 using Xbim.Ifc4.Interfaces;
 using Xbim.Common;
 using Xbim.Ifc4.ProductExtension;
-using Xbim.IO.Serialization;
-using Xbim.Ifc4.StructuralLoadResource;
 using System.Windows.Media.Media3D;
-using Xbim.Ifc4.MaterialResource;
 using Zalvavio.Core;
 using Zalvavio.Wpf;
 

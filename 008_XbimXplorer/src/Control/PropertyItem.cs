@@ -13,6 +13,7 @@ namespace XbimXplorer.Control
         public string Name { get; set; }
         public string Value { get; set; }
         public bool IsReadOnlyLabel { get; set; } = true;
+        public int IfcLabel { get; set; }
         public Func<string, string> HandleValueChange { get; set; }
     }
 }

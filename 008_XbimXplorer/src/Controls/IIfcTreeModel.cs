@@ -1,5 +1,4 @@
 using Aga.Controls.Tree;
-using Zalvavio.WinForms.Extensions;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +7,6 @@ using Xbim.Common;
 using Xbim.Common.Metadata;
 using Xbim.Ifc;
 using Xbim.Ifc4.Interfaces;
-using Xbim.Presentation.DatabaseEdit;
 using IfcStore = Xbim.Ifc.IfcStore;
 
 namespace XbimXplorer.Controls

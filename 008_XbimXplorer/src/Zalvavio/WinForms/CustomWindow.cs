@@ -1,4 +1,3 @@
-using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -27,7 +26,6 @@ namespace Zalvavio.WinForms
             FormBorderStyle = FormBorderStyle.FixedToolWindow;
             StartPosition = FormStartPosition.Manual;
             ShowInTaskbar = false;
-            TopMost = true;
             ClientSize = new Size(360, 130);
 
             _image.SetBounds(12, 12, 32, 32);
@@ -47,7 +45,7 @@ namespace Zalvavio.WinForms
         /// <summary>
         /// Shows the window centred on the point (left, top) in screen coordinates.
         /// </summary>
-        public void CreateWindow(string name, string title, int top, int left, string image, bool closeLoseFocus,
+        public void CreateWindow(string name, string title, int top, int left, string image, bool topMost,
             string textPrimaryText, string textSecundaryText, string textPrimaryButton, string textSecundaryButton, string logPath)
         {
             Name = name;
@@ -57,8 +55,7 @@ namespace Zalvavio.WinForms
             _defaultLogPath = logPath;
             SelectImage(image);
             InsertButtons(textPrimaryButton, textSecundaryButton);
-            if (closeLoseFocus)
-                Deactivate += (s, e) => Close();
+            TopMost = topMost;
 
             Location = new Point(left - Width / 2, top - Height / 2);
             Show();
@@ -68,11 +65,11 @@ namespace Zalvavio.WinForms
         /// As the other overload, but centred on center and owned by the form holding parent,
         /// when one is given.
         /// </summary>
-        public void CreateWindow(Point center, string name, string title, int top, int left, string image, bool closeLoseFocus,
+        public void CreateWindow(Point center, string name, string title, int top, int left, string image, bool topMost,
             string textPrimaryText, string textSecundaryText, string textPrimaryButton, string textSecundaryButton, string logPath, Control parent)
         {
             Owner = parent?.FindForm();
-            CreateWindow(name, title, center.Y, center.X, image, closeLoseFocus, textPrimaryText, textSecundaryText, textPrimaryButton, textSecundaryButton, logPath);
+            CreateWindow(name, title, center.Y, center.X, image, topMost, textPrimaryText, textSecundaryText, textPrimaryButton, textSecundaryButton, logPath);
         }
 
         public bool WindowOpenByName(string name)

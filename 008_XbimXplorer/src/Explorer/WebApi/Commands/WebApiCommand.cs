@@ -9,7 +9,6 @@ using System.Net;
 using System.Threading.Tasks;
 using Xbim.Ifc4.Interfaces;
 using Xbim.ModelGeometry.Scene;
-using XbimXplorer.Explorer.WebApi.Models;
 using XbimXplorer.Explorer.WebApi.ModelsExtensions;
 
 namespace XbimXplorer.Explorer.WebApi.Commands
