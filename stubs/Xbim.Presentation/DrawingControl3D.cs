@@ -143,7 +143,6 @@ namespace Xbim.Presentation
         {
             ViewModel.LoadScene(geometries);
             _storeySelected = false;
-            _heightChartVisible = false;
             _setbackGeometries.Clear();
             _heightChartGeometries.Clear();
             _savedEmphasis = null;
@@ -390,7 +389,7 @@ namespace Xbim.Presentation
 
         /// <summary>
         /// Toggles the height chart: a mast at the site's centre from the height's base to the roof, with a mark at
-        /// each working storey's elevation.
+        /// each working storey's elevation. The toggle outlives a load, as the program's GA button does.
         /// </summary>
         public void HeightChart_Click(object sender, RoutedEventArgs e)
         {

@@ -359,20 +359,19 @@ namespace Xbim.Presentation
             var semiPermeableProjection = Project(semiPermeable);
             IP.NonPermeableArea = Area(nonPermeableProjection);
             IP.SemiPermeableArea = Area(semiPermeableProjection);
-            foreach (var product in semiPermeable.OfType<IIfcProduct>())
+            // Each absorption's area is that of the union of its products, so overlapping products count once.
+            foreach (var products in semiPermeable.OfType<IIfcProduct>().GroupBy(p => fullSemiPermeable.Contains(p) ? 1 : Fraction(ObjectRepository.GetMultilinguePropertyValue(p, "Absorção"))))
             {
-                var absorption = fullSemiPermeable.Contains(product) ? 1 : Fraction(ObjectRepository.GetMultilinguePropertyValue(product, "Absorção"));
-                if (!IP.SemiPermeableData.TryGetValue(absorption, out var data))
-                    IP.SemiPermeableData[absorption] = data = new SemiPermeableDataItem { Absorption = absorption };
-                data.Area += Area(Project(new[] { product }));
+                var projection = Project(products);
+                IP.SemiPermeableData[products.Key] = new SemiPermeableDataItem { Absorption = products.Key, Area = Area(projection) };
+                AddProjection(DecoratorGeometryTypes.ByAbsorptionSemipermeableAreaProjecting, projection, siteZ);
             }
-            IP.UnpavedArea = Math.Max(0, Site.polygonalArea - IP.NonPermeableArea - IP.SemiPermeableArea);
+            // The unpaved area is the site's projection less the union of the paved ones, not a difference of sums.
+            IP.UnpavedArea = Area(Combine(siteProjection, Combine(nonPermeableProjection, semiPermeableProjection, BooleanOperation.Union), BooleanOperation.Difference));
             IP.ComputablePermeableArea = IP.UnpavedArea + IP.SemiPermeableData.Values.Sum(d => d.Area * d.Absorption);
             IP.Value = Site.polygonalArea > 0 ? IP.ComputablePermeableArea / Site.polygonalArea : 0;
             AddProjection(DecoratorGeometryTypes.PermeableAreaProjecting, nonPermeableProjection, siteZ);
-            AddProjection(DecoratorGeometryTypes.ByAbsorptionSemipermeableAreaProjecting, semiPermeableProjection, siteZ);
-            AddProjection(DecoratorGeometryTypes.ResultingSemipermeableAreaProjecting,
-                Combine(siteProjection, Combine(nonPermeableProjection, semiPermeableProjection, BooleanOperation.Union), BooleanOperation.Difference), siteZ);
+            AddProjection(DecoratorGeometryTypes.ResultingSemipermeableAreaProjecting, semiPermeableProjection, siteZ);
 
             Groups["frontlets"] = new HashSet<IPersistEntity>(sidewalks);
             Groups["confrontings"] = new HashSet<IPersistEntity>(confrontings);

@@ -223,7 +223,7 @@ namespace XbimXplorer.Control
                         try
                         {
                             var onlyNumbers = new string(value.Where(c => Char.IsDigit(c) || c == '.' || c == ',').ToArray());
-                            var newValue = Convert.ToDouble(onlyNumbers.Replace(",", "."));
+                            var newValue = Convert.ToDouble(onlyNumbers.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                             var formattedValue = XbimExtensions.FormatDoubleWithUnits(newValue, FormatDoubleType.MetterSquares);
 
                             _drawingControl.SetScriptureAreaAndRecalculateCaches(newValue);
