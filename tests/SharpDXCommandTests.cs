@@ -56,7 +56,7 @@ namespace Zalvavio.Tests
         [Fact]
         public void VertexSizeIsItsMarshalledSizeAndNativeCopyRoundTrips()
         {
-            Assert.Equal(Marshal.SizeOf(typeof(HoverableGeometryModel3DVertex)), HoverableGeometryModel3DVertex.SizeInBytes);
+            Assert.Equal(HoverableGeometryModel3DVertex.SizeInBytes, Marshal.SizeOf(typeof(HoverableGeometryModel3DVertex)));
 
             var vertex = new HoverableGeometryModel3DVertex { TexCoord = new Vector2(3, 4), OutlineColor = new Color4(1, 0, 0, 1) };
             BackendDispatch.GetObjectNativePointer(vertex, out var pointer, out var size);

@@ -18,7 +18,6 @@ namespace Aga.Controls.Tree
     [Flags]
     public enum GridLineStyle
     {
-        None = 0,
         Horizontal = 1,
         Vertical = 2,
         HorizontalAndVertical = Horizontal | Vertical
@@ -30,16 +29,9 @@ namespace Aga.Controls.Tree
     /// </summary>
     public abstract class TreeModelBase
     {
-        public event EventHandler<TreePathEventArgs> StructureChanged;
-
         public abstract IEnumerable GetChildren(TreePath treePath);
 
         public abstract bool IsLeaf(TreePath treePath);
-
-        protected void OnStructureChanged(TreePathEventArgs args)
-        {
-            StructureChanged?.Invoke(this, args);
-        }
     }
 
     public class TreePath
@@ -102,7 +94,7 @@ namespace Aga.Controls.Tree
 
         public int Index => Parent == null ? -1 : Parent.Nodes.IndexOf(this);
 
-        public bool IsExpanded { get; internal set; }
+        internal bool IsExpanded { get; set; }
 
         public bool IsExpandedOnce { get; internal set; }
 

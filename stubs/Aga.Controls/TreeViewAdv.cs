@@ -113,16 +113,14 @@ namespace Aga.Controls.Tree
 
         /// <summary>
         /// Setting a model reads its top level again; deeper levels are read as they are expanded
-        /// (all at once when LoadOnDemand is false). A structure change reads the model again.
+        /// (all at once when LoadOnDemand is false).
         /// </summary>
         public TreeModelBase Model
         {
             get => _model;
             set
             {
-                if (_model != null) _model.StructureChanged -= Model_StructureChanged;
                 _model = value;
-                if (_model != null) _model.StructureChanged += Model_StructureChanged;
                 _selection.Clear();
                 _view.Nodes.Clear();
                 Root = new TreeNodeAdv(this, null, null);
@@ -305,11 +303,6 @@ namespace Aga.Controls.Tree
                 checkBox.OnCheckStateChanged(new TreePathEventArgs(GetPath(node)));
             }
             Redraw();
-        }
-
-        private void Model_StructureChanged(object sender, TreePathEventArgs e)
-        {
-            Model = _model;
         }
 
         private void View_DrawNode(object sender, DrawTreeNodeEventArgs e)

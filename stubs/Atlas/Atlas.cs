@@ -44,8 +44,8 @@ namespace Atlas.IPC
             Command = command;
         }
 
-        public CommandType CommandType { get; set; }
-        public string Command { get; set; }
+        public CommandType CommandType { get; }
+        public string Command { get; }
         public object Params => _params.ToArray();
 
         public void AddParam(object param) => _params.Add(param);
@@ -102,7 +102,6 @@ namespace Atlas.IPC
 
         public void Start()
         {
-            _stopping = false;
             Task.Run(() =>
             {
                 while (!_stopping)

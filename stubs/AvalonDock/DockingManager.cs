@@ -50,14 +50,11 @@ namespace Xceed.Wpf.AvalonDock.Layout
 
     public class LayoutAnchorable : LayoutContent
     {
-        public bool IsAutoHidden { get; private set; }
-
         /// <summary>
-        /// Moves the anchorable to the side (auto-hidden) or back into its pane.
+        /// Moves the anchorable to the side (auto-hidden) or back into its pane; the stand-in has no side to move it to.
         /// </summary>
         public void ToggleAutoHide()
         {
-            IsAutoHidden = !IsAutoHidden;
         }
     }
 

@@ -9,8 +9,8 @@ namespace ClipperLib
     public enum ClipType { ctIntersection, ctUnion, ctDifference, ctXor }
     public enum PolyType { ptSubject, ptClip }
     public enum PolyFillType { pftEvenOdd, pftNonZero, pftPositive, pftNegative }
-    public enum JoinType { jtSquare, jtRound, jtMiter }
-    public enum EndType { etClosedPolygon, etClosedLine, etOpenButt, etOpenSquare, etOpenRound }
+    public enum JoinType { jtSquare }
+    public enum EndType { etClosedPolygon }
 
     public struct IntPoint
     {
@@ -21,20 +21,9 @@ namespace ClipperLib
         public IntPoint(double x, double y) { X = (long)x; Y = (long)y; }
     }
 
-    public class PolyNode
+    public class PolyTree
     {
         public List<IntPoint> Contour { get; internal set; } = new List<IntPoint>();
-        public List<PolyNode> Childs { get; internal set; } = new List<PolyNode>();
-
-        internal void Fill(PolyPath64 path)
-        {
-            Contour = Clipper.ToV6(path.Polygon ?? new Path64());
-            Childs = Enumerable.Range(0, path.Count).Select(i => { var child = new PolyNode(); child.Fill(path[i]); return child; }).ToList();
-        }
-    }
-
-    public class PolyTree : PolyNode
-    {
     }
 
     public class Clipper
@@ -50,10 +39,9 @@ namespace ClipperLib
         internal static List<IntPoint> ToV6(Path64 path) => path.Select(p => new IntPoint { X = p.X, Y = p.Y }).ToList();
         internal static List<List<IntPoint>> ToV6(Paths64 paths) => paths.Select(ToV6).ToList();
 
-        public bool AddPaths(List<List<IntPoint>> paths, PolyType polyType, bool closed)
+        public void AddPaths(List<List<IntPoint>> paths, PolyType polyType, bool closed)
         {
             (polyType == PolyType.ptSubject ? _subjects : _clips).AddRange(ToClipper2(paths));
-            return true;
         }
 
         // Clipper2 takes one fill rule for both groups, so each group is first resolved under its own rule
@@ -66,29 +54,28 @@ namespace ClipperLib
             return clipper;
         }
 
-        public bool Execute(ClipType clipType, List<List<IntPoint>> solution, PolyFillType subjFillType, PolyFillType clipFillType)
+        public void Execute(ClipType clipType, List<List<IntPoint>> solution, PolyFillType subjFillType, PolyFillType clipFillType)
         {
             var result = new Paths64();
-            var done = Prepare(subjFillType, clipFillType).Execute(ClipTypes[(int)clipType], FillRule.NonZero, result);
+            Prepare(subjFillType, clipFillType).Execute(ClipTypes[(int)clipType], FillRule.NonZero, result);
             solution.Clear();
             solution.AddRange(ToV6(result));
-            return done;
         }
 
-        public bool Execute(ClipType clipType, PolyTree polytree, PolyFillType fillType = PolyFillType.pftEvenOdd)
+        // Only the tree's root contour is read (the root has no polygon of its own).
+        public void Execute(ClipType clipType, PolyTree polytree, PolyFillType fillType)
         {
             var result = new PolyTree64();
-            var done = Prepare(fillType, fillType).Execute(ClipTypes[(int)clipType], FillRule.NonZero, result);
-            polytree.Fill(result);
-            return done;
+            Prepare(fillType, fillType).Execute(ClipTypes[(int)clipType], FillRule.NonZero, result);
+            polytree.Contour = ToV6(result.Polygon ?? new Path64());
         }
 
         public static bool Orientation(List<IntPoint> poly) => Clipper2Lib.Clipper.IsPositive(ToClipper2(poly));
 
-        public static List<List<IntPoint>> SimplifyPolygons(List<List<IntPoint>> polys, PolyFillType fillType = PolyFillType.pftEvenOdd) =>
+        public static List<List<IntPoint>> SimplifyPolygons(List<List<IntPoint>> polys, PolyFillType fillType) =>
             ToV6(Clipper2Lib.Clipper.Union(ToClipper2(polys), FillRules[(int)fillType]));
 
-        public static List<List<IntPoint>> CleanPolygons(List<List<IntPoint>> polys, double distance = 1.415) =>
+        public static List<List<IntPoint>> CleanPolygons(List<List<IntPoint>> polys, double distance) =>
             polys.Select(poly => Clean(ToClipper2(poly), distance)).ToList();
 
         // Clipper2 leaves triangles unexamined and collapsed polygons as remnants; v6 empties a polygon
@@ -103,13 +90,11 @@ namespace ClipperLib
 
     public class ClipperOffset
     {
-        private static readonly Clipper2Lib.JoinType[] JoinTypes = { Clipper2Lib.JoinType.Square, Clipper2Lib.JoinType.Round, Clipper2Lib.JoinType.Miter };
-        private static readonly Clipper2Lib.EndType[] EndTypes = { Clipper2Lib.EndType.Polygon, Clipper2Lib.EndType.Joined, Clipper2Lib.EndType.Butt, Clipper2Lib.EndType.Square, Clipper2Lib.EndType.Round };
-
         private readonly Clipper2Lib.ClipperOffset _offset = new Clipper2Lib.ClipperOffset();
 
+        // jtSquare and etClosedPolygon are the only kinds callers use.
         public void AddPaths(List<List<IntPoint>> paths, JoinType joinType, EndType endType) =>
-            _offset.AddPaths(Clipper.ToClipper2(paths), JoinTypes[(int)joinType], EndTypes[(int)endType]);
+            _offset.AddPaths(Clipper.ToClipper2(paths), Clipper2Lib.JoinType.Square, Clipper2Lib.EndType.Polygon);
 
         public void Execute(ref List<List<IntPoint>> solution, double delta)
         {

@@ -8,29 +8,22 @@ namespace Windows.ApplicationModel
 {
     public enum PackageUpdateAvailability
     {
-        Unknown,
-        NoUpdates,
         Available,
-        Required,
-        Error
+        Required
     }
 
     public class PackageUpdateAvailabilityResult
     {
-        public PackageUpdateAvailability Availability { get; set; }
+        public PackageUpdateAvailability Availability { get; }
     }
 
     public class AppInstallerInfo
     {
-        public Uri Uri { get; set; }
+        public Uri Uri { get; }
     }
 
     public class Package
     {
-        private Package()
-        {
-        }
-
         public static Package Current => null;
 
         public Windows.Storage.StorageFolder InstalledLocation => throw new PlatformNotSupportedException("Not running as a packaged app.");
@@ -45,6 +38,6 @@ namespace Windows.Storage
 {
     public class StorageFolder
     {
-        public string Path { get; set; }
+        public string Path { get; }
     }
 }

@@ -44,10 +44,7 @@ namespace b
     {
         public ModuleLoadExceptionHandlerException(string message, Exception innerException, Exception nestedException) : base(message, innerException)
         {
-            NestedException = nestedException;
         }
-
-        public Exception NestedException { get; }
     }
 
     // Runs the handlers registered through Module1.bby when the module is unloaded.

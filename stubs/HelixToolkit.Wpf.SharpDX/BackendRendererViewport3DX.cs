@@ -4,6 +4,6 @@ namespace HelixToolkit.Wpf.SharpDX
 {
     public class BackendRendererViewport3DX
     {
-        public RenderTechnique RenderTechnique { get; set; }
+        public RenderTechnique RenderTechnique { get; }
     }
 }

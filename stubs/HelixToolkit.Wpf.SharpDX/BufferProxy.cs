@@ -12,14 +12,8 @@ namespace HelixToolkit.Wpf.SharpDX.Utilities
     {
         public ImmutableBufferProxy(int structureSize, BindFlags bindFlags)
         {
-            StructureSize = structureSize;
-            BindFlags = bindFlags;
         }
 
-        public int StructureSize { get; }
-
-        public BindFlags BindFlags { get; }
-
-        public Buffer Buffer { get; protected set; }
+        public Buffer Buffer { get; }
     }
 }

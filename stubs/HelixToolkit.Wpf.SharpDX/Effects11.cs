@@ -2,7 +2,6 @@
 // served: an effect keeps its techniques, passes and variables as state; nothing is compiled or drawn.
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 
 namespace SharpDX.Direct3D11
 {
@@ -83,76 +82,45 @@ namespace SharpDX.Direct3D11
 
         public string Name { get; }
 
-        /// <summary>The last value set through this variable or one of its As* views.</summary>
-        public object Value { get; internal set; }
-
+        // Writes the value into the effect's constant buffer; the stand-in has no shader to write to.
         public void SetRawValue(IntPtr data, int offset, int count)
         {
-            var bytes = Value as byte[] ?? new byte[0];
-            if (bytes.Length < offset + count)
-                Array.Resize(ref bytes, offset + count);
-            Marshal.Copy(data, bytes, offset, count);
-            Value = bytes;
         }
 
         public EffectMatrixVariable AsMatrix()
         {
-            return new EffectMatrixVariable(this);
+            return new EffectMatrixVariable();
         }
 
         public EffectScalarVariable AsScalar()
         {
-            return new EffectScalarVariable(this);
+            return new EffectScalarVariable();
         }
 
         public EffectShaderResourceVariable AsShaderResource()
         {
-            return new EffectShaderResourceVariable(this);
+            return new EffectShaderResourceVariable();
         }
     }
 
     public class EffectMatrixVariable
     {
-        private readonly EffectVariable _variable;
-
-        internal EffectMatrixVariable(EffectVariable variable)
-        {
-            _variable = variable;
-        }
-
         public void SetMatrix(ref Matrix matrix)
         {
-            _variable.Value = matrix;
         }
     }
 
     public class EffectScalarVariable
     {
-        private readonly EffectVariable _variable;
-
-        internal EffectScalarVariable(EffectVariable variable)
-        {
-            _variable = variable;
-        }
-
         public void Set(bool value)
         {
-            _variable.Value = value;
         }
     }
 
     public class EffectShaderResourceVariable
     {
-        private readonly EffectVariable _variable;
-
-        internal EffectShaderResourceVariable(EffectVariable variable)
-        {
-            _variable = variable;
-        }
-
         public void SetResource(ShaderResourceView resource)
         {
-            _variable.Value = resource;
         }
     }
 }

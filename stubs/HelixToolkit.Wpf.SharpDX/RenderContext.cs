@@ -7,12 +7,6 @@ namespace HelixToolkit.Wpf.SharpDX
 {
     public class RenderTechnique
     {
-        public RenderTechnique(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
     }
 
     public class EffectsManager
@@ -42,12 +36,6 @@ namespace HelixToolkit.Wpf.SharpDX
 
     public class RenderContext
     {
-        public RenderContext(IRenderHost canvas, DeviceContext deviceContext)
-        {
-            Canvas = canvas;
-            DeviceContext = deviceContext;
-        }
-
         public IRenderHost Canvas { get; }
 
         public DeviceContext DeviceContext { get; }

@@ -77,7 +77,7 @@ namespace HelixToolkit.Wpf.SharpDX
         }
     }
 
-    public class Viewport3DX : ItemsControl, IRenderHost
+    public class Viewport3DX : ItemsControl
     {
         private Camera _camera = new PerspectiveCamera();
 
@@ -86,16 +86,14 @@ namespace HelixToolkit.Wpf.SharpDX
             CameraController = new CameraController(this);
         }
 
-        public Camera Camera { get => _camera; set => _camera = value; }
+        public Camera Camera => _camera;
         public CameraController CameraController { get; }
         /// <summary>The model's up direction; the program's views take Z as up.</summary>
-        public Vector3D ModelUpDirection { get; set; } = new Vector3D(0, 0, 1);
+        public Vector3D ModelUpDirection { get; } = new Vector3D(0, 0, 1);
         public bool ShowCoordinateSystem { get; set; }
         public bool ShowViewCube { get; set; } = true;
         public MSAALevel MSAA { get; set; }
-        public RenderContext RenderContext { get; set; }
-        public EffectsManager EffectsManager { get; set; }
-        public RenderTechnique RenderTechnique { get; set; }
+        public RenderContext RenderContext { get; }
 
         /// <summary>
         /// Whether the camera is orthographic; switching puts a camera of the other kind in place at the same

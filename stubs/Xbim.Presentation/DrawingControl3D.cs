@@ -326,7 +326,7 @@ namespace Xbim.Presentation
         #endregion
 
         #region Decorations
-        private static HoverableGeometryModel3D NewDecoration(List<Point3D[]> polygons, bool fill, double lineDiameter, double elevation, IPersistEntity owner)
+        internal static HoverableGeometryModel3D NewDecoration(List<Point3D[]> polygons, bool fill, double lineDiameter, double elevation, IPersistEntity owner)
         {
             return new HoverableGeometryModel3D { Poly = polygons, triangulated = fill, LineDiameter = lineDiameter, OriginalElevation = elevation, RelatedProductEntityLabel = owner?.EntityLabel };
         }

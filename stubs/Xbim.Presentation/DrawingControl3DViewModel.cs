@@ -196,13 +196,7 @@ namespace Xbim.Presentation
                 _drawingControl.RaiseSelectedEntityChanged(null, false, source, custom);
         }
 
-        internal Rect3D Bounds(Func<IfcProductMeshGeometryFragment3D, bool> filter)
-        {
-            var bounds = Rect3D.Empty;
-            foreach (var position in _fragments.Where(filter).SelectMany(f => f.Positions))
-                bounds.Union(position);
-            return bounds;
-        }
+        internal Rect3D Bounds(Func<IfcProductMeshGeometryFragment3D, bool> filter) => IfcProductMeshGeometry3D.BoundsOf(_fragments.Where(filter));
 
         /// <summary>
         /// Puts the camera on the bounds' centre, looking along lookDirection from where the whole box is in view.

@@ -310,7 +310,7 @@ namespace Xbim.Presentation
             progress(15, "Terreno e testadas");
             var site = model.Instances.OfType<IIfcSite>().FirstOrDefault(s => Mesh(s) != null);
             var siteProjection = Project(new[] { site });
-            var outline = siteProjection.OrderByDescending(p => Math.Abs(p.ComputePolygonSignedArea())).FirstOrDefault() ?? new Point[0];
+            var outline = siteProjection.OrderByDescending(Util2D.ComputePolygonArea).FirstOrDefault() ?? new Point[0];
             var siteZ = GA.Z ?? 0;
             if (site != null)
             {
@@ -322,7 +322,7 @@ namespace Xbim.Presentation
                     .Sum(t => Util3D.ComputeTriangleArea(t[0], t[1], t[2]));
                 Site.polygonalArea = Polygonal.Area = Area(siteProjection);
                 Polygonal.simplifiedPoints = Projection2D.SimplifyPolygon(new[] { outline }, 0.01)
-                    .OrderByDescending(p => Math.Abs(p.ComputePolygonSignedArea())).FirstOrDefault() ?? outline;
+                    .OrderByDescending(Util2D.ComputePolygonArea).FirstOrDefault() ?? outline;
                 AddProjection(DecoratorGeometryTypes.Polygon, siteProjection, siteZ, site);
             }
 
@@ -381,10 +381,10 @@ namespace Xbim.Presentation
 
             progress(45, "Áreas dos pavimentos");
             ComputeStoreys(borders, new HashSet<IPersistEntity>(sidewalks));
-            Storeys.RoofHeight = Top(Storeys.Working.Values.SelectMany(s => s.Products)) ?? 0;
+            GA.ZMax = Top(Storeys.Working.Values.SelectMany(s => s.Products));
+            Storeys.RoofHeight = GA.ZMax ?? 0;
             Storeys.PBZPAStorey = XbimExtensions.GetBuildingStoreyByClassification(model, new List<string> { ABNTClassifications.PBZPA.Code }).FirstOrDefault()
                 ?? Storeys.Working.Values.LastOrDefault()?.Storey;
-            GA.ZMax = Top(Storeys.Working.Values.SelectMany(s => s.Products));
             GA.Height = GA.ZMax.HasValue ? GA.ZMax.Value - (Frontlet.Items.Any() ? Frontlet.Items.Min(f => f.MidPoint.Z) : GA.Z ?? 0) : 0;
 
             progress(85, "Áreas ocupadas e unidades habitacionais");
@@ -543,13 +543,8 @@ namespace Xbim.Presentation
                 var bounds = mesh.Bounds;
                 frontlet.MidPoint = new Point3D(bounds.X + bounds.SizeX / 2, bounds.Y + bounds.SizeY / 2, bounds.Z + bounds.SizeZ);
             }
-            frontlet.Geometry = new HoverableGeometryModel3D
-            {
-                Poly = new List<Point3D[]> { line.Select(p => new Point3D(p.X, p.Y, frontlet.MidPoint.Z)).ToArray() },
-                RelatedProductEntityLabel = sidewalk.EntityLabel,
-                OriginalElevation = frontlet.MidPoint.Z,
-                IsRendering = false
-            };
+            frontlet.Geometry = DrawingControl3D.NewDecoration(new List<Point3D[]> { line.Select(p => new Point3D(p.X, p.Y, frontlet.MidPoint.Z)).ToArray() },
+                false, DrawingControl3D.defLineDiameter, frontlet.MidPoint.Z, sidewalk);
             return frontlet;
         }
 
@@ -656,9 +651,9 @@ namespace Xbim.Presentation
         internal static List<Point[]> ProjectZ(IEnumerable<Point3D[]> triangles)
         {
             var upward = triangles
-                .Select(t => new { t, area = (t[1].X - t[0].X) * (t[2].Y - t[0].Y) - (t[2].X - t[0].X) * (t[1].Y - t[0].Y) })
-                .Where(t => Math.Abs(t.area) > 1e-9)
-                .Select(t => t.area > 0 ? t.t : new[] { t.t[0], t.t[2], t.t[1] });
+                .Select(t => new { t, z = Util3D.ComputeTriangleSurfaceNormal(t[0], t[1], t[2]).Z })
+                .Where(t => Math.Abs(t.z) > 1e-9)
+                .Select(t => t.z > 0 ? t.t : new[] { t.t[0], t.t[2], t.t[1] });
             return Projection2D.ProjectAndGetPolygonsUnion(upward, Axis.Z).ToList();
         }
 

@@ -115,15 +115,14 @@ namespace Xbim.Presentation
         internal List<IfcProductMeshGeometryFragment3D> Fragments { get; } = new List<IfcProductMeshGeometryFragment3D>();
         internal IEnumerable<Point3D[]> Triangles => Fragments.SelectMany(f => f.Triangles());
 
-        internal Rect3D Bounds
+        internal Rect3D Bounds => BoundsOf(Fragments);
+
+        internal static Rect3D BoundsOf(IEnumerable<IfcProductMeshGeometryFragment3D> fragments)
         {
-            get
-            {
-                var bounds = Rect3D.Empty;
-                foreach (var position in Fragments.SelectMany(f => f.Positions))
-                    bounds.Union(position);
-                return bounds;
-            }
+            var bounds = Rect3D.Empty;
+            foreach (var position in fragments.SelectMany(f => f.Positions))
+                bounds.Union(position);
+            return bounds;
         }
 
         /// <summary>

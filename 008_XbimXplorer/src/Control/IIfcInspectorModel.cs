@@ -7,8 +7,6 @@ namespace XbimXplorer.Control
     /// </summary>
     public interface IIfcInspectorModel
     {
-        IIfcInspectorModel SetModel(Xbim.Ifc.IfcStore model);
-
         void SetProperties(RangeObservableCollection<PropertyItem> dataSet);
     }
 }

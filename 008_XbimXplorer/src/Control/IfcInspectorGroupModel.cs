@@ -1,18 +1,13 @@
-using System.Collections.Generic;
 using Zalvavio.Wpf;
 
 namespace XbimXplorer.Control
 {
     /// <summary>
-    /// Inspector model of the group trees; it holds the working model and, until rows are bound
-    /// to it, shows none.
+    /// Inspector model of the group trees; nothing binds rows to it, so it shows none.
     /// </summary>
     public class IfcInspectorGroupModel : IIfcInspectorModel
     {
         public static IfcInspectorGroupModel Instance { get; private set; } = new IfcInspectorGroupModel();
-
-        private Xbim.Ifc.IfcStore _ifcModel;
-        private List<PropertyItem> _currentDataSet = new List<PropertyItem>();
 
         private IfcInspectorGroupModel()
         {
@@ -20,14 +15,11 @@ namespace XbimXplorer.Control
 
         public IIfcInspectorModel SetModel(Xbim.Ifc.IfcStore model)
         {
-            _ifcModel = model;
-            _currentDataSet.Clear();
             return Instance;
         }
 
         public void SetProperties(RangeObservableCollection<PropertyItem> dataSet)
         {
-            dataSet.AddRange(_currentDataSet);
         }
     }
 }

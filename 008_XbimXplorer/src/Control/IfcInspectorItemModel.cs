@@ -26,7 +26,6 @@ namespace XbimXplorer.Control
 
         public static IfcInspectorItemModel Instance { get; private set; } = new IfcInspectorItemModel();
 
-        private Xbim.Ifc.IfcStore _ifcModel;
         private List<PropertyItem> _currentDataSet = new List<PropertyItem>();
 
         private IfcInspectorItemModel()
@@ -35,7 +34,6 @@ namespace XbimXplorer.Control
 
         public IIfcInspectorModel SetModel(Xbim.Ifc.IfcStore model)
         {
-            _ifcModel = model;
             _currentDataSet = new List<PropertyItem>();
             return Instance;
         }

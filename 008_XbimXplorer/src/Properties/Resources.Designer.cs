@@ -7,8 +7,6 @@ namespace XbimXplorer.Properties
     {
         private static global::System.Resources.ResourceManager resourceMan;
 
-        private static global::System.Globalization.CultureInfo resourceCulture;
-
         internal static global::System.Resources.ResourceManager ResourceManager
         {
             get
@@ -23,17 +21,17 @@ namespace XbimXplorer.Properties
 
         internal static System.Drawing.Bitmap Expand_all
         {
-            get { return ((System.Drawing.Bitmap)(ResourceManager.GetObject("Expand_all", resourceCulture))); }
+            get { return ((System.Drawing.Bitmap)(ResourceManager.GetObject("Expand_all"))); }
         }
 
         internal static System.Drawing.Bitmap Default_all
         {
-            get { return ((System.Drawing.Bitmap)(ResourceManager.GetObject("Default_all", resourceCulture))); }
+            get { return ((System.Drawing.Bitmap)(ResourceManager.GetObject("Default_all"))); }
         }
 
         internal static System.Drawing.Bitmap Default_Grey_all
         {
-            get { return ((System.Drawing.Bitmap)(ResourceManager.GetObject("Default_Grey_all", resourceCulture))); }
+            get { return ((System.Drawing.Bitmap)(ResourceManager.GetObject("Default_Grey_all"))); }
         }
     }
 }

@@ -37,17 +37,11 @@ namespace Xbim.Common
     public interface IModelFactors
     {
         double LengthToMetresConversionFactor { get; }
-        double OneMeter { get; }
-        double OneMilliMeter { get; }
-        double Precision { get; }
     }
 
     public class ModelFactors : IModelFactors
     {
         public double LengthToMetresConversionFactor { get; set; } = 1;
-        public double OneMeter => 1 / LengthToMetresConversionFactor;
-        public double OneMilliMeter => OneMeter / 1000;
-        public double Precision => OneMilliMeter / 100;
     }
 
     public interface ITransaction : IDisposable
@@ -62,8 +56,6 @@ namespace Xbim.Common
 
     public class ItemSet<T> : List<T>, IItemSet<T>
     {
-        public ItemSet() { }
-        public ItemSet(IEnumerable<T> items) : base(items) { }
         T IItemSet<T>.First => Count > 0 ? this[0] : default(T);
     }
 
@@ -73,7 +65,6 @@ namespace Xbim.Common
         IPersistEntity this[int label] { get; }
         IEnumerable<T> OfType<T>();
         IEnumerable<T> Where<T>(Func<T, bool> condition);
-        T FirstOrDefault<T>(Func<T, bool> condition = null);
         T New<T>() where T : class, IPersistEntity;
     }
 
@@ -110,7 +101,6 @@ namespace Xbim.Common
 
         public IEnumerable<T> OfType<T>() => _entities.Values.OfType<T>();
         public IEnumerable<T> Where<T>(Func<T, bool> condition) => OfType<T>().Where(condition);
-        public T FirstOrDefault<T>(Func<T, bool> condition = null) => OfType<T>().FirstOrDefault(condition ?? (_ => true));
 
         public T New<T>() where T : class, IPersistEntity => (T)(IPersistEntity)Add((PersistEntity)Activator.CreateInstance(typeof(T)), NextLabel);
 

@@ -21,8 +21,6 @@ namespace Xbim.ModelGeometry.Scene
 
         public IEnumerable<XbimShapeGeometry> ShapeGeometries() => Store.ShapeGeometries;
         public IEnumerable<XbimShapeInstance> ShapeInstances() => Store.ShapeInstances;
-        public IEnumerable<XbimShapeInstance> ShapeInstancesOf(IIfcProduct product) => Store.ShapeInstancesOfEntity(product.EntityLabel);
-        public XbimShapeGeometry ShapeGeometry(int shapeGeometryLabel) => Store.ShapeGeometry(shapeGeometryLabel);
 
         public bool CreateContext(ReportProgressDelegate progDelegate = null, bool adjustWcs = true)
         {
@@ -42,13 +40,10 @@ namespace Xbim.ModelGeometry.Scene
                         Store.Add(geometry);
                         Store.Add(new XbimShapeInstance
                         {
-                            InstanceLabel = label,
                             IfcProductLabel = product.EntityLabel,
                             ShapeGeometryLabel = geometry.ShapeLabel,
-                            StyleLabel = solid.StyledByItem.FirstOrDefault()?.EntityLabel ?? 0,
-                            RepresentationContext = representation.ContextOfItems?.EntityLabel ?? 0,
                             RepresentationType = product is IIfcFeatureElement ? XbimGeometryRepresentationType.OpeningsAndAdditionsOnly : XbimGeometryRepresentationType.OpeningsAndAdditionsIncluded,
-                            BoundingBox = geometry.BoundingBox,
+                            BoundingBox = XbimRect3D.FromPoints(geometry.Positions),
                             Transformation = transformation
                         });
                     }
@@ -89,28 +84,26 @@ namespace Xbim.ModelGeometry.Scene
             var placement = solid.Position?.ToMatrix3D() ?? XbimMatrix3D.Identity;
             var direction = solid.ExtrudedDirection == null ? new XbimVector3D(0, 0, 1) : new XbimVector3D(solid.ExtrudedDirection.X, solid.ExtrudedDirection.Y, solid.ExtrudedDirection.Z).Normalized();
             var depth = direction * solid.Depth;
-            var geometry = new XbimShapeGeometry { IfcShapeLabel = solid.EntityLabel };
+            var geometry = new XbimShapeGeometry();
 
-            void Face(IList<XbimPoint3D> corners, IEnumerable<int> triangles, XbimVector3D normal)
+            void Face(IList<XbimPoint3D> corners, IEnumerable<int> triangles)
             {
-                normal = placement.Transform(normal).Normalized();
                 var first = geometry.Positions.Count;
-                foreach (var c in corners) { geometry.Positions.Add(placement.Transform(c)); geometry.Normals.Add(normal); }
+                foreach (var c in corners) geometry.Positions.Add(placement.Transform(c));
                 geometry.Indices.AddRange(triangles.Select(i => first + i));
             }
 
-            var up = new XbimVector3D(0, 0, depth.Z < 0 ? -1 : 1);
+            var upward = depth.Z >= 0;
             var capTriangles = EarClip(outline);
             var flipped = capTriangles.Select((_, k) => capTriangles[k - k % 3 + 2 - k % 3]).ToList();
-            Face(outline.Select(p => p + depth).ToList(), up.Z > 0 ? capTriangles : flipped, up);
-            Face(outline, up.Z > 0 ? flipped : capTriangles, -up);
+            Face(outline.Select(p => p + depth).ToList(), upward ? capTriangles : flipped);
+            Face(outline, upward ? flipped : capTriangles);
             for (int i = 0; i < outline.Count; i++)
             {
                 var a = outline[i]; var b = outline[(i + 1) % outline.Count];
                 var side = new[] { a, b, b + depth, a + depth };
-                Face(up.Z > 0 ? side : side.Reverse().ToArray(), new[] { 0, 1, 2, 0, 2, 3 }, (b - a).CrossProduct(new XbimVector3D(0, 0, 1)));
+                Face(upward ? side : side.Reverse().ToArray(), new[] { 0, 1, 2, 0, 2, 3 });
             }
-            geometry.BoundingBox = XbimRect3D.FromPoints(geometry.Positions);
             return geometry;
         }
 

@@ -78,7 +78,6 @@ namespace Xbim.Geometry.Engine.Interop
         readonly List<IXbimFace> _faces;
         public XbimShell(IEnumerable<IXbimFace> faces) { _faces = faces.ToList(); }
         public IXbimFaceSet Faces => this;
-        public int Count => _faces.Count;
         public override XbimGeometryObjectType GeometryType => XbimGeometryObjectType.XbimShellType;
         public override IXbimGeometryObject Transform(XbimMatrix3D matrix3D) => new XbimShell(_faces.Select(f => (IXbimFace)f.Transform(matrix3D)));
         public IEnumerator<IXbimFace> GetEnumerator() => _faces.GetEnumerator();

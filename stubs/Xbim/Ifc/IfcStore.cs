@@ -18,8 +18,8 @@ using Xbim.IO;
 
 namespace Xbim.IO
 {
-    public enum XbimDBAccess { Read, ReadWrite, Exclusive }
-    public enum XbimStoreType { InMemoryModel, EsentDatabase }
+    public enum XbimDBAccess { Read }
+    public enum XbimStoreType { InMemoryModel }
 }
 
 namespace Xbim.Ifc
@@ -30,8 +30,6 @@ namespace Xbim.Ifc
     {
         public string Identifier { get; set; }
         public string Name { get; set; }
-        public string OrganisationName { get; set; }
-        public string OrganisationRole { get; set; }
         public IModel Model { get; set; }
     }
 
@@ -64,7 +62,7 @@ namespace Xbim.Ifc
         });
 
         public static IfcStore Open(string path, XbimEditorCredentials editorDetails = null, double? ifcDatabaseSizeThreshHold = null,
-            ReportProgressDelegate progDelegate = null, XbimDBAccess accessMode = XbimDBAccess.Read, int codePageOverride = -1)
+            ReportProgressDelegate progDelegate = null, XbimDBAccess accessMode = XbimDBAccess.Read)
         {
             var extension = Path.GetExtension(path).ToLowerInvariant();
             string text;
@@ -98,8 +96,6 @@ namespace Xbim.Ifc
 
         public static IfcStore Create(XbimEditorCredentials editorDetails, IfcSchemaVersion ifcVersion, XbimStoreType storageType) => new IfcStore(ifcVersion);
 
-        public static IfcStore Create(IfcSchemaVersion ifcVersion, XbimStoreType storageType) => new IfcStore(ifcVersion);
-
         public ITransaction BeginTransaction(string name = null) => new Transaction(this);
 
         /// <summary>Opens the model at the path and adds it to this federation.</summary>
@@ -109,8 +105,6 @@ namespace Xbim.Ifc
             {
                 Identifier = (_referencedModels.Count + 1).ToString(),
                 Name = refModelPath,
-                OrganisationName = organisationName,
-                OrganisationRole = organisationRole,
                 Model = Open(refModelPath)
             };
             _referencedModels.Add(reference);
@@ -118,7 +112,7 @@ namespace Xbim.Ifc
         }
 
         /// <summary>Writes the model as IFC STEP (.ifc, or .ifczip holding one .ifc).</summary>
-        public void SaveAs(string fileName, ReportProgressDelegate progDelegate = null)
+        public void SaveAs(string fileName)
         {
             var extension = Path.GetExtension(fileName).ToLowerInvariant();
             if (extension == ".ifc")
@@ -131,7 +125,6 @@ namespace Xbim.Ifc
             else
                 throw new NotSupportedException($"Saving as '{extension}' is not supported: only IFC STEP files (.ifc, .ifczip).");
             FileName = fileName;
-            progDelegate?.Invoke(100, "Saved");
         }
 
         public void Close() => Dispose();

@@ -294,7 +294,6 @@ namespace Xbim.Ifc
                     var exponent = text.IndexOf('E');
                     return text.Contains(".") ? text : exponent < 0 ? text + "." : text.Insert(exponent, ".");
                 case long _:
-                case int _:
                     return System.Convert.ToString(value, CultureInfo.InvariantCulture);
                 case IIfcValue v:
                     var inner = v.Value == null ? ".U." : Format(v.Value, v.Value.GetType());

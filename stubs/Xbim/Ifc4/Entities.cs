@@ -51,9 +51,6 @@ namespace Xbim.Ifc4.Kernel
     [Step("ObjectType", "LongName", "Phase", "RepresentationContexts", "UnitsInContext")]
     public abstract class IfcContext : IfcObjectDefinition, IIfcContext
     {
-        public IfcLabel? ObjectType { get; set; }
-        public IfcLabel? LongName { get; set; }
-        public IfcLabel? Phase { get; set; }
         public IItemSet<IIfcRepresentationContext> RepresentationContexts { get; } = new ItemSet<IIfcRepresentationContext>();
         public IIfcUnitAssignment UnitsInContext { get; set; }
     }
@@ -100,15 +97,11 @@ namespace Xbim.Ifc4.Kernel
     [Step("ApplicableOccurrence", "HasPropertySets")]
     public class IfcTypeObject : IfcObjectDefinition, IIfcTypeObject
     {
-        public IfcIdentifier? ApplicableOccurrence { get; set; }
         public IItemSet<IIfcPropertySetDefinition> HasPropertySets { get; } = new ItemSet<IIfcPropertySetDefinition>();
     }
 
     [Step("RepresentationMaps", "Tag")]
-    public class IfcTypeProduct : IfcTypeObject, IIfcTypeProduct
-    {
-        public IfcLabel? Tag { get; set; }
-    }
+    public class IfcTypeProduct : IfcTypeObject { }
 
     public abstract class IfcPropertySetDefinition : IfcRoot, IIfcPropertySetDefinition
     {
@@ -227,8 +220,8 @@ namespace Xbim.Ifc4.ProductExtension
 
     public abstract class IfcBuildingElement : IfcElement, IIfcBuildingElement { }
     public abstract class IfcFeatureElement : IfcElement, IIfcFeatureElement { }
-    public class IfcOpeningElement : IfcFeatureElement, IIfcOpeningElement { }
-    public class IfcFurnishingElement : IfcElement, IIfcFurnishingElement { }
+    public class IfcOpeningElement : IfcFeatureElement { }
+    public class IfcFurnishingElement : IfcElement { }
     public class IfcSpaceType : IfcTypeProduct { }
 
     [Step("RelatedElements", "RelatingStructure")]
@@ -245,7 +238,6 @@ namespace Xbim.Ifc4.ProductExtension
         public IIfcElement RelatedBuildingElement { get; set; }
         public IIfcConnectionGeometry ConnectionGeometry { get; set; }
         public IfcPhysicalOrVirtualEnum PhysicalOrVirtualBoundary { get; set; } = IfcPhysicalOrVirtualEnum.NOTDEFINED;
-        public IfcInternalOrExternalEnum InternalOrExternalBoundary { get; set; } = IfcInternalOrExternalEnum.NOTDEFINED;
     }
 }
 
@@ -256,20 +248,20 @@ namespace Xbim.Ifc4.SharedBldgElements
 
     public class IfcWall : IfcBuildingElement, IIfcWall { }
     public class IfcWallStandardCase : IfcWall, IIfcWallStandardCase { }
-    public class IfcSlab : IfcBuildingElement, IIfcSlab { }
-    public class IfcDoor : IfcBuildingElement, IIfcDoor { }
+    public class IfcSlab : IfcBuildingElement { }
+    public class IfcDoor : IfcBuildingElement { }
     public class IfcWindow : IfcBuildingElement, IIfcWindow { }
-    public class IfcColumn : IfcBuildingElement, IIfcColumn { }
-    public class IfcBeam : IfcBuildingElement, IIfcBeam { }
-    public class IfcRoof : IfcBuildingElement, IIfcRoof { }
-    public class IfcStair : IfcBuildingElement, IIfcStair { }
-    public class IfcRamp : IfcBuildingElement, IIfcRamp { }
-    public class IfcRailing : IfcBuildingElement, IIfcRailing { }
-    public class IfcCovering : IfcBuildingElement, IIfcCovering { }
-    public class IfcPlate : IfcBuildingElement, IIfcPlate { }
-    public class IfcMember : IfcBuildingElement, IIfcMember { }
-    public class IfcCurtainWall : IfcBuildingElement, IIfcCurtainWall { }
-    public class IfcBuildingElementProxy : IfcBuildingElement, IIfcBuildingElementProxy { }
+    public class IfcColumn : IfcBuildingElement { }
+    public class IfcBeam : IfcBuildingElement { }
+    public class IfcRoof : IfcBuildingElement { }
+    public class IfcStair : IfcBuildingElement { }
+    public class IfcRamp : IfcBuildingElement { }
+    public class IfcRailing : IfcBuildingElement { }
+    public class IfcCovering : IfcBuildingElement { }
+    public class IfcPlate : IfcBuildingElement { }
+    public class IfcMember : IfcBuildingElement { }
+    public class IfcCurtainWall : IfcBuildingElement { }
+    public class IfcBuildingElementProxy : IfcBuildingElement { }
     public class IfcWallType : IfcTypeProduct { }
     public class IfcSlabType : IfcTypeProduct { }
     public class IfcDoorType : IfcTypeProduct { }
@@ -283,7 +275,6 @@ namespace Xbim.Ifc4.PropertyResource
     public abstract class IfcProperty : PersistEntity, IIfcProperty
     {
         public IfcIdentifier Name { get; set; }
-        public IfcText? Description { get; set; }
     }
 
     [Step("NominalValue", "Unit")]
@@ -295,7 +286,6 @@ namespace Xbim.Ifc4.PropertyResource
     [Step("UsageName", "HasProperties")]
     public class IfcComplexProperty : IfcProperty, IIfcComplexProperty
     {
-        public IfcIdentifier UsageName { get; set; }
         public IItemSet<IIfcProperty> HasProperties { get; } = new ItemSet<IIfcProperty>();
     }
 }
@@ -305,27 +295,18 @@ namespace Xbim.Ifc4.ExternalReferenceResource
     [Step("Location", "Identification", "Name")]
     public abstract class IfcExternalReference : PersistEntity, IIfcExternalReference
     {
-        public IfcURIReference? Location { get; set; }
         public IfcIdentifier? Identification { get; set; }
-        public IfcLabel? Name { get; set; }
     }
 
     [Step("ReferencedSource", "Description", "Sort")]
     public class IfcClassificationReference : IfcExternalReference, IIfcClassificationReference
     {
         public IIfcClassificationReferenceSelect ReferencedSource { get; set; }
-        public IfcText? Description { get; set; }
         public IEnumerable<IIfcRelAssociatesClassification> ClassificationRefForObjects => Inverse<IIfcRelAssociatesClassification>(nameof(ClassificationRefForObjects), r => One(r.RelatingClassification));
     }
 
     [Step("Source", "Edition", "EditionDate", "Name", "Description", "Location", "ReferenceTokens")]
-    public class IfcClassification : PersistEntity, IIfcClassification
-    {
-        public IfcLabel? Source { get; set; }
-        public IfcLabel? Edition { get; set; }
-        public IfcLabel Name { get; set; }
-        public IfcText? Description { get; set; }
-    }
+    public class IfcClassification : PersistEntity, IIfcClassificationReferenceSelect { }
 }
 
 namespace Xbim.Ifc4.ActorResource
@@ -333,20 +314,13 @@ namespace Xbim.Ifc4.ActorResource
     [Step("Identification", "Name", "Description", "Roles", "Addresses")]
     public class IfcOrganization : PersistEntity, IIfcOrganization, Xbim.Ifc2x3.Interfaces.IIfcOrganization
     {
-        public IfcIdentifier? Identification { get; set; }
         public IfcLabel Name { get; set; }
-        public IfcText? Description { get; set; }
     }
 
     [Step("Purpose", "Description", "UserDefinedPurpose", "InternalLocation", "AddressLines", "PostalBox", "Town", "Region", "PostalCode", "Country")]
     public class IfcPostalAddress : PersistEntity, IIfcPostalAddress
     {
-        public IfcLabel? InternalLocation { get; set; }
-        public IItemSet<IfcLabel> AddressLines { get; } = new ItemSet<IfcLabel>();
-        public IfcLabel? PostalBox { get; set; }
         public IfcLabel? Town { get; set; }
-        public IfcLabel? Region { get; set; }
-        public IfcLabel? PostalCode { get; set; }
         public IfcLabel? Country { get; set; }
     }
 }
@@ -360,7 +334,7 @@ namespace Xbim.Ifc4.MeasureResource
     }
 
     [Step("Dimensions", "UnitType", "Prefix", "Name")]
-    public class IfcSIUnit : PersistEntity, IIfcSIUnit
+    public class IfcSIUnit : PersistEntity, IIfcUnit
     {
         public IfcUnitEnum UnitType { get; set; }
         public IfcSIPrefix? Prefix { get; set; }
@@ -376,7 +350,6 @@ namespace Xbim.Ifc4.RepresentationResource
     [Step("ContextIdentifier", "ContextType")]
     public abstract class IfcRepresentationContext : PersistEntity, IIfcRepresentationContext
     {
-        public IfcLabel? ContextIdentifier { get; set; }
         public IfcLabel? ContextType { get; set; }
     }
 
@@ -390,7 +363,7 @@ namespace Xbim.Ifc4.RepresentationResource
     }
 
     [Step("ParentContext", "TargetScale", "TargetView", "UserDefinedTargetView")]
-    public class IfcGeometricRepresentationSubContext : IfcGeometricRepresentationContext, IIfcGeometricRepresentationSubContext
+    public class IfcGeometricRepresentationSubContext : IfcGeometricRepresentationContext
     {
         public IIfcGeometricRepresentationContext ParentContext { get; set; }
     }
@@ -398,8 +371,6 @@ namespace Xbim.Ifc4.RepresentationResource
     [Step("Name", "Description", "Representations")]
     public abstract class IfcProductRepresentation : PersistEntity, IIfcProductRepresentation
     {
-        public IfcLabel? Name { get; set; }
-        public IfcText? Description { get; set; }
         public IItemSet<IIfcRepresentation> Representations { get; } = new ItemSet<IIfcRepresentation>();
     }
 
@@ -409,12 +380,10 @@ namespace Xbim.Ifc4.RepresentationResource
     public abstract class IfcRepresentation : PersistEntity, IIfcRepresentation
     {
         public IIfcRepresentationContext ContextOfItems { get; set; }
-        public IfcLabel? RepresentationIdentifier { get; set; }
-        public IfcLabel? RepresentationType { get; set; }
         public IItemSet<IIfcRepresentationItem> Items { get; } = new ItemSet<IIfcRepresentationItem>();
     }
 
-    public class IfcShapeRepresentation : IfcRepresentation, IIfcShapeRepresentation { }
+    public class IfcShapeRepresentation : IfcRepresentation { }
 
     public abstract class IfcRepresentationItem : PersistEntity, IIfcRepresentationItem
     {
@@ -429,11 +398,10 @@ namespace Xbim.Ifc4.PresentationAppearanceResource
     {
         public IIfcRepresentationItem Item { get; set; }
         public IItemSet<IIfcStyleAssignmentSelect> Styles { get; } = new ItemSet<IIfcStyleAssignmentSelect>();
-        public IfcLabel? Name { get; set; }
     }
 
     [Step("Styles")]
-    public class IfcPresentationStyleAssignment : PersistEntity, IIfcPresentationStyleAssignment
+    public class IfcPresentationStyleAssignment : PersistEntity, IIfcStyleAssignmentSelect
     {
         public IItemSet<IIfcPresentationStyleSelect> Styles { get; } = new ItemSet<IIfcPresentationStyleSelect>();
         public IEnumerable<IIfcSurfaceStyle> SurfaceStyles => Styles.OfType<IIfcSurfaceStyle>();
@@ -442,8 +410,6 @@ namespace Xbim.Ifc4.PresentationAppearanceResource
     [Step("Name", "Side", "Styles")]
     public class IfcSurfaceStyle : PersistEntity, IIfcSurfaceStyle
     {
-        public IfcLabel? Name { get; set; }
-        public IfcSurfaceSide Side { get; set; }
         public IEnumerable<IIfcSurfaceStyle> SurfaceStyles => new[] { this };
     }
 }
@@ -469,7 +435,6 @@ namespace Xbim.Ifc4.GeometryResource
         public double Y => DirectionRatios.Count > 1 ? DirectionRatios[1] : 0;
         public double Z => DirectionRatios.Count > 2 ? DirectionRatios[2] : 0;
         public IfcDimensionCount Dim => DirectionRatios.Count;
-        public XbimVector3D Vector => new XbimVector3D(X, Y, Z).Normalized();
     }
 
     [Step("Location")]
@@ -563,11 +528,7 @@ namespace Xbim.Ifc4.GeometricConstraintResource
 namespace Xbim.Ifc4.ProfileResource
 {
     [Step("ProfileType", "ProfileName")]
-    public abstract class IfcProfileDef : PersistEntity, IIfcProfileDef
-    {
-        public IfcProfileTypeEnum ProfileType { get; set; }
-        public IfcLabel? ProfileName { get; set; }
-    }
+    public abstract class IfcProfileDef : PersistEntity, IIfcProfileDef { }
 
     [Step("Position")]
     public abstract class IfcParameterizedProfileDef : IfcProfileDef, IIfcParameterizedProfileDef
@@ -614,7 +575,6 @@ namespace Xbim.Ifc4.GeometricModelResource
     [Step("Operator", "FirstOperand", "SecondOperand")]
     public class IfcBooleanResult : IfcGeometricRepresentationItem, IIfcBooleanResult, Xbim.Ifc2x3.Interfaces.IIfcBooleanResult
     {
-        public IfcBooleanOperator Operator { get; set; }
         public IIfcBooleanOperand FirstOperand { get; set; }
         public IIfcBooleanOperand SecondOperand { get; set; }
     }
@@ -640,7 +600,6 @@ namespace Xbim.Ifc4.TopologyResource
     public class IfcFaceBound : IfcRepresentationItem, IIfcFaceBound
     {
         public IIfcLoop Bound { get; set; }
-        public bool Orientation { get; set; } = true;
     }
 
     public class IfcFaceOuterBound : IfcFaceBound, IIfcFaceOuterBound { }
@@ -655,7 +614,6 @@ namespace Xbim.Ifc4.TopologyResource
     public class IfcFaceSurface : IfcFace, IIfcFaceSurface
     {
         public IIfcSurface FaceSurface { get; set; }
-        public bool SameSense { get; set; } = true;
     }
 
     [Step("CfsFaces")]

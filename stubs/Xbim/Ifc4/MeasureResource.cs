@@ -1,7 +1,6 @@
 // Stand-in for the xBIM toolkit's Xbim.Ifc4.MeasureResource value types (IFC defined types such
 // as IfcLabel or IfcLengthMeasure): each wraps one value and converts to and from it implicitly.
 using System.Collections.Generic;
-using System.Linq;
 using Xbim.Ifc4.Interfaces;
 
 namespace Xbim.Ifc4.MeasureResource
@@ -10,7 +9,6 @@ namespace Xbim.Ifc4.MeasureResource
     public struct IfcText : IIfcValue { readonly string _v; public IfcText(string v) { _v = v; } public object Value => _v; public static implicit operator IfcText(string v) => new IfcText(v); public static implicit operator string(IfcText v) => v._v; public override string ToString() => _v; }
     public struct IfcIdentifier : IIfcValue { readonly string _v; public IfcIdentifier(string v) { _v = v; } public object Value => _v; public static implicit operator IfcIdentifier(string v) => new IfcIdentifier(v); public static implicit operator string(IfcIdentifier v) => v._v; public override string ToString() => _v; }
     public struct IfcGloballyUniqueId : IIfcValue { readonly string _v; public IfcGloballyUniqueId(string v) { _v = v; } public object Value => _v; public static implicit operator IfcGloballyUniqueId(string v) => new IfcGloballyUniqueId(v); public static implicit operator string(IfcGloballyUniqueId v) => v._v; public override string ToString() => _v; }
-    public struct IfcURIReference : IIfcValue { readonly string _v; public IfcURIReference(string v) { _v = v; } public object Value => _v; public static implicit operator IfcURIReference(string v) => new IfcURIReference(v); public static implicit operator string(IfcURIReference v) => v._v; public override string ToString() => _v; }
     public struct IfcLengthMeasure : IIfcValue { readonly double _v; public IfcLengthMeasure(double v) { _v = v; } public object Value => _v; public static implicit operator IfcLengthMeasure(double v) => new IfcLengthMeasure(v); public static implicit operator double(IfcLengthMeasure v) => v._v; public override string ToString() => _v.ToString(System.Globalization.CultureInfo.InvariantCulture); }
     public struct IfcPositiveLengthMeasure : IIfcValue { readonly double _v; public IfcPositiveLengthMeasure(double v) { _v = v; } public object Value => _v; public static implicit operator IfcPositiveLengthMeasure(double v) => new IfcPositiveLengthMeasure(v); public static implicit operator double(IfcPositiveLengthMeasure v) => v._v; public override string ToString() => _v.ToString(System.Globalization.CultureInfo.InvariantCulture); }
     public struct IfcAreaMeasure : IIfcValue { readonly double _v; public IfcAreaMeasure(double v) { _v = v; } public object Value => _v; public static implicit operator IfcAreaMeasure(double v) => new IfcAreaMeasure(v); public static implicit operator double(IfcAreaMeasure v) => v._v; public override string ToString() => _v.ToString(System.Globalization.CultureInfo.InvariantCulture); }
@@ -32,7 +30,6 @@ namespace Xbim.Ifc4.MeasureResource
         readonly List<long> _v;
         public IfcCompoundPlaneAngleMeasure(List<long> v) { _v = v; }
         public object Value => _v;
-        public double AsDouble => _v == null ? 0 : _v.Select((p, i) => p / new[] { 1.0, 60.0, 3600.0, 3600e6 }[i]).Sum();
         public override string ToString() => string.Join(",", _v ?? new List<long>());
     }
 }

@@ -18,14 +18,10 @@ namespace XbimXplorer.Explorer.WebApi.ModelsExtensions
         }
 
         /// <summary>
-        /// A value in model units as text in metric units; "length" gives metres, e.g. 3000 in a
-        /// millimetre model gives "3,00 m".
+        /// A value in model units as text in metric units; the one caller asks for a "length",
+        /// given in metres, e.g. 3000 in a millimetre model gives "3,00 m".
         /// </summary>
         public static string ToIfcMeasureString(this IModel model, double value, string measureType)
-        {
-            if (measureType == "length")
-                return XbimExtensions.FormatDoubleWithUnits(value * model.ModelFactors.LengthToMetresConversionFactor, FormatDoubleType.Metter);
-            return XbimExtensions.FormatDouble(value);
-        }
+            => XbimExtensions.FormatDoubleWithUnits(value * model.ModelFactors.LengthToMetresConversionFactor, FormatDoubleType.Metter);
     }
 }
