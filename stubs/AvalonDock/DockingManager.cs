@@ -26,10 +26,23 @@ namespace Xceed.Wpf.AvalonDock.Layout
     }
 
     /// <summary>
-    /// Lays its panes out in a row or a column, as Orientation says.
+    /// Lays its panes out in a row (the layout's Orientation is Horizontal): each anchorable pane takes its DockWidth,
+    /// the document pane the rest.
     /// </summary>
-    public class LayoutPanel : StackPanel
+    public class LayoutPanel : Grid
     {
+        public Orientation Orientation { get; set; }
+
+        protected override void OnInitialized(System.EventArgs e)
+        {
+            base.OnInitialized(e);
+            for (var i = 0; i < Children.Count; i++)
+            {
+                var width = Children[i] is LayoutAnchorablePane pane ? pane.DockWidth : new GridLength(1, GridUnitType.Star);
+                ColumnDefinitions.Add(new ColumnDefinition { Width = width });
+                SetColumn(Children[i], i);
+            }
+        }
     }
 
     public class LayoutAnchorablePane : TabControl

@@ -88,6 +88,8 @@ namespace Xbim.Presentation
         {
             Viewport = new Viewport3DX();
             Content = Viewport;
+            // The viewport draws nothing: a background lets the control take the mouse over its whole area.
+            Background = System.Windows.Media.Brushes.Transparent;
             ViewModel = new DrawingControl3DViewModel(this, Viewport);
         }
 
@@ -235,14 +237,13 @@ namespace Xbim.Presentation
 
         #region Selection and visibility
         /// <summary>
-        /// Selects the products (after clearing the selection when clearSelection) and raises OnSelectedEntityChanged
-        /// with the whole selection.
+        /// Makes the selection exactly the products, which every caller passes whole (none clears it), and raises
+        /// OnSelectedEntityChanged with it.
         /// </summary>
         public void SelectEntities(IEnumerable<IIfcProduct> entities, bool clearSelection, bool isUserAction, EventsSource source = EventsSource.DrawingControl)
         {
             var products = (entities ?? Enumerable.Empty<IIfcProduct>()).ToList();
-            if (clearSelection)
-                ViewModel.ClearEntitySelection(null, DrawingControl3DViewModel.EntityTypes.Model, false, source, null);
+            ViewModel.ClearEntitySelection(null, DrawingControl3DViewModel.EntityTypes.Model, false, source, null);
             ViewModel.Select(products);
             RaiseSelectedEntityChanged(products.LastOrDefault(), isUserAction, source, null);
         }
@@ -426,8 +427,9 @@ namespace Xbim.Presentation
         {
             base.OnMouseLeftButtonUp(e);
             var picked = Pick(e.GetPosition(Viewport));
+            var adding = (Keyboard.Modifiers & ModifierKeys.Control) != 0;
             if (picked is IfcProductMeshGeometry3D mesh)
-                SelectEntities(mesh.IfcEntities.OfType<IIfcProduct>(), (Keyboard.Modifiers & ModifierKeys.Control) == 0, true, Source);
+                SelectEntities((adding ? ViewModel.SelectedItens.OfType<IIfcProduct>() : Enumerable.Empty<IIfcProduct>()).Union(mesh.IfcEntities.OfType<IIfcProduct>()), !adding, true, Source);
             else if (picked != null)
             {
                 picked.IsSelected = true;

@@ -13,7 +13,8 @@ namespace XbimXplorer.Control
     /// <summary>
     /// Inspector rows for what is selected: one product, several products, a projection or a
     /// storey. Each Bind replaces the rows and returns the model the inspector shows; a selection
-    /// made only of parking spaces is handed to IfcInspectorParkingModel.
+    /// made only of parking spaces is handed to IfcInspectorParkingModel, a single storey gets the
+    /// storey's rows.
     /// </summary>
     public class IfcInspectorItemModel : IIfcInspectorModel
     {
@@ -52,6 +53,9 @@ namespace XbimXplorer.Control
                 return IfcInspectorParkingModel.Instance.BindData(products[0].EntityLabel, null, products,
                     coverageRates.ToDictionary(r => r.Key.EntityLabel, r => r.Value), out _);
             }
+
+            if (products.Length == 1 && products[0] is IIfcBuildingStorey storeySelected && drawingControl.Cache.Storeys.Full.ContainsKey(storeySelected))
+                return BindStorey(drawingControl, storeySelected);
 
             _currentDataSet = new List<PropertyItem>();
             if (products.Length == 1)
