@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Zalvavio.Wpf;
@@ -18,6 +19,8 @@ namespace XbimXplorer.Control
             var view = CollectionViewSource.GetDefaultView(_properties);
             view.GroupDescriptions.Add(new PropertyGroupDescription("PropertySetName"));
             propertiesList.ItemsSource = view;
+            // The value cells' editors are made from the column's template; their edits bubble up to here.
+            AddHandler(EditableTextBlock.EditableTextBlock.TextEditedEvent, new RoutedEventHandler(Value_TextEdited));
         }
 
         public void BindModel(ProjectPanelModel model)
@@ -26,12 +29,12 @@ namespace XbimXplorer.Control
             model?.SetProperties(_properties);
         }
 
-        private void Value_TextEdited(object sender, string text)
+        private void Value_TextEdited(object sender, RoutedEventArgs e)
         {
-            var editor = (EditableTextBlock.EditableTextBlock)sender;
+            var editor = (EditableTextBlock.EditableTextBlock)e.OriginalSource;
             var item = (PropertyItem)editor.DataContext;
             if (item.HandleValueChange == null) return;
-            item.Value = item.HandleValueChange(text);
+            item.Value = item.HandleValueChange(editor.Text);
             editor.Text = item.Value;
         }
     }

@@ -1,4 +1,3 @@
-using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -7,7 +6,7 @@ namespace XbimXplorer.EditableTextBlock
 {
     /// <summary>
     /// Text that, unless IsReadOnly, turns into a text box on double click. Enter or leaving the
-    /// box keeps the typed text and raises TextEdited; Escape drops it.
+    /// box keeps the typed text and raises TextEditedEvent (bubbling); Escape drops it.
     /// </summary>
     public partial class EditableTextBlock : UserControl
     {
@@ -17,7 +16,7 @@ namespace XbimXplorer.EditableTextBlock
         public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(EditableTextBlock),
             new PropertyMetadata(true));
 
-        public event EventHandler<string> TextEdited;
+        public static readonly RoutedEvent TextEditedEvent = EventManager.RegisterRoutedEvent("TextEdited", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(EditableTextBlock));
 
         public EditableTextBlock()
         {
@@ -64,7 +63,7 @@ namespace XbimXplorer.EditableTextBlock
             textBox.Visibility = Visibility.Collapsed;
             if (!keep || textBox.Text == Text) return;
             Text = textBox.Text;
-            TextEdited?.Invoke(this, Text);
+            RaiseEvent(new RoutedEventArgs(TextEditedEvent));
         }
     }
 }
