@@ -74,7 +74,7 @@ namespace Xbim.Common
         public int EntityLabel { get; internal set; }
         public IModel Model { get; internal set; }
         public ExpressType ExpressType => ExpressType.Of(GetType());
-        /// <summary>The attribute values as read from a STEP file, kept for those no property exposes.</summary>
+        /// <summary>The attribute values as read from a STEP file, kept to write back those the model does not hold.</summary>
         internal List<object> StepArguments { get; set; }
 
         /// <summary>Relations of type T that name this entity through <paramref name="targets"/>.</summary>
@@ -91,11 +91,13 @@ namespace Xbim.Common
         readonly IModel _model;
         readonly SortedDictionary<int, IPersistEntity> _entities = new SortedDictionary<int, IPersistEntity>();
         readonly Dictionary<string, object> _inverses = new Dictionary<string, object>();
+        /// <summary>Instances read from a STEP file whose types have no class, as their text by label.</summary>
+        internal readonly SortedDictionary<int, string> Unmodelled = new SortedDictionary<int, string>();
 
         public EntityCollection(IModel model) { _model = model; }
 
         public long Count => _entities.Count;
-        public int NextLabel => _entities.Count == 0 ? 1 : _entities.Keys.Max() + 1;
+        public int NextLabel => _entities.Keys.Concat(Unmodelled.Keys).DefaultIfEmpty().Max() + 1;
 
         public IPersistEntity this[int label] => _entities.TryGetValue(label, out var e) ? e : null;
 

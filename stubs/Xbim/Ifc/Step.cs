@@ -1,7 +1,8 @@
 // Stand-in for the xBIM toolkit's STEP (ISO 10303-21) reading and writing of IFC files: a small
 // generic parser whose entity instances become the classes of Xbim.Ifc4.* by name (positional
-// attributes listed by each class's [Step]), and the matching writer. Entity types with no class
-// here are skipped; references to them read as null.
+// attributes listed by each class's [Step]), and the matching writer. Instances of entity types with
+// no class here are kept as read and written back unchanged; references to them read as null. Values
+// the model does not hold, and modelled values the program left as read, are written back as read.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -80,9 +81,9 @@ namespace Xbim.Ifc
             var types = EntityTypesOf(schema);
             var parser = new Parser(text, data + 5);
             var read = new List<(PersistEntity entity, List<object> args)>();
-            foreach (var (label, name, args) in parser.Instances())
+            foreach (var (label, name, args, line) in parser.Instances())
             {
-                if (name == null || !types.TryGetValue(name, out var type)) continue;
+                if (name == null || !types.TryGetValue(name, out var type)) { instances.Unmodelled[label] = line; continue; }
                 var entity = (PersistEntity)Activator.CreateInstance(type);
                 entity.StepArguments = args;
                 instances.Add(entity, label);
@@ -146,13 +147,13 @@ namespace Xbim.Ifc
             int _i;
             public Parser(string s, int start) { _s = s; _i = start; }
 
-            public IEnumerable<(int label, string name, List<object> args)> Instances()
+            public IEnumerable<(int label, string name, List<object> args, string line)> Instances()
             {
                 while (true)
                 {
                     SkipBlanks();
                     if (_i >= _s.Length || _s[_i] != '#') yield break;
-                    _i++;
+                    var start = _i++;
                     var label = int.Parse(Word(), CultureInfo.InvariantCulture);
                     SkipBlanks(); _i++; // '='
                     SkipBlanks();
@@ -160,7 +161,7 @@ namespace Xbim.Ifc
                     if (_s[_i] != '(') name = Word().ToUpperInvariant();
                     var args = (List<object>)Value();
                     SkipBlanks(); _i++; // ';'
-                    yield return (label, name, args);
+                    yield return (label, name, args, _s.Substring(start, _i - start));
                 }
             }
 
@@ -252,26 +253,32 @@ namespace Xbim.Ifc
             writer.Write("ISO-10303-21;\nHEADER;\nFILE_DESCRIPTION(('ViewDefinition [CoordinationView]'),'2;1');\n");
             writer.Write($"FILE_NAME({Quote(Path.GetFileName(fileName))},'{DateTime.Now.ToString("s", CultureInfo.InvariantCulture)}',(''),(''),'','','');\n");
             writer.Write($"FILE_SCHEMA(('{(schema == IfcSchemaVersion.Ifc2X3 ? "IFC2X3" : "IFC4")}'));\nENDSEC;\nDATA;\n");
-            foreach (var entity in entities.OfType<PersistEntity>())
+            var instances = (EntityCollection)entities;
+            foreach (var label in entities.Select(e => e.EntityLabel).Concat(instances.Unmodelled.Keys).OrderBy(l => l))
             {
+                if (instances.Unmodelled.TryGetValue(label, out var line)) { writer.Write(line + "\n"); continue; }
+                var entity = (PersistEntity)instances[label];
                 var attributes = AttributesOf(entity.GetType());
                 var raw = entity.StepArguments ?? new List<object>();
                 var values = Enumerable.Range(0, Math.Max(attributes.Length, raw.Count)).Select(i =>
                     i < raw.Count && raw[i] == Derived ? "*"
-                    : i < attributes.Length && attributes[i] != null ? Format(attributes[i].GetValue(entity), attributes[i].PropertyType)
-                    : i < raw.Count && !HasReference(raw[i]) ? FormatRaw(raw[i]) : "$");
+                    : i < attributes.Length && attributes[i] != null && (i >= raw.Count || Changed(entity, attributes[i], raw[i], instances)) ? Format(attributes[i].GetValue(entity), attributes[i].PropertyType)
+                    : i < raw.Count ? FormatRaw(raw[i]) : "$");
                 writer.Write($"#{entity.EntityLabel}={entity.ExpressType.ExpressNameUpper}({string.Join(",", values)});\n");
             }
             writer.Write("ENDSEC;\nEND-ISO-10303-21;\n");
         }
 
-        static bool HasReference(object raw) => raw is Ref || (raw is List<object> list && list.Any(HasReference)) || (raw is Typed t && HasReference(t.Value));
+        /// <summary>Whether the model's value differs from the one read (a set read as $ stays empty), so that it is written from the model.</summary>
+        static bool Changed(PersistEntity entity, PropertyInfo p, object raw, EntityCollection instances)
+            => (raw != null || !(p.GetValue(entity) is ICollection set) || set.Count > 0) && Format(p.GetValue(entity), p.PropertyType) != Format(Convert(p.PropertyType, raw, instances), p.PropertyType);
 
         static string FormatRaw(object raw)
         {
             switch (raw)
             {
                 case null: return "$";
+                case Ref r: return "#" + r.Label;
                 case Enum e: return "." + e.Name + ".";
                 case Typed t: return t.Name + "(" + FormatRaw(t.Value) + ")";
                 case List<object> list: return "(" + string.Join(",", list.Select(FormatRaw)) + ")";
