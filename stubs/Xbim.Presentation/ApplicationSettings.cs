@@ -1,6 +1,7 @@
-// Stands in for the presentation library's application-wide display settings and the small enumerations its
-// controls take: how the scene is emphasised (opaque, translucent, transparent), which control raised an event,
-// which kind of drawing control a view is and how a view is refreshed.
+// Stands in for the presentation library's application-wide display settings (the scene mode is taken, not kept:
+// nothing is drawn) and the small enumerations its controls take: how the scene is emphasised (opaque,
+// translucent, transparent), which control raised an event, which kind of drawing control a view is and how a
+// view is refreshed.
 using System;
 
 namespace Xbim.Presentation
@@ -16,14 +17,9 @@ namespace Xbim.Presentation
     {
         public static bool loadIfcFromCommandLine;
 
-        /// <summary>
-        /// Read by DrawingControl3D.SetSceneEmphasis to choose how the scene is emphasised.
-        /// </summary>
-        public static SceneMode SceneMode { get; private set; }
-
+        /// <summary>Nothing is drawn, so the scene mode is not kept.</summary>
         public static void SetSceneMode(SceneMode sceneMode)
         {
-            SceneMode = sceneMode;
         }
     }
 

@@ -75,7 +75,6 @@ namespace Xbim.Presentation
         private DrawingControlTypes _drawingControlType;
         private IIfcBuildingStorey _selectedStorey;
         private bool _storeySelected;
-        private List<IIfcProduct> _productBillboards = new List<IIfcProduct>();
         private SharpDX.Color _primaryBackgroundColor = DefaultPrimaryColor;
         private SharpDX.Color _secondaryBackgroundColor = DefaultSecondaryColor;
         private bool _heightChartVisible;
@@ -146,7 +145,6 @@ namespace Xbim.Presentation
             _setbackGeometries.Clear();
             _heightChartGeometries.Clear();
             _savedEmphasis = null;
-            _productBillboards.Clear();
             if (model == null || geometries == null)
             {
                 Cache = new DrawingControlGlobalCaches();
@@ -261,9 +259,9 @@ namespace Xbim.Presentation
             });
         }
 
+        /// <summary>Nothing is drawn, so the billboards are not kept.</summary>
         public void AddProductBillboard(IEnumerable<IIfcProduct> products)
         {
-            _productBillboards = products.ToList();
         }
 
         public void SetObjectsVisibility(bool visible, IIfcProduct[] products)
@@ -271,13 +269,9 @@ namespace Xbim.Presentation
             ViewModel.SetIfcProductsVisibility(visible, f => f.IfcEntities.Any(products.Contains), true);
         }
 
-        /// <summary>
-        /// Emphasises the whole scene as the scene mode says (transparent, or else translucent).
-        /// </summary>
+        /// <summary>Nothing is drawn, so the whole scene's emphasis is not kept.</summary>
         public void SetSceneEmphasis(bool emphasis)
         {
-            ViewModel.SceneEmphasis = !emphasis ? (FragmentEmphasis?)null
-                : ApplicationSettings.SceneMode == SceneMode.Transparent ? FragmentEmphasis.Transparent : FragmentEmphasis.Translucent;
         }
 
         /// <summary>
@@ -326,9 +320,9 @@ namespace Xbim.Presentation
         #endregion
 
         #region Decorations
-        internal static HoverableGeometryModel3D NewDecoration(List<Point3D[]> polygons, bool fill, double lineDiameter, double elevation, IPersistEntity owner)
+        internal static HoverableGeometryModel3D NewDecoration(List<Point3D[]> polygons, bool fill, double elevation, IPersistEntity owner)
         {
-            return new HoverableGeometryModel3D { Poly = polygons, triangulated = fill, LineDiameter = lineDiameter, OriginalElevation = elevation, RelatedProductEntityLabel = owner?.EntityLabel };
+            return new HoverableGeometryModel3D { Poly = polygons, triangulated = fill, OriginalElevation = elevation, RelatedProductEntityLabel = owner?.EntityLabel };
         }
 
         private void ShowDecorations(IEnumerable<HoverableGeometryModel3D> decorations, bool show)
@@ -356,7 +350,7 @@ namespace Xbim.Presentation
                 foreach (var projection in projections.Where(p => p.Polygons.Any()))
                 {
                     var decoration = NewDecoration(projection.Polygons.Select(p => p.Select(v => new Point3D(v.X, v.Y, projection.Z)).ToArray()).ToList(),
-                        fillPolygon, lineDiameter, projection.Z, projection.Owner);
+                        fillPolygon, projection.Z, projection.Owner);
                     decoration.Area = DrawingControlGlobalCaches.Area(projection.Polygons);
                     decorations.Add(decoration);
                 }
@@ -383,7 +377,7 @@ namespace Xbim.Presentation
             if (show && _setbackGeometries.Count == 0)
                 _setbackGeometries.AddRange(Cache.Storeys.Working.Values.SelectMany(s => s.Setbacks.Where(b => !b.Ignore).Select(b => NewDecoration(
                     new List<Point3D[]> { new[] { new Point3D(b.From.X, b.From.Y, s.Elevation), new Point3D(b.To.X, b.To.Y, s.Elevation) } },
-                    false, defLineDiameter, s.Elevation, b.ConfrontingOrFrontlet))));
+                    false, s.Elevation, b.ConfrontingOrFrontlet))));
             ShowDecorations(_setbackGeometries, show);
         }
 
@@ -399,7 +393,7 @@ namespace Xbim.Presentation
                 var centre = Cache.Site.centroid;
                 var line = new Func<double, double, double, HoverableGeometryModel3D>((halfWidth, bottom, top) => NewDecoration(
                     new List<Point3D[]> { new[] { new Point3D(centre.X - halfWidth, centre.Y, bottom), new Point3D(centre.X + halfWidth, centre.Y, top) } },
-                    false, defLineDiameter, bottom, null));
+                    false, bottom, null));
                 _heightChartGeometries.Add(line(0, Cache.GA.ZMax.Value - Cache.GA.Height, Cache.GA.ZMax.Value));
                 _heightChartGeometries.AddRange(Cache.Storeys.Working.Values.Select(s => line(1, s.Elevation, s.Elevation)));
             }

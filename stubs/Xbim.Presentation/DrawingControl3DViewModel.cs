@@ -84,9 +84,6 @@ namespace Xbim.Presentation
         public List<IPersistEntity> SelectedItens { get; } = new List<IPersistEntity>();
         public GeometryMeasure _selectedProductsGeometryMeasure;
 
-        /// <summary>How the whole scene is emphasised (see DrawingControl3D.SetSceneEmphasis); null when it is not.</summary>
-        internal FragmentEmphasis? SceneEmphasis { get; set; }
-
         internal IEnumerable<IfcProductMeshGeometryFragment3D> Fragments => _fragments;
 
         public MSAALevel MsaaLevel
@@ -110,7 +107,6 @@ namespace Xbim.Presentation
             _fragments.Clear();
             SelectedItens.Clear();
             _selectedProductsGeometryMeasure.area = 0;
-            SceneEmphasis = null;
             foreach (var decorations in DecoratorGeometries.Values)
                 decorations.Clear();
             foreach (var mesh in (geometries ?? new IfcProductsGeometries()).Select(m => new IfcProductMeshGeometry3D(m)))

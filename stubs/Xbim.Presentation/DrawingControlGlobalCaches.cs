@@ -544,7 +544,7 @@ namespace Xbim.Presentation
                 frontlet.MidPoint = new Point3D(bounds.X + bounds.SizeX / 2, bounds.Y + bounds.SizeY / 2, bounds.Z + bounds.SizeZ);
             }
             frontlet.Geometry = DrawingControl3D.NewDecoration(new List<Point3D[]> { line.Select(p => new Point3D(p.X, p.Y, frontlet.MidPoint.Z)).ToArray() },
-                false, DrawingControl3D.defLineDiameter, frontlet.MidPoint.Z, sidewalk);
+                false, frontlet.MidPoint.Z, sidewalk);
             return frontlet;
         }
 

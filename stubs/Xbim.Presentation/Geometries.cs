@@ -1,43 +1,20 @@
 // Stands in for the presentation library's scene geometry: the product meshes a layer styler builds from the
-// model's geometry store (IfcProductsGeometries, IfcProductMeshGeometry3D and its fragments), the hoverable display
-// model of the decorations (projections, frontlets, setbacks, height chart) — HoverableGeometryModel3D, a concrete
-// ExposedMaterialGeometryModel3D in 007's namespace Zalvavio.SharpDX — and the loaded models' positioning.
+// model's geometry store (IfcProductsGeometries, IfcProductMeshGeometry3D — a 007 HoverableGeometryModel3D — and
+// its fragments) and the loaded models' positioning.
 // Meshes keep their triangles in metres, in model coordinates, for the caches' projections and measures; nothing
 // is drawn.
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media.Media3D;
-using HelixToolkit.Wpf.SharpDX;
 using Xbim.Common;
 using Xbim.Common.Geometry;
 using Xbim.Ifc4.Interfaces;
 using Zalvavio.ComputationalGeometry;
 using Zalvavio.GraphicsCore;
-
-namespace Zalvavio.SharpDX
-{
-    /// <summary>
-    /// A display model the mouse can hover and select: its polygons (Poly), filled when triangulated, drawn with
-    /// lines of LineDiameter. State only: it builds no buffers and draws nothing.
-    /// </summary>
-    public class HoverableGeometryModel3D : ExposedMaterialGeometryModel3D
-    {
-        internal double LineDiameter { get; set; }
-
-        protected override global::SharpDX.Direct3D11.RasterizerState CreateRasterState() => null;
-
-        protected override void OnCreateGeometryBuffers() { }
-
-        protected override bool OnHitTest(IRenderMatrices context, global::SharpDX.Ray rayWS, ref List<HitTestResult> hits) => false;
-
-        protected override void OnRender(RenderContext context) { }
-    }
-}
+using Zalvavio.SharpDX;
 
 namespace Xbim.Presentation
 {
-    using Zalvavio.SharpDX;
-
     /// <summary>
     /// One shape instance of a product: its triangles in metres, its display state and emphasis.
     /// </summary>
@@ -45,9 +22,7 @@ namespace Xbim.Presentation
     {
         public enum FragmentEmphasis
         {
-            ColorOnly,
-            Translucent,
-            Transparent
+            ColorOnly
         }
 
         internal IfcProductMeshGeometryFragment3D(IfcProductMeshGeometry3D mesh, bool isTranslucent, Point3D[] positions, int[] triangleIndices)

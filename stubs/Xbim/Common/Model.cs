@@ -5,10 +5,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Xbim.Common.Federation;
 using Xbim.Common.Geometry;
 using Xbim.Common.Metadata;
-using Xbim.Common.Step21;
 
 namespace Xbim.Common
 {
@@ -28,10 +26,7 @@ namespace Xbim.Common
         IEntityCollection Instances { get; }
         IGeometryStore GeometryStore { get; }
         IModelFactors ModelFactors { get; }
-        IfcSchemaVersion IfcSchemaVersion { get; }
-        IEnumerable<IReferencedModel> ReferencedModels { get; }
         short UserDefinedId { get; set; }
-        ITransaction BeginTransaction(string name = null);
     }
 
     public interface IModelFactors
@@ -165,8 +160,6 @@ namespace Xbim.Common.Federation
 {
     public interface IReferencedModel
     {
-        string Identifier { get; }
-        string Name { get; }
         IModel Model { get; }
     }
 }

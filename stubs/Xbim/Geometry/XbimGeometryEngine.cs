@@ -50,8 +50,6 @@ namespace Xbim.Geometry.Engine.Interop
 
     abstract class XbimGeometryObject : IXbimGeometryObject
     {
-        public abstract XbimGeometryObjectType GeometryType { get; }
-        public bool IsSet => false;
         public abstract IXbimGeometryObject Transform(XbimMatrix3D matrix3D);
         public IXbimGeometryObject TransformShallow(XbimMatrix3D matrix3D) => Transform(matrix3D);
         public void Dispose() { }
@@ -61,7 +59,6 @@ namespace Xbim.Geometry.Engine.Interop
     {
         public XbimWire(IEnumerable<XbimPoint3D> points) { Points = points.ToList(); }
         public IEnumerable<XbimPoint3D> Points { get; }
-        public override XbimGeometryObjectType GeometryType => XbimGeometryObjectType.XbimWireType;
         public override IXbimGeometryObject Transform(XbimMatrix3D matrix3D) => new XbimWire(Points.Select(matrix3D.Transform));
     }
 
@@ -69,7 +66,6 @@ namespace Xbim.Geometry.Engine.Interop
     {
         public XbimFace(IEnumerable<XbimPoint3D> points) { OuterBound = new XbimWire(points); }
         public IXbimWire OuterBound { get; }
-        public override XbimGeometryObjectType GeometryType => XbimGeometryObjectType.XbimFaceType;
         public override IXbimGeometryObject Transform(XbimMatrix3D matrix3D) => new XbimFace(OuterBound.Points.Select(matrix3D.Transform));
     }
 
@@ -78,7 +74,6 @@ namespace Xbim.Geometry.Engine.Interop
         readonly List<IXbimFace> _faces;
         public XbimShell(IEnumerable<IXbimFace> faces) { _faces = faces.ToList(); }
         public IXbimFaceSet Faces => this;
-        public override XbimGeometryObjectType GeometryType => XbimGeometryObjectType.XbimShellType;
         public override IXbimGeometryObject Transform(XbimMatrix3D matrix3D) => new XbimShell(_faces.Select(f => (IXbimFace)f.Transform(matrix3D)));
         public IEnumerator<IXbimFace> GetEnumerator() => _faces.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
