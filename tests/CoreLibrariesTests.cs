@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using System.Windows;
 using Xunit;
 using Zalvavio.Collections;
 using Zalvavio.Core;
 using Zalvavio.Core.Diagnostics;
 using Zalvavio.GraphicsCore;
+using Zalvavio.RenderDoc;
 
 namespace Zalvavio.Tests
 {
@@ -126,6 +128,23 @@ namespace Zalvavio.Tests
             Assert.Equal(4, Util2D.ComputePolygonArea(cw));
             Assert.Equal(0, Util2D.ComputePolygonSignedArea(null));
             Assert.Equal(6, Util2D.ComputeTriangleArea(new Point(0, 0), new Point(4, 0), new Point(0, 3)));
+        }
+    }
+
+    public class RenderDocAPITests
+    {
+        [Fact]
+        public void DrivesTheCaptureApiOfItsHost()
+        {
+            var api = RenderDocAPI.Instance;
+            api.GetAPIVersion(out int major, out int minor, out int patch);
+            Assert.True(major * 10000 + minor * 100 + patch >= (int)RENDERDOC_Version.eRENDERDOC_API_Version_1_1_2);
+
+            api.SetCaptureOptionU32(RENDERDOC_CaptureOption.eRENDERDOC_Option_APIValidation, 1);
+            Assert.Equal(1u, api.GetCaptureOptionU32(RENDERDOC_CaptureOption.eRENDERDOC_Option_DebugDeviceMode));
+
+            var name = new StringBuilder(512);
+            Assert.Equal(0u, api.GetCapture(api.GetNumCaptures() + 5, name, out _, out _));
         }
     }
 }
