@@ -87,13 +87,13 @@ namespace Zalvavio.Tests
             var path = Path.Combine(Path.GetTempPath(), "zbim-" + Guid.NewGuid().ToString("N") + ".log");
             BaseLogEx.Intialize(true, path);
             BaseLogEx.AddWarning("aviso {0}", 7);
-            BaseLogEx.AddError(new InvalidOperationException("falha"));
+            BaseLogEx.AddError(new InvalidOperationException("falha {x}"));
             BaseLogEx.AddResult("chamador", new Result(ErrorCode.InvalidResult));
             using (var reader = new StreamReader(new FileStream(BaseLogEx.FileFullPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
                 var text = reader.ReadToEnd();
                 Assert.Contains("[#WARNING] - aviso 7", text);
-                Assert.Contains("InvalidOperationException: falha", text);
+                Assert.Contains("InvalidOperationException: falha {x}", text);
                 Assert.Contains("[RESULT] chamador - ", text);
             }
         }

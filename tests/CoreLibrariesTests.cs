@@ -39,6 +39,7 @@ namespace Zalvavio.Tests
             Assert.False(log.Add(LogLevel.Debug, "dropped {0}", 2));
             Assert.False(log.Add(LogLevel.Error, ""));
             Assert.True(log.AddResult("caller", new Result(ErrorCode.InvalidResult)));
+            log.AddError(new Exception("chave {x}"));
             Assert.True(log.Unitialize());
             Assert.False(log.Unitialize());
 
@@ -48,6 +49,7 @@ namespace Zalvavio.Tests
             Assert.DoesNotContain("dropped", text);
             Assert.Contains("[RESULT] caller - ", text);
             Assert.Contains("InvalidResult", text);
+            Assert.Contains("System.Exception: chave {x}", text);
         }
 
         [Fact]

@@ -67,6 +67,7 @@ namespace Zalvavio.Tests
             var holed = Projection2D.PerformBooleanOperation(new[] { Square(0, 0, 4) }, new[] { Square(1, 1, 2) }, BooleanOperation.Difference);
             Projection2D.GetProjectionMeasures(holed, out var net, out var gross, out var openings, out var perimeter, out var openingsPerimeter);
             Assert.Equal(new[] { 12.0, 16, 4, 16, 8 }, new[] { net, gross, openings, perimeter, openingsPerimeter });
+            Assert.Equal(0, Projection2D.GetPolygonsPerimeter(new[] { new[] { new Point(1, 1) } }));
         }
 
         [Fact]

@@ -63,9 +63,7 @@ namespace Zalvavio.Bim
 
         public static void AddError(Exception error)
         {
-            // The exception text becomes part of the format string, so braces inside it are passed
-            // to the log as format text.
-            log.Add(LogLevel.Error, AddContextHeader(error.ToString()));
+            log.Add(LogLevel.Error, AddContextHeader("{0}"), error.ToString());
         }
 
         private static string AddContextHeader(string msg)

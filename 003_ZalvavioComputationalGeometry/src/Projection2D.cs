@@ -173,10 +173,11 @@ namespace Zalvavio.ComputationalGeometry
 
             c.AddPaths(subjects, PolyType.ptSubject, true);
 
-            // The PolyTree keeps parent and child nesting. Only the root Contour is read back.
+            // The PolyTree keeps parent and child nesting. The root holds no polygon: the outline
+            // of the union is its first child's Contour.
             c.Execute(ClipType.ctUnion, result, PolyFillType.pftPositive);
 
-            return result.Contour.Select(v => new Point(v.X / scaleFactor, v.Y / scaleFactor)).ToArray();
+            return result.Childs.Take(1).SelectMany(node => node.Contour).Select(v => new Point(v.X / scaleFactor, v.Y / scaleFactor)).ToArray();
         }
 
         public static List<Point[]> SimplifyPolygon(IEnumerable<Point[]> subjectPolygons, double cleanPolygonDistance = 0)
@@ -343,15 +344,15 @@ namespace Zalvavio.ComputationalGeometry
             foreach (var polygon in polygons)
             {
                 int current = 0;
-                int next = 1;
-                // next is set after the increment, so the last vertex pairs with index 0 and
-                // closes the ring. Four points give edges 0-1, 1-2, 2-3 and 3-0. An empty array
-                // adds nothing. A single point adds a distance of 0 to itself.
+                int next;
+                // next wraps around, so the last vertex pairs with index 0 and closes the ring.
+                // Four points give edges 0-1, 1-2, 2-3 and 3-0. An empty array adds nothing.
+                // A single point adds a distance of 0 to itself.
                 while (current < polygon.Length)
                 {
+                    next = (current + 1) % polygon.Length;
                     perimeter += polygon[current].EuclideanDistanceTo(polygon[next]);
                     current += 1;
-                    next = (current + 1) % polygon.Length;
                 }
             }
             return perimeter;

@@ -220,7 +220,7 @@ namespace Zalvavio.Core.Diagnostics {
             AddSystemCriticalEvent(error);
 
             if (_file != null)
-                Add(LogLevel.Error, error.ToString());
+                Add(LogLevel.Error, "{0}", error.ToString());
         }
 
         //----------------------------------------------------------------- Auxiliares

@@ -21,10 +21,14 @@ namespace ClipperLib
         public IntPoint(double x, double y) { X = (long)x; Y = (long)y; }
     }
 
-    public class PolyTree
+    // A node of the union's tree: the root holds no polygon, its children are the outlines, theirs the holes.
+    public class PolyNode
     {
         public List<IntPoint> Contour { get; internal set; } = new List<IntPoint>();
+        public List<PolyNode> Childs { get; } = new List<PolyNode>();
     }
+
+    public class PolyTree : PolyNode { }
 
     public class Clipper
     {
@@ -38,6 +42,14 @@ namespace ClipperLib
         internal static Paths64 ToClipper2(List<List<IntPoint>> paths) => new Paths64(paths.Select(ToClipper2));
         internal static List<IntPoint> ToV6(Path64 path) => path.Select(p => new IntPoint { X = p.X, Y = p.Y }).ToList();
         internal static List<List<IntPoint>> ToV6(Paths64 paths) => paths.Select(ToV6).ToList();
+
+        private static PolyNode ToV6(PolyPath64 path, PolyNode node)
+        {
+            node.Contour = ToV6(path.Polygon ?? new Path64());
+            node.Childs.Clear();
+            node.Childs.AddRange(path.Cast<PolyPath64>().Select(child => ToV6(child, new PolyNode())));
+            return node;
+        }
 
         public void AddPaths(List<List<IntPoint>> paths, PolyType polyType, bool closed)
         {
@@ -62,12 +74,12 @@ namespace ClipperLib
             solution.AddRange(ToV6(result));
         }
 
-        // Only the tree's root contour is read (the root has no polygon of its own).
+        // The tree is copied whole: the root with no polygon of its own, then each outline and its holes.
         public void Execute(ClipType clipType, PolyTree polytree, PolyFillType fillType)
         {
             var result = new PolyTree64();
             Prepare(fillType, fillType).Execute(ClipTypes[(int)clipType], FillRule.NonZero, result);
-            polytree.Contour = ToV6(result.Polygon ?? new Path64());
+            ToV6(result, polytree);
         }
 
         public static bool Orientation(List<IntPoint> poly) => Clipper2Lib.Clipper.IsPositive(ToClipper2(poly));
