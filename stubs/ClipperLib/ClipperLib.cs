@@ -46,7 +46,6 @@ namespace ClipperLib
         private static PolyNode ToV6(PolyPath64 path, PolyNode node)
         {
             node.Contour = ToV6(path.Polygon ?? new Path64());
-            node.Childs.Clear();
             node.Childs.AddRange(path.Cast<PolyPath64>().Select(child => ToV6(child, new PolyNode())));
             return node;
         }
