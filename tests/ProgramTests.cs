@@ -71,16 +71,26 @@ namespace Zalvavio.Tests
             Select(typed, "Apto 2Q  2");
             Row(typed, "Apto 3Q  1").Checked = false;
             Assert.Equal(new[] { "select 75,83,118,99,134", "hide 91,126" }, events);
+            // A product of a group whose products were gathered unexpanded is still loaded and selected for the 3D view.
+            Select(typed, "Apto 103  Pavimento Tipo");
+            typed.SelectIfcObject((IIfcObject)model.Instances[99]);
+            Assert.Equal("IfcSpace  Sala 103", Adv(typed).Controls.OfType<TreeView>().Single().SelectedNode?.Text);
 
             using (var txn = model.BeginTransaction())
             {
                 model.Instances.OfType<IIfcGroup>().Single(g => g.Name == "Apto 102").ObjectType = null;
+                // A storey without elevation, and a group nested in Apto 101.
+                model.Instances.OfType<IIfcBuildingStorey>().Single(s => s.Name == "2:Pavimento Tipo").Elevation = null;
+                model.Instances.OfType<IIfcRelAssignsToGroup>().Single(r => r.RelatingGroup.Name == "Apto 101").RelatedObjects.Add(model.Instances.New<Xbim.Ifc4.Kernel.IfcGroup>());
                 txn.Commit();
             }
             var untyped = Tree(IfcTreeType.Group);
             Row(untyped, "Apto 102  2").Expand();
             Assert.Equal("Apto 102  2\n IfcSpace  Pavimento Tipo", Rows(untyped));
-            Assert.Equal("Apto 2Q  2\n Apto 101  Pavimento Tipo\n Apto 103  Pavimento Tipo", Rows(Tree(IfcTreeType.GroupTyped)));
+            var retyped = Tree(IfcTreeType.GroupTyped);
+            Assert.Equal("Apto 2Q  2\n Apto 101  Pavimento Tipo\n Apto 103  Pavimento Tipo", Rows(retyped));
+            Select(retyped, "Apto 2Q  2");
+            Assert.Equal("select 75,83,118,99,134", events.Last());
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace Zalvavio.Tests
     /// <summary>
     /// The program's web API started as XBimExplorerControl starts it, AppOwinWebApi.Startup() reading
     /// owin:HostAddress / owin:HostLocalPort, in an AppDomain whose config file (the test host's, with these
-    /// settings added) names a free localhost port.
+    /// settings added) names a free localhost port and one origin that browsers may call it from.
     /// </summary>
     public sealed class WebApiServer : IDisposable
     {
@@ -32,7 +32,7 @@ namespace Zalvavio.Tests
             portListener.Stop();
             var config = XDocument.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
             config.Root.Add(XElement.Parse("<appSettings><add key='owin:HostAddress' value='localhost'/>" +
-                $"<add key='owin:HostLocalPort' value='{port}'/></appSettings>"));
+                $"<add key='owin:HostLocalPort' value='{port}'/><add key='owin:AllowedOrigins' value='http://tool.test'/></appSettings>"));
             config.Save(configFile);
             domain = AppDomain.CreateDomain("WebApi", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = configFile });
             domain.DoCallBack(Start);
@@ -67,10 +67,10 @@ namespace Zalvavio.Tests
         readonly HttpClient client;
         public WebApiTests(WebApiServer server) { client = server.Client; }
 
-        Task<HttpResponseMessage> Send(string method, string route, string body = null)
+        Task<HttpResponseMessage> Send(string method, string route, string body = null, string origin = "http://tool.test")
         {
             var request = new HttpRequestMessage(new HttpMethod(method), route);
-            request.Headers.Add("Origin", "http://page.test");
+            request.Headers.Add("Origin", origin);
             if (method == "OPTIONS") request.Headers.Add("Access-Control-Request-Method", "POST");
             if (body != null) request.Content = new StringContent(body, Encoding.UTF8, "application/json");
             return client.SendAsync(request);
@@ -79,17 +79,23 @@ namespace Zalvavio.Tests
         static string Header(HttpResponseMessage response, string name) => string.Join(",", response.Headers.GetValues(name));
 
         [Fact]
-        public async Task SuccessAnswers200WithTheResultJsonAndCorsHeaders()
+        public async Task SuccessAnswers200WithTheResultJsonAndCorsHeadersForAnAllowedOriginOnly()
         {
             var response = await Send("POST", "LoadIfc", HouseBody);
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Equal(HouseResult, await response.Content.ReadAsStringAsync());
             Assert.Equal("true", Header(response, "Access-Control-Allow-Private-Network"));
-            Assert.Equal("http://page.test", Header(response, "Access-Control-Allow-Origin"));
+            Assert.Equal("http://tool.test", Header(response, "Access-Control-Allow-Origin"));
             // A browser's preflight is answered before the controller, with the private-network header too.
             var preflight = await Send("OPTIONS", "LoadIfc");
             Assert.Equal(HttpStatusCode.OK, preflight.StatusCode);
             Assert.Equal("true", Header(preflight, "Access-Control-Allow-Private-Network"));
+            // A page of another origin is granted neither, so its browser neither sends nor reads the request.
+            foreach (var other in new[] { await Send("OPTIONS", "LoadIfc", null, "http://page.test"), await Send("POST", "LoadIfc", HouseBody, "http://page.test") })
+            {
+                Assert.False(other.Headers.Contains("Access-Control-Allow-Origin"));
+                Assert.False(other.Headers.Contains("Access-Control-Allow-Private-Network"));
+            }
         }
 
         [Fact]

@@ -967,7 +967,7 @@ namespace XbimXplorer
                     // The label comes from the name of the first sidewalk entity; with no entity
                     // or no name the label is null and FormatUILabelText decides the text.
                     IIfcProduct sampleProduct = (IIfcProduct)frontletData.SidewalkEntities.FirstOrDefault();
-                    var productName = sampleProduct?.Name.Value;
+                    var productName = sampleProduct?.Name;
                     string label = productName.HasValue ? (string)productName.Value : null;
                     var header = label.FormatUILabelText();
                     var item = new MenuItem() { Header = header, IsCheckable = true, IsChecked = false };

@@ -570,8 +570,8 @@ namespace XbimXplorer
             var classifications = new List<string>();
             classifications.Add(ABNTClassifications.Residence.Code);
             var listIfcGroup = ObjectRepository.GetListElementByClassification(classifications, model).OfType<IIfcGroup>().ToList();
-            var listGroup = xbimXplorer.DrawingControl.Cache.Built.housingAreas != null && xbimXplorer.DrawingControl.Cache.Built.housingAreas != null ? 
-                            xbimXplorer.DrawingControl.Cache.Built.housingAreas.HousingAreasFullBuilding : null;
+            var listGroup = xbimXplorer.DrawingControl.Cache.Built.housingAreas != null && xbimXplorer.DrawingControl.Cache.Built.housingAreas.HousingAreasFullBuilding != null ? 
+                            xbimXplorer.DrawingControl.Cache.Built.housingAreas.HousingAreasFullBuilding : new Dictionary<Tuple<int, string>, double>();
             countResidence = listGroup.Count();
             listGroup.ToList().ForEach(lg1 =>
             {
@@ -928,9 +928,8 @@ namespace XbimXplorer
 
             GetBasicInfoConstruct(model, out floors, out groundFloor, out topFloor, out address, out hall, out storeyHall);
 
-            // groundFloor is dereferenced here, so a model without a recognised ground floor fails
-            // at this point.
-            var storeysConfrontingsAndFrontletsFullInfo = GetStoreysConfrontingsAndFrontletsFullInfo(groundFloor.Storey, cache);
+            // Without a recognised ground floor the reference elevation is 0.
+            var storeysConfrontingsAndFrontletsFullInfo = GetStoreysConfrontingsAndFrontletsFullInfo(groundFloor?.Storey, cache);
 
             var polygonSimplified = GetPolygon(cache.Polygonal.simplifiedPoints);
 
@@ -952,7 +951,7 @@ namespace XbimXplorer
             double slopeValue;
             
             GetFrontLetInfo(out frontLetExtension, out depthConstruction, out slopeName, out slopeValue, groundFloor?.Storey, model);
-            // Products classified as fire control center are sent as the incineratorRoom value.
+            // Whether any product is classified as fire control center is sent as the incineratorRoom value.
             var slabs = XbimExtensions.GetProductsByClassification(model, ABNTClassifications.FireControlCenter.Code);
             #endregion
 
@@ -1020,7 +1019,7 @@ namespace XbimXplorer
                 unidHabitacional = GetUnidHabitacional(listGroupsResidence),
                 incineratorRoom = new
                 {
-                    value = slabs
+                    value = slabs.Count() > 0
                 },
                 parkingException = new {
                     value = CountParkingSpaceByCategory(parkingData, "invalidParkingSpaces") > 0

@@ -171,7 +171,7 @@ namespace XbimXplorer
                         }
                     }
 
-                    _dialogWindow.AlterSecundaryText(progressData.Message);
+                    _dialogWindow?.AlterSecundaryText(progressData.Message);
                     break;
                 case BimEngineProgressType.Finished:
                     _currentEngineOperationCancelation = null;

@@ -6,6 +6,7 @@ using Xbim.Common;
 using Xbim.Ifc.Extensions;
 using Xbim.Ifc4.Interfaces;
 using System.Collections.Generic;
+using System.Linq;
 using Xbim.Presentation;
 using Xbim.Ifc;
 
@@ -59,9 +60,8 @@ namespace XbimXplorer.Control
                 // map would throw there.
                 _parkingSpacesModel = parkingSpacesModel;
                 this.SetBasicInfo(products);
-                // Any returned rows mean parking was found; the three count rows are always added,
-                // so this is true even when every count is zero.
-                hasParking = this._currentDataSet.Count > 0;
+                // Parking was found when a selected product is in the coverage map.
+                hasParking = products.Any(p => parkingSpacesModel.ContainsKey(p.EntityLabel));
             }
             return IfcInspectorParkingModel.Instance;
         }

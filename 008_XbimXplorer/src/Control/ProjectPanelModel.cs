@@ -199,7 +199,7 @@ namespace XbimXplorer.Control
         {
             // With exactly one frontage, that frontage is used even if it is not flagged as main
             // access. Otherwise the first one flagged as main access is used.
-            DrawingControlGlobalCaches.FrontletDataItem? firstFrontlet = (calculatedGlobals.Frontlet.Items.Count == 1 ? calculatedGlobals.Frontlet.Items.First() : calculatedGlobals.Frontlet.Items.FirstOrDefault(f => f.MainAccess));
+            DrawingControlGlobalCaches.FrontletDataItem? firstFrontlet = (calculatedGlobals.Frontlet.Items.Count == 1 ? calculatedGlobals.Frontlet.Items.First() : calculatedGlobals.Frontlet.Items.Where(f => f.MainAccess).Select(f => (DrawingControlGlobalCaches.FrontletDataItem?)f).FirstOrDefault());
             var siteLength = !firstFrontlet.HasValue ? "Acesso principal não identificado" : XbimExtensions.FormatDoubleWithUnits(firstFrontlet.Value.SiteLength); 
 
             // A deed area, when present, takes precedence over the topographic area. The editable
@@ -296,7 +296,7 @@ namespace XbimXplorer.Control
                 var calcaWidth = (frontlet.SidewalkWidth == null ? "-" : XbimExtensions.FormatDoubleWithUnits((double)frontlet.SidewalkWidth));
                 // The label comes from the first product among the sidewalk entities, so each
                 // frontage is expected to have at least one.
-                var testadaName = ((string)((IIfcRoot)frontlet.SidewalkEntities.OfType<IIfcProduct>().First()).Name.Value).FormatUILabelText(true);
+                var testadaName = ((string)((IIfcRoot)frontlet.SidewalkEntities.OfType<IIfcProduct>().First()).Name?.Value).FormatUILabelText(true);
 
                 _currentDataSet.Add(
                     new PropertyItem()
@@ -704,8 +704,8 @@ namespace XbimXplorer.Control
                 // earlier items remain in the panel.
                 foreach (DrawingControlGlobalCaches.SealingDataItem sealingDataItem in calculatedGlobals.LV.Items)
                 {
-                    // A sidewalk with no product gets a label built from null.
-                    var frontletName = (sealingDataItem.Sidewalk.IfcProduct == null ? null : (string)sealingDataItem.Sidewalk.IfcProduct.Name.Value).FormatUILabelText(true);
+                    // A sidewalk with no product, or a product with no name, gets a label built from null.
+                    var frontletName = (sealingDataItem.Sidewalk.IfcProduct == null ? null : (string)sealingDataItem.Sidewalk.IfcProduct.Name?.Value).FormatUILabelText(true);
 
                     _currentDataSet.Add(
                         new PropertyItem()

@@ -67,7 +67,8 @@ namespace XbimXplorer.Controls
         protected List<IfcTreeNodeData> GetTreeNodeDataByIfcProduct(IIfcObject product)
         {
             if (product != null && this._nodes.ContainsKey(product)) {
-                return this._nodes[product];
+                // Only nodes shown in the tree: those built off-view by GetTreeNodeRelatedProducts have no row.
+                return this._nodes[product].Where(nodeData => this._tree.FindNodeByTag(nodeData) != null).ToList();
             }
             return new List<IfcTreeNodeData>();
         }
@@ -373,10 +374,9 @@ namespace XbimXplorer.Controls
                     List<IfcTreeNodeData> brother = new List<IfcTreeNodeData>();
                     this.BuildChildren(treeNodeData, brother);
                     foreach (var nodeData in brother) {
-                        // Null objects are skipped here, but any non-null child object is cast to
-                        // IIfcProduct.
-                        if (nodeData.IfcObject != null) {
-                            products.Add((IIfcProduct)nodeData.IfcObject);
+                        // As with loaded children, only products are taken; nested groups are skipped.
+                        if (nodeData.IfcObject is IIfcProduct childProduct) {
+                            products.Add(childProduct);
                         }
                     }
                 }
@@ -399,9 +399,10 @@ namespace XbimXplorer.Controls
                             List<IfcTreeNodeData> llr = new List<IfcTreeNodeData>();
                             this.BuildChildren(nodeData, llr);
                             foreach (var childData in llr) {
-                                // These casts assume each group holds only products, and at most
-                                // one level of nested groups is gathered here.
-                                products.Add((IIfcProduct)childData.IfcObject);
+                                // Only the group's products are gathered; its nested groups are skipped.
+                                if (childData.IfcObject is IIfcProduct childProduct) {
+                                    products.Add(childProduct);
+                                }
                             }
                             continue;
                         }

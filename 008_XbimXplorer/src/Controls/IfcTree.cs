@@ -176,11 +176,11 @@ namespace XbimXplorer.Controls
 
         private void Tree_NodeMouseDoubleClick(object sender, TreeNodeAdvMouseEventArgs e)
         {
+            // Products, object and id all come from the clicked node; a node without data has none.
+            if (e.Node.Tag == null) return;
             IIfcProduct[] products = _treeModel.GetTreeNodeRelatedProducts(e.Node);
 
-            // Products come from the clicked node, while the object and id come from the selected
-            // node.
-            IfcTreeNodeData iData = (IfcTreeNodeData)_tree.SelectedNode.Tag;
+            IfcTreeNodeData iData = (IfcTreeNodeData)e.Node.Tag;
             OnFocusIfcProduct?.Invoke(this, new IfcTreeEventArgs(products, iData.IfcObject, iData.Id, true));
         }
 

@@ -82,10 +82,10 @@ namespace XbimXplorer.Controls
                     }
                 }
 
-                // Highest storey first, and spaces without a storey sort as elevation 0. For
-                // example, storeys at 6, 3 and -3 give 6, 3, then spaces without a storey, then
-                // -3.
-                items = items.OrderByDescending(x => x.Custom is IIfcBuildingStorey ? (double)((IIfcBuildingStorey)x.Custom).Elevation.Value : 0).ToList();
+                // Highest storey first, and spaces without a storey, or whose storey has no
+                // elevation, sort as elevation 0. For example, storeys at 6, 3 and -3 give 6, 3,
+                // then spaces without a storey, then -3.
+                items = items.OrderByDescending(x => x.Custom is IIfcBuildingStorey storey && storey.Elevation.HasValue ? (double)storey.Elevation.Value : 0).ToList();
                
             }
 

@@ -20,9 +20,8 @@ namespace XbimXplorer.Explorer.WebApi.Commands
 
             var firstOrganization = uiControl.Model.Instances.OfType<IIfcOrganization>().FirstOrDefault();
 
-            // The model must contain at least one organization, because FirstOrDefault yields null
-            // otherwise.
-            ifcMetadata.Add("organization", (string)firstOrganization.Name.Value);
+            // A model without an organization gives a null organization.
+            ifcMetadata.Add("organization", (string)firstOrganization?.Name.Value);
 
             var firstProject = uiControl.Model.Instances.OfType<IIfcProject>().FirstOrDefault();
 
@@ -64,11 +63,11 @@ namespace XbimXplorer.Explorer.WebApi.Commands
                         storeyArea = uiControl.Model.ToIfcNormalizedGetArea(storeyBoundingBox.SizeX, storeyBoundingBox.SizeY);
 
                     var storeyInfo = new Dictionary<string, object>();
-                    // Name and elevation must be set, or Value throws. GetBuildingHeightData
-                    // instead treats a missing elevation as 0.0.
+                    // Name must be set, or Value throws. A missing elevation is taken as 0.0, as in
+                    // GetBuildingHeightData.
                     storeyInfo.Add("storey-name", (string)storey.Name.Value.Value);
                     storeyInfo.Add("storey-building-area", storeyArea);
-                    storeyInfo.Add("storey-elevation", uiControl.Model.ToIfcMeasureString((double)storey.Elevation.Value, "length"));
+                    storeyInfo.Add("storey-elevation", uiControl.Model.ToIfcMeasureString(storey.Elevation.HasValue ? (double)storey.Elevation.Value : 0.0, "length"));
 
                     storeys.Add(storeyInfo);
                 }

@@ -97,12 +97,13 @@ namespace XbimXplorer.Explorer.WebApi.Commands
                     }
 
                     // Set on every path. When the engine call itself failed, its own error result
-                    // passes through unchanged.
+                    // passes through unchanged; when the engine task faults or the payload has
+                    // another shape, the exception goes to taskSource instead.
                     taskSource.SetResult(result);
 
                     return result;
 
-                });
+                }).ContinueWith(t => taskSource.SetException(t.Exception.InnerExceptions), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
@@ -141,7 +142,7 @@ namespace XbimXplorer.Explorer.WebApi.Commands
 
                     return result;
 
-                });
+                }).ContinueWith(t => taskSource.SetException(t.Exception.InnerExceptions), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
@@ -299,7 +300,7 @@ namespace XbimXplorer.Explorer.WebApi.Commands
 
                     return result;
 
-                });
+                }).ContinueWith(t => taskSource.SetException(t.Exception.InnerExceptions), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>

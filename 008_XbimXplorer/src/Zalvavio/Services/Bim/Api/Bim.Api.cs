@@ -15,6 +15,7 @@ namespace Zalvavio.Services.Bim.Api
     using System.Web.Http.Controllers;
     using System.Web.Http.Filters;
     using System.Web.Http.ModelBinding;
+    using System.Web.Cors;
     using Microsoft.Owin;
     using Microsoft.Owin.Cors;
     using Microsoft.Owin.Hosting;
@@ -131,15 +132,21 @@ namespace Zalvavio.Services.Bim.Api
 
             config.Routes.MapHttpRoute("Default", "api/{controller}/{action}/{id}", new { id = RouteParameter.Optional });
 
+            // Browsers may call from the origins listed in owin:AllowedOrigins (separated by spaces or commas) only.
+            CorsPolicy corsPolicy = new CorsPolicy { AllowAnyHeader = true, AllowAnyMethod = true, SupportsCredentials = true };
+            foreach (string origin in (ConfigurationManager.AppSettings["owin:AllowedOrigins"] ?? "").Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries))
+                corsPolicy.Origins.Add(origin);
+
             appBuilder.Use(async (context, next) =>
             {
                 IOwinContext owinContext = context;
                 IDictionary<string, string[]> headers = owinContext.Response.Headers;
-                headers.Add("Access-Control-Allow-Private-Network", new[] { "true" });
+                if (owinContext.Request.Headers.TryGetValue("Origin", out string[] origin) && corsPolicy.Origins.Contains(origin[0]))
+                    headers.Add("Access-Control-Allow-Private-Network", new[] { "true" });
                 await next();
             });
 
-            appBuilder.UseCors(CorsOptions.AllowAll);
+            appBuilder.UseCors(new CorsOptions { PolicyProvider = new CorsPolicyProvider { PolicyResolver = request => Task.FromResult(corsPolicy) } });
 
             appBuilder.UseWebApi(config);
         }
