@@ -29,7 +29,8 @@ namespace XbimXplorer
         protected override void OnStartup(StartupEventArgs e)
         {
             InitializeLog();
-            CheckVCRedistributables();
+            // A declined runtime installation has requested shutdown: no window is created.
+            if (!CheckVCRedistributables()) return;
             InitializeRenderDoc();
 
             // Runs before any Windows Forms message box in CheckForUpdates.
@@ -136,6 +137,7 @@ namespace XbimXplorer
                     else
                     {
                         System.Windows.Application.Current.Shutdown();
+                        return false;
                     }
                 }
             }
@@ -146,7 +148,8 @@ namespace XbimXplorer
                 BaseLogEx.AddError(ex);
             }
 
-            return success;
+            // Startup carries on unless the user declined the installation above.
+            return true;
         }
 
         private void CheckForUpdates()
@@ -188,9 +191,9 @@ namespace XbimXplorer
         {
             BaseLogEx.AddInfo("OnExit [START]");
             // delete all cache files 
-            var dir = new DirectoryInfo(TempPath);
-            // Only files directly in the system temp folder are scanned, not the per-app folder
-            // created at startup.
+            var dir = new DirectoryInfo(DrawingControl3D.TempPath);
+            // Only files directly in the per-app folder created at startup are scanned, where
+            // downloaded models are saved.
             foreach (var file in dir.EnumerateFiles("*.ifc"))
             {
                 BaseLogEx.AddInfo("Cleanup file: " + file.FullName);

@@ -58,6 +58,7 @@ namespace XbimXplorer
         private CustomWindow _dialogWindow;
         public string OpenedModelFileName { get; private set; }
         private bool _globalLoading = false;
+        private bool _onCacheDataChangeAdded;
 
 
         public event EventHandler<string> OnStateChange;
@@ -257,6 +258,7 @@ namespace XbimXplorer
         {
             var worker = s as BackgroundWorker;
             var filename = args.Argument as string;
+            IfcStore model = null;
             try
             {
                 if (worker == null)
@@ -268,7 +270,7 @@ namespace XbimXplorer
                 SetOpenedModelFileName(filename);
 
                 var loadTimer = new HighPrecisionTimer();
-                var model = IfcStore.Open(filename, null, null, worker.ReportProgress, FileAccessMode);
+                model = IfcStore.Open(filename, null, null, worker.ReportProgress, FileAccessMode);
                 Log.Info($"Load file: {loadTimer.ElapsedSeconds:F6} second(s)");
                 
                 var geomTimer = new HighPrecisionTimer();
@@ -315,6 +317,7 @@ namespace XbimXplorer
 
                 var message = new Exception(sb.ToString(), e);
                 Log.Error(sb.ToString(), e);
+                model?.Close();
 
                 args.Result = message;
             }
@@ -472,9 +475,12 @@ namespace XbimXplorer
             }
             else
             {
+                // A load cancelled by a newer one leaves no result; the newer load reports for itself.
+                if (args.Result == null) return;
                 var errorMessage = args.Result as string;
-                MessageBox.Show(Application.Current.MainWindow, errorMessage, "Error Opening File", MessageBoxButton.OK,
-                    MessageBoxImage.Error);
+                if (errorMessage != null)
+                    MessageBox.Show(Application.Current.MainWindow, errorMessage, "Error Opening File", MessageBoxButton.OK,
+                        MessageBoxImage.Error);
 
                 var exception = args.Result as Exception;
                 if (exception != null)
@@ -545,6 +551,7 @@ namespace XbimXplorer
                 StoreyClipTrackBar.Value = StoreyClipTrackBar.Maximum;
                 StoreyClipTrackBar.Height = Math.Max(0, storeys.Count() - 1) * 15;
 
+                DrawingControl.StoreyClipSliderValueChangedEventHandlerFirer -= SetSliderValue;
                 DrawingControl.StoreyClipSliderValueChangedEventHandlerFirer += SetSliderValue;
 
                 _ifcTreeStructural.Model = Model;
@@ -576,11 +583,15 @@ namespace XbimXplorer
             }
 
 
-            DrawingControl.OnCacheDataChange += (s, e) =>
+            if (!_onCacheDataChangeAdded)
             {
-                ProjectPanelModel.Instance.UpdateModel(Model);
-                ProjectPanel.BindModel(ProjectPanelModel.Instance);
-            };
+                DrawingControl.OnCacheDataChange += (s, e) =>
+                {
+                    ProjectPanelModel.Instance.UpdateModel(Model);
+                    ProjectPanel.BindModel(ProjectPanelModel.Instance);
+                };
+                _onCacheDataChangeAdded = true;
+            }
 
             FileLoadCompletedFinish(obj, args);
 

@@ -23,8 +23,8 @@ namespace XbimXplorer.Control
 
         public static IfcInspectorParkingModel Instance { get; private set; } = new IfcInspectorParkingModel();
 
-        private readonly float _minCoverageThreshold = .1f;
-        private readonly float _maxCoverageThreshold = .9f;
+        private readonly double _minCoverageThreshold = .1;
+        private readonly double _maxCoverageThreshold = .9;
         private static readonly string _basicInfoText = "Vagas Selecionadas";
 
 

@@ -21,7 +21,7 @@ namespace XbimXplorer.Control
         private static readonly string _areasText = "Informações Sobre Áreas";
         private static readonly string _testadasText = "Informações Sobre Testadas";
 
-        private static readonly string _storeysInfoText = "Informações Sobre Áreas";
+        private static readonly string _storeysInfoText = "Informações Sobre Pavimentos";
         private static readonly string _storeysTotalAreaText = "Áreas dos Pavimentos";
         private static readonly string _storeysBuiltAreaText = "Áreas Construídas";
         private static readonly string _storeysBuiltExceptionAreaText = "Áreas Construídas de Exceção";
@@ -896,7 +896,7 @@ namespace XbimXplorer.Control
                     {
                         PropertySetName = _oiText,
                         Name = "Área Ocupada Computável",
-                        Value = XbimExtensions.FormatDoubleWithUnits(occupationArea)
+                        Value = XbimExtensions.FormatDoubleWithUnits(occupationArea, FormatDoubleType.MetterSquares)
                     }
                 );
 
@@ -931,7 +931,7 @@ namespace XbimXplorer.Control
                     {
                         PropertySetName = _housingText,
                         Name = "Área Ocupada Computável",
-                        Value = XbimExtensions.FormatDoubleWithUnits(occupationArea)
+                        Value = XbimExtensions.FormatDoubleWithUnits(occupationArea, FormatDoubleType.MetterSquares)
                     }
                 );
 

@@ -25,11 +25,10 @@ namespace XbimXplorer.Controls
 
         /// <summary>
         /// Coverage rates are compared against these bounds; a rate of exactly 0.1 or exactly 0.9
-        /// matches none of the three groups, so such a space is counted in no group and missing
-        /// from GetTotal.
+        /// counts as partly covered.
         /// </summary>
-        private readonly float _minCoverageThreshold = 0.1f;
-        private readonly float _maxCoverageThreshold = 0.9f;
+        private readonly double _minCoverageThreshold = 0.1;
+        private readonly double _maxCoverageThreshold = 0.9;
       
         public IfcTreeParkingModel(IModel ifcModel, object custom)
         {
@@ -58,8 +57,7 @@ namespace XbimXplorer.Controls
         }
         public override int GetTotal()
         {
-            // Sum of the three coverage groups only; a space whose rate sits exactly on a
-            // threshold is not counted.
+            // Sum of the three coverage groups.
             return _uncoveredTreeNodeData.Count + _coveredTreeNodeData.Count + _partialyCoveredTreeNodeData.Count;
         }
 
@@ -227,7 +225,7 @@ namespace XbimXplorer.Controls
                             exists = parking.Value < _minCoverageThreshold;
                             break;
                         case ParkingType.PartialyCovered:
-                            exists = parking.Value < _maxCoverageThreshold && parking.Value > _minCoverageThreshold;
+                            exists = parking.Value <= _maxCoverageThreshold && parking.Value >= _minCoverageThreshold;
                             break;
                     }
 
@@ -297,9 +295,10 @@ namespace XbimXplorer.Controls
                                 nodeList = _partialyCoveredTreeNodeData;
                                 break;
                             case ParkingType.Categories:
-                                // This list is always empty, so selecting the Categories node
-                                // itself selects no spaces.
+                                // This list is always empty, so the Categories node selects the
+                                // spaces of every category from TotalCategories.
                                 nodeList = _parkingSpacesByCategory;
+                                cRelated.AddRange(_parkingData.TotalCategories.Values.SelectMany(c => c.Spaces.Keys).Distinct());
                                 break;
                         }
 

@@ -24,8 +24,8 @@ namespace XbimXplorer.Controls
         /// Coverage rates are compared against these bounds as fractions. The bounds separate
         /// uncovered, partially covered and covered parking spaces.
         /// </summary>
-        private readonly float _minCoverageThreshold = 0.1f;
-        private readonly float _maxCoverageThreshold = 0.9f;
+        private readonly double _minCoverageThreshold = 0.1;
+        private readonly double _maxCoverageThreshold = 0.9;
 
         /// <summary>
         /// The custom argument must be an IfcTreeStoreyParkingArgs. Any other type throws
@@ -316,8 +316,7 @@ namespace XbimXplorer.Controls
                 // in the parking branch.
                 parkingChildren.StoreyCategories = _categoriesByStorey.ContainsKey(ifcObject) ? _categoriesByStorey[ifcObject] : new Dictionary<string, ParkingDataItem>();
 
-                // The total is the sum of the three coverage lists. Spaces whose rate sits exactly
-                // on a threshold are left out of this total.
+                // The total is the sum of the three coverage lists.
                 var parkingCount = (parkingChildren.UncoveredListSpace != null ? parkingChildren.UncoveredListSpace.Count : 0)
                     + (parkingChildren.CoveredListSpace != null ? parkingChildren.CoveredListSpace.Count : 0)
                     + (parkingChildren.PartialyCoveredListSpace != null ? parkingChildren.PartialyCoveredListSpace.Count : 0);
@@ -337,7 +336,7 @@ namespace XbimXplorer.Controls
 
         /// <summary>
         /// Returns the spaces of one storey whose coverage rate falls in the band for the given
-        /// type. Below 0.1 is uncovered, above 0.9 is covered, and strictly between the two is
+        /// type. Below 0.1 is uncovered, above 0.9 is covered, and 0.1 through 0.9 inclusive is
         /// partial. The result is never null, but it is empty when nothing matches.
         /// </summary>
         private List<IIfcSpace> SetParkingsByType(ParkingType type, int storeyEntityLabel)
@@ -370,12 +369,11 @@ namespace XbimXplorer.Controls
                                 break;
                             case ParkingType.PartialCoveraged:
                                 {
-                                    // Both bounds are exclusive, so a rate of exactly 0.1 or
-                                    // exactly 0.9 falls in none of the three lists. For example,
-                                    // with rates 0.05, 0.1, 0.5, 0.9 and 0.95, the uncovered list
-                                    // holds 0.05, the partial list holds 0.5, the covered list
-                                    // holds 0.95, and two spaces are counted nowhere.
-                                    if (coverage.Value < _maxCoverageThreshold && coverage.Value > _minCoverageThreshold) elements.Add(space);
+                                    // Both bounds are inclusive. For example, with rates 0.05,
+                                    // 0.1, 0.5, 0.9 and 0.95, the uncovered list holds 0.05, the
+                                    // partial list holds 0.1, 0.5 and 0.9, and the covered list
+                                    // holds 0.95.
+                                    if (coverage.Value <= _maxCoverageThreshold && coverage.Value >= _minCoverageThreshold) elements.Add(space);
                                 }
                                 break;
                         }

@@ -34,8 +34,9 @@ namespace XbimXplorer.Explorer.WebApi.Commands
                 {
                     var siteBoundingBox = store.ShapeInstancesOfEntity(site.EntityLabel).UnionExt();
                     var siteArea = !siteBoundingBox.IsEmpty ? uiControl.Model.ToIfcNormalizedGetArea(siteBoundingBox.SizeX, siteBoundingBox.SizeY) : 0;
-                    // Add throws on a repeated key, so this expects at most one site.
-                    ifcMetadata.Add("site-area", siteArea);
+                    // With several sites, the first one's area is kept.
+                    if (!ifcMetadata.ContainsKey("site-area"))
+                        ifcMetadata.Add("site-area", siteArea);
                 }
 
                 var storeys = new List<Dictionary<string, object>>();

@@ -231,7 +231,7 @@ namespace XbimXplorer.Explorer.WebApi.Commands
             try
             {
                 // The tick count gives each download its own file name.
-                var outFile = $"{ App.TempPath }\\{ DateTime.Now.Ticks }.ifc";
+                var outFile = $"{ Xbim.Presentation.DrawingControl3D.TempPath }\\{ DateTime.Now.Ticks }.ifc";
 
                 using (var wc = new WebClient())
                 {
