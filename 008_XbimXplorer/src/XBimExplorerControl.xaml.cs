@@ -476,7 +476,7 @@ namespace XbimXplorer
             else
             {
                 // A load cancelled by a newer one leaves no result; the newer load reports for itself.
-                if (args.Result == null) return;
+                if (args.Result == null && s != _worker) return;
                 var errorMessage = args.Result as string;
                 if (errorMessage != null)
                     MessageBox.Show(Application.Current.MainWindow, errorMessage, "Error Opening File", MessageBoxButton.OK,
