@@ -26,12 +26,13 @@ namespace Zalvavio.Tests
         private class KeyOrderBucket : CommandBucket<int>
         {
             public readonly List<string> Log = new List<string>();
+            public bool ByKey = true;
 
             public override void CheckForPipelineStateChanges(BackendRendererViewport3DX renderer, RenderContext renderContext, int previous, int current, bool force = false) =>
                 Log.Add($"state {previous}>{current}{(force ? " forced" : "")}");
 
             public override ICollection<KeyValuePair<int, ICommand>> Sort(ICollection<KeyValuePair<int, ICommand>> unorderedCommands) =>
-                unorderedCommands.OrderBy(c => c.Key).ToList();
+                ByKey ? unorderedCommands.OrderBy(c => c.Key).ToList() : base.Sort(unorderedCommands);
         }
 
         [Fact]
@@ -51,6 +52,16 @@ namespace Zalvavio.Tests
             bucket.Render(new BackendRendererViewport3DX(), null);
 
             Assert.Equal(new[] { "pre", "pre2", "state 0>1 forced", "a", "state 1>2", "b", "b2", "post" }, log);
+
+            // The default Sort keeps insertion order, frame after frame.
+            var inserted = new KeyOrderBucket { ByKey = false };
+            inserted.Commands = new LinkedList<KeyValuePair<int, ICommand>>(Enumerable.Range(0, 20000).Select(i => new KeyValuePair<int, ICommand>(i, new Step(inserted.Log, $"c{i}"))));
+            for (var frame = 0; frame < 10; frame++)
+            {
+                inserted.Log.Clear();
+                inserted.Render(new BackendRendererViewport3DX(), null);
+                Assert.Equal(Enumerable.Range(0, 20000).Select(i => $"c{i}"), inserted.Log.Where(l => !l.StartsWith("state")));
+            }
         }
 
         [Fact]

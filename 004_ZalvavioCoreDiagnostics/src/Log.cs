@@ -272,7 +272,7 @@ namespace Zalvavio.Core.Diagnostics {
             var directory = Path.GetDirectoryName(_fileFullPath) + Path.DirectorySeparatorChar;
             var fileName = Path.GetFileNameWithoutExtension(_fileFullPath);
             var extension = Path.GetExtension(_fileFullPath);
-            var dated = DateTime.Now.ToString(" - MM.dd.yyyy - mm.ss");
+            var dated = DateTime.Now.ToString(" - MM.dd.yyyy - HH.mm.ss");
             var newFullPath = directory + fileName + dated + extension;
 
             File.Copy(_fileFullPath, newFullPath, true);

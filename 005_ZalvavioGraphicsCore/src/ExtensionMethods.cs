@@ -14,12 +14,12 @@ namespace Zalvavio.GraphicsCore
         /// </summary>
         public static bool CollidesWith(this System.Windows.Media.Media3D.Rect3D thisRect, System.Windows.Media.Media3D.Rect3D collisionCandidate)
         {
-            // Rect3D X, Y and Z are the minimum corner, not the centre, so this compares corner
-            // offsets against summed sizes. Touching boxes, whose offset equals the summed size,
-            // do not count as colliding because the test is strict.
-            if (Math.Abs(thisRect.X - collisionCandidate.X) < (thisRect.SizeX + collisionCandidate.SizeX) &&
-                Math.Abs(thisRect.Y - collisionCandidate.Y) < (thisRect.SizeY + collisionCandidate.SizeY) &&
-                Math.Abs(thisRect.Z - collisionCandidate.Z) < (thisRect.SizeZ + collisionCandidate.SizeZ))
+            // Rect3D X, Y and Z are the minimum corner, not the centre, so this compares twice the
+            // centre offsets against summed sizes. Touching boxes, whose offset equals the summed
+            // size, do not count as colliding because the test is strict.
+            if (Math.Abs(2 * (thisRect.X - collisionCandidate.X) + thisRect.SizeX - collisionCandidate.SizeX) < (thisRect.SizeX + collisionCandidate.SizeX) &&
+                Math.Abs(2 * (thisRect.Y - collisionCandidate.Y) + thisRect.SizeY - collisionCandidate.SizeY) < (thisRect.SizeY + collisionCandidate.SizeY) &&
+                Math.Abs(2 * (thisRect.Z - collisionCandidate.Z) + thisRect.SizeZ - collisionCandidate.SizeZ) < (thisRect.SizeZ + collisionCandidate.SizeZ))
             {
                 return true;
             }

@@ -145,9 +145,9 @@ namespace Zalvavio.GraphicsCore
                 // 1) a vertex v0, a vertex v2 and a vertex v1 -> if such triangle is counterclockwise placed -> if the volume of the tetrahedra A computed using v0, v2 and v1 edges is negative
                 // 2) a vertex v0, a vertex v1 and a vertex v2 -> if such triangle is clockwise placed -> if the volume of the tetrahedra A computed using v0, v1 and v2 edges is negative
                 // In both cases the total sum of the tetrahedron volumes is positive.
-                volume += Util3D.ComputeTetrahedronVolume(positions[triangleIndices[i]] - positions[triangleIndices[endTriangleIndice]],
-                    positions[triangleIndices[i + 1]] - positions[triangleIndices[endTriangleIndice]],
-                    positions[triangleIndices[i + 2]] - positions[triangleIndices[endTriangleIndice]]);
+                volume += Util3D.ComputeTetrahedronVolume(positions[triangleIndices[i]] - positions[triangleIndices[startTriangleIndice]],
+                    positions[triangleIndices[i + 1]] - positions[triangleIndices[startTriangleIndice]],
+                    positions[triangleIndices[i + 2]] - positions[triangleIndices[startTriangleIndice]]);
             }
 
             // The result is signed. It equals the enclosed volume only for a closed mesh with
@@ -379,11 +379,14 @@ namespace Zalvavio.GraphicsCore
 
             foreach (var edge in reorderedEdges)
             {
-                // Each boundary edge produces a single triangle. Its second half is the unshown
-                // triangle (Item1, Item2 + n, Item1 + n).
+                // Each boundary edge produces a side quad as two triangles: (Item1, Item2, Item2 + n)
+                // and (Item1, Item2 + n, Item1 + n).
                 deformedTriangleIndices.Add(edge.Item1);
                 deformedTriangleIndices.Add(edge.Item2);
                 deformedTriangleIndices.Add(edge.Item2 + distinctPositions.Count());
+                deformedTriangleIndices.Add(edge.Item1);
+                deformedTriangleIndices.Add(edge.Item2 + distinctPositions.Count());
+                deformedTriangleIndices.Add(edge.Item1 + distinctPositions.Count());
             }
 
             IList<System.Windows.Media.Media3D.Point3D[]> triangles = new List<System.Windows.Media.Media3D.Point3D[]>();

@@ -297,13 +297,13 @@ namespace Zalvavio.RenderDoc
             IntPtr device,
             IntPtr wndHandle);
 
-        [DllImport("renderdoc.dll", EntryPoint = "RENDERDOC_GetAPI")]
+        [DllImport("renderdoc.dll", EntryPoint = "RENDERDOC_GetAPI", CallingConvention = CallingConvention.Cdecl)]
         private static extern int RENDERDOC_GetAPI(RENDERDOC_Version version, out IntPtr outAPIPointers);
 
         /// <summary>
-        /// This is created during type initialisation. If renderdoc.dll cannot be loaded, the first
-        /// touch of Instance throws TypeInitializationException, and every later touch in the same
-        /// AppDomain throws it too.
+        /// This is created during type initialisation. If renderdoc.dll cannot be loaded, or does
+        /// not serve the requested API version, the first touch of Instance throws
+        /// TypeInitializationException, and every later touch in the same AppDomain throws it too.
         /// </summary>
         private static RenderDocAPI _instance = new RenderDocAPI(RENDERDOC_Version.eRENDERDOC_API_Version_1_1_2);
 
@@ -318,10 +318,10 @@ namespace Zalvavio.RenderDoc
             // The requested version must match the layout of RENDERDOC_API_1_1_2, because the
             // returned pointer is read with that struct.
             int result = RENDERDOC_GetAPI(version, out pAPISetPtr);
-            // A zero result leaves every delegate field null, so every public method then throws
-            // NullReferenceException. No error is reported here.
+            // A zero result means the host does not serve the requested version; this fails the
+            // type initialisation as a missing library does.
             if (result == 0)
-                return;
+                throw new NotSupportedException("RenderDoc does not support API version " + version);
             // The struct is copied once. Delegates are built from that copy, so later changes to
             // the native table are not seen.
             RENDERDOC_API_1_1_2 api = (RENDERDOC_API_1_1_2)Marshal.PtrToStructure(pAPISetPtr, typeof(RENDERDOC_API_1_1_2));

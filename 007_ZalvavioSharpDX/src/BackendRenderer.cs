@@ -56,7 +56,7 @@ namespace Zalvavio.SharpDX
         public virtual void UpdateRenderTargetsDimensions(Device newDevice, int newWidth, int newHeight)
         {
             // Targets are rebuilt from each old description with only width and height replaced,
-            // so format, mip and bind flags carry over. The old targets are not disposed here.
+            // so format, mip and bind flags carry over. Each old target's texture is disposed.
             var _newRenderTargets = new List<RenderTarget>();
             foreach(var renderTarget in _renderTargets)
             {
@@ -65,6 +65,7 @@ namespace Zalvavio.SharpDX
                 renderTargetDescription.Height = newHeight;
 
                 _newRenderTargets.Add(new RenderTarget(newDevice, renderTargetDescription));
+                renderTarget.Texture2D.Dispose();
             }
 
             // Replaces the whole sequence, so any reference taken to an earlier RenderTargets

@@ -122,9 +122,8 @@ namespace Zalvavio.SharpDX
             T currentState = default(T);
             ICommand currentCommand = null;
             // Heads that are null or whose ShouldExecute is false are dropped with their whole
-            // chain. AsParallel does not keep source order, so the list handed to Sort may be
-            // reordered.
-            foreach (var command in Sort(_commands.AsParallel().Where(c => c.Value != null).Where(c => c.Value.ShouldExecute).ToList()))
+            // chain. AsOrdered keeps source order, so Sort receives the commands as inserted.
+            foreach (var command in Sort(_commands.AsParallel().AsOrdered().Where(c => c.Value != null).Where(c => c.Value.ShouldExecute).ToList()))
             {
                 currentState = command.Key;
                 currentCommand = command.Value;

@@ -24,8 +24,9 @@ internal class XbimGeometryObjectEnumerator : IEnumerator<IXbimGeometryObject>, 
 
 	public virtual bool MoveNext()
 	{
+		bool first = atStart;
 		atStart = false;
-		return false;
+		return first;
 	}
 
 	public virtual IXbimGeometryObject Current => shape;
