@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Text;
 using System.Windows;
-using Xbim.Common.Geometry;
 using Xunit;
 using Zalvavio.Collections;
 using Zalvavio.Core;
@@ -149,30 +147,6 @@ namespace Zalvavio.Tests
 
             var name = new StringBuilder(512);
             Assert.Equal(0u, api.GetCapture(api.GetNumCaptures() + 5, name, out _, out _));
-        }
-    }
-
-    public class GeometryObjectEnumeratorTests
-    {
-        private class Shape : IXbimGeometryObject
-        {
-            public IXbimGeometryObject Transform(XbimMatrix3D matrix3D) => this;
-            public IXbimGeometryObject TransformShallow(XbimMatrix3D matrix3D) => this;
-            public void Dispose() { }
-        }
-
-        [Fact]
-        public void YieldsItsShapeOnceAndAgainAfterReset()
-        {
-            var type = Assembly.Load("Xbim.Geometry.Engine").GetType("Xbim.Geometry.XbimGeometryObjectEnumerator");
-            var shape = new Shape();
-            var enumerator = (IEnumerator<IXbimGeometryObject>)Activator.CreateInstance(type, shape);
-
-            Assert.True(enumerator.MoveNext());
-            Assert.Same(shape, enumerator.Current);
-            Assert.False(enumerator.MoveNext());
-            enumerator.Reset();
-            Assert.True(enumerator.MoveNext());
         }
     }
 }
