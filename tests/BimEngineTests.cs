@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Pipes;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -67,6 +69,20 @@ namespace Zalvavio.Tests
             Assert.True(reports.Finished.Wait(10000));
             Assert.Equal(new[] { BimEngineProgressType.Ready, BimEngineProgressType.Finished }, reports.Items.Select(r => r.Type).ToArray());
             Assert.Equal(ErrorCode.InvokeFail, reports.Items.Last().Result.Error.Code);
+        }
+
+        [Fact]
+        public async Task AnEngineThatCannotStartFailsTheCallAndStopsItsPipeServer()
+        {
+            // The log names each call's pipe; the first Intialize of the run picks the file.
+            BaseLogEx.Intialize(true, _logFolder + ".log");
+            await Assert.ThrowsAnyAsync<Exception>(() => new BimEngine(Path.Combine(_logFolder, "missing.exe"), false).InvokeWorkerAsync(CancellationToken.None, null, "GetFrontletData", SampleIfc, _logFolder));
+
+            string text;
+            using (var reader = new StreamReader(new FileStream(BaseLogEx.FileFullPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))) text = reader.ReadToEnd();
+            string pipeId = Regex.Matches(text, @"\[START\] Engine\.Invoke - (metropolis-p-\d+)").Cast<Match>().Last().Groups[1].Value;
+            using (var client = new NamedPipeClientStream(".", pipeId, PipeDirection.InOut))
+                Assert.Throws<TimeoutException>(() => client.Connect(500));
         }
     }
 }

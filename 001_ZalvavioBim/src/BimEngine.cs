@@ -55,9 +55,10 @@ namespace Zalvavio.Bim
                 onError = (object sender, EventArsgEx<Exception> error) =>
                 {
                     BaseLogEx.AddError(error.Data);
-                    // A pipe error fails the awaited task. When that happens, the exception comes
-                    // out of the await below and the pipe server is not stopped.
-                    taskSource.SetException(new Exception(error.Data.Message));
+                    // A pipe error fails the awaited task, unless it is already completed. When that
+                    // happens, the exception comes out of the await below after the pipe server is
+                    // stopped.
+                    taskSource.TrySetException(new Exception(error.Data.Message));
                 };
                 
                 // paramsList[1] must be a string path to the output folder. Any existing folder
@@ -160,26 +161,36 @@ namespace Zalvavio.Bim
                     // result built from the OnFinished event, or the initial InvokeFail result if
                     // the engine exited without sending it. An earlier pipe error may already have
                     // completed the task.
-                    if (taskSource.Task.IsCompleted == false) taskSource.SetResult(result);
+                    taskSource.TrySetResult(result);
                     // The fallback Finished report carries no JobId or Operation, only the result.
                     if (finishReported == false) progress?.Report(new BimEngineProgress() { Type = BimEngineProgressType.Finished, Result = result });
                 };
 
                 BaseLogEx.AddInfo("[START] BIMEngine.Start - {0}, {1}", bimEnginePath, bimEngineArgs);
 
-                // A cancelled token kills the engine process. Exited then completes the task with
-                // whatever result has been built so far.
-                ct.Register(() =>
+                Result result2;
+                CancellationTokenRegistration registration = default(CancellationTokenRegistration);
+                try
                 {
-                    engineProcess.Kill();
-                });
+                    engineProcess.Start();
 
-                engineProcess.Start();
+                    // A cancelled token kills the engine process. Exited then completes the task
+                    // with whatever result has been built so far.
+                    registration = ct.Register(() =>
+                    {
+                        engineProcess.Kill();
+                    });
 
-                Result result2 = await taskSource.Task;
-
-                // This line is only reached after the engine process has exited.
-                pipeServer.Stop();
+                    result2 = await taskSource.Task;
+                }
+                finally
+                {
+                    // Reached after the engine process has exited, or when it failed to start or
+                    // the pipe failed.
+                    registration.Dispose();
+                    engineProcess.Dispose();
+                    pipeServer.Stop();
+                }
 
                 BaseLogEx.AddInfo("[END] Engine.Invoke - {0}, {1}", pipeId, command);
                 

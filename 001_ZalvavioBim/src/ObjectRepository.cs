@@ -210,9 +210,8 @@ namespace Zalvavio.Bim
 
                 case IIfcCurveBoundedPlane curveBoundedPlane:
                     var face = (IXbimFace)engine.CreateFace(curveBoundedPlane);
-                    // The face is moved into the basis plane's placement, which is read as the
-                    // Ifc2x3 axis placement type.
-                    var axis = (curveBoundedPlane.BasisSurface.Position as Xbim.Ifc2x3.GeometryResource.IfcAxis2Placement3D).ToMatrix3D();
+                    // The face is moved into the basis plane's placement.
+                    var axis = curveBoundedPlane.BasisSurface.Position.ToMatrix3D();
                     face = face.TransformShallow(axis) as IXbimFace;
                     return new List<List<XbimPoint3D>> { face.OuterBound.Points.ToList() };
 
@@ -312,7 +311,7 @@ namespace Zalvavio.Bim
         public static List<string> GetListElementByClassification_ReturnClassification(List<string> ListABNT, IfcStore model)
         {
             // This also fills the shared object list, but only the codes are returned. A code
-            // repeats once for each matching reference.
+            // repeats once for each matching reference, and a reference without one gives null.
             Model = model;
             ListDefinitionSelectReturn.Clear();
 
@@ -326,13 +325,13 @@ namespace Zalvavio.Bim
                 if (ListABNT != null && ListABNT.Count > 0)
                 {
                     // Codes are compared as text, exactly.
-                    classifications = classifications.Where(r => (!String.IsNullOrEmpty(r.Identification.Value.Value.ToString())) && ListABNT.Contains(r.Identification.Value.Value.ToString()));
+                    classifications = classifications.Where(r => (!String.IsNullOrEmpty(r.Identification?.Value?.ToString())) && ListABNT.Contains(r.Identification.Value.Value.ToString()));
                 }
 
                 foreach (var classification in classifications)
                 {
 
-                    listClassification.Add(classification.Identification.Value.Value.ToString());
+                    listClassification.Add(classification.Identification?.Value?.ToString());
                     foreach (var ifcRelAssociatesClassification in classification.ClassificationRefForObjects)
                     {
                         ListDefinitionSelectReturn.AddRange(ifcRelAssociatesClassification.RelatedObjects);
@@ -358,7 +357,7 @@ namespace Zalvavio.Bim
                 if (ListABNT != null && ListABNT.Count > 0)
                 {
                     // Codes are compared as text, exactly.
-                    classifications = classifications.Where(r => (!String.IsNullOrEmpty(r.Identification.Value.Value.ToString())) && ListABNT.Contains(r.Identification.Value.Value.ToString()));
+                    classifications = classifications.Where(r => (!String.IsNullOrEmpty(r.Identification?.Value?.ToString())) && ListABNT.Contains(r.Identification.Value.Value.ToString()));
                 }
 
                 foreach (var classification in classifications)
@@ -428,9 +427,10 @@ namespace Zalvavio.Bim
         /// </summary>
         public static List<IIfcProduct> GetListWallByGroups(List<IIfcGroup> groups)
         {
-            // SingleOrDefault throws when a group has more than one grouping relation.
+            // SingleOrDefault throws when a group has more than one grouping relation. A group
+            // without one is skipped.
             List<IIfcRelAssignsToGroup> assignsToGroup = groups.Where(g => g.IsGroupedBy != null).Count() > 0
-                ? groups.Select(s => s.IsGroupedBy.SingleOrDefault()).ToList()
+                ? groups.Select(s => s.IsGroupedBy.SingleOrDefault()).Where(r => r != null).ToList()
                 : null;
 
             var objects = assignsToGroup != null && assignsToGroup.Count > 0 && assignsToGroup.Where(g => g.RelatedObjects.Count > 0).Count() > 0
@@ -457,7 +457,7 @@ namespace Zalvavio.Bim
             List<IIfcProduct> objects = model.Instances.OfType<IIfcElement>().Where(a => a.GetType().Name.Equals(element.GetType().Name)).Select(a =>
             {
                 if (a.Tag.HasValue)
-                    if (a.Tag.Value == element.Tag.Value)
+                    if (a.Tag.Value == element.Tag.GetValueOrDefault())
                         if (a.Decomposes.Any())
                             return a;
                 return null;

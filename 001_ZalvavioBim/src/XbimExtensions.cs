@@ -55,9 +55,9 @@ namespace Zalvavio.Bim
         {
             var groundFloor = GetGroundFloor(model);
 
-            // Uses a strict less-than, so the ground floor and storeys at its elevation are left
-            // out. Needs a classified ground floor with an elevation.
-            return model.Instances.Where<IIfcBuildingStorey>(s => s.Elevation.Value < groundFloor.Elevation.Value).ToList();
+            // Uses a strict less-than, so the ground floor, storeys at its elevation and storeys
+            // without an elevation are left out. Needs a classified ground floor with an elevation.
+            return model.Instances.Where<IIfcBuildingStorey>(s => s.Elevation.HasValue && s.Elevation.Value < groundFloor.Elevation.Value).ToList();
         }
 
         public static bool ValidIFCFile(IfcStore model)
@@ -180,7 +180,7 @@ namespace Zalvavio.Bim
             var value = designTrueNorth;
 
             // Checks the TrueNorth of the first project only.
-            return HasProject(model) && value.FirstOrDefault().Dim.Value != null;
+            return HasProject(model) && value.FirstOrDefault()?.Dim.Value != null;
         }
 
 
@@ -243,9 +243,9 @@ namespace Zalvavio.Bim
 
             var building = model.Instances.OfType<IIfcBuilding>().FirstOrDefault();
 
-            var address = building.BuildingAddress;
+            var address = building?.BuildingAddress;
 
-            return address == null ? string.Empty : ((string)address.Country.Value + " - " + (string)address.Town.Value);
+            return address == null ? string.Empty : ((string)address.Country.GetValueOrDefault() + " - " + (string)address.Town.GetValueOrDefault());
         }
 
         /// <summary>
@@ -336,12 +336,11 @@ namespace Zalvavio.Bim
             {
                 GroupStruct groupStruct = new GroupStruct();
 
-                // Matching is by substring. A type whose name contains an earlier type's name is
-                // folded into it, so "Apto" also absorbs "Apto 2Q".
-                if (structReturn.Count() == 0 || (structReturn.Count() > 0 && structReturn.Where(s => (s.typeGroup.Contains(lg.ObjectType.Value))).Count() == 0))
+                // Matching is by the whole name, so "Apto" and "Apto 2Q" are two types.
+                if (structReturn.Count() == 0 || (structReturn.Count() > 0 && structReturn.Where(s => (s.typeGroup == lg.ObjectType.Value)).Count() == 0))
                 {
                     groupStruct.typeGroup = lg.ObjectType.Value.ToString();
-                    groupStruct.countTypes = listGroup.Where(w => w.ObjectType.Value.ToString().Contains(lg.ObjectType.Value)).Count();
+                    groupStruct.countTypes = listGroup.Where(w => w.ObjectType.Value.ToString() == lg.ObjectType.Value).Count();
                     structReturn.Add(groupStruct);
                 }
             });
@@ -393,7 +392,7 @@ namespace Zalvavio.Bim
 
                 // Only products contained directly in this storey are counted. Each one adds the
                 // first group it is assigned to.
-                ObjectRepository.GetListWallByGroups(listGroups.Where(l => l.ObjectType.Value.ToString().Contains(s.typeGroup)).ToList()).ForEach(p =>
+                ObjectRepository.GetListWallByGroups(listGroups.Where(l => l.ObjectType.Value.ToString() == s.typeGroup).ToList()).ForEach(p =>
                 {
                     if (p.IsContainedIn.EntityLabel.Equals(storey.EntityLabel))
                     {

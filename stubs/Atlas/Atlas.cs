@@ -111,6 +111,8 @@ namespace Atlas.IPC
                         using (var pipe = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, 1))
                         {
                             _waiting = true;
+                            // A Stop that came before _waiting was set does not wake this wait.
+                            if (_stopping) break;
                             pipe.WaitForConnection();
                             _waiting = false;
                             if (_stopping) break;
