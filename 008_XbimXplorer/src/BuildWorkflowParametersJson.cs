@@ -576,28 +576,25 @@ namespace XbimXplorer
             listGroup.ToList().ForEach(lg1 =>
             {
                 var unidDataToAdd = new XbimExtensions.GroupStruct();
-                // A type is added only once. The check is a substring match, so a type whose name
-                // is contained in one already added is treated as already present.
+                // A type is added only once; types are matched by their whole name.
                 if (structReturn.Count() == 0 ||
                     (structReturn.Count() > 0 &&
-                        structReturn.Where(s => s.typeGroup.Contains(lg1.Key.Item2)).Count() == 0))
+                        structReturn.Where(s => s.typeGroup == lg1.Key.Item2).Count() == 0))
                 {
                     double areatypes = 0;
 
                     unidDataToAdd.typeGroup = lg1.Key.Item2;
-                    // The count also uses a substring match, so type "A" also counts units of type
-                    // "AB".
                     unidDataToAdd.countTypes = listGroup
-                                                    .Where(w => w.Key.Item2.ToString().Contains(lg1.Key.Item2)).Count();
-                    var _builtAreaType = listGroup.Where(w => w.Key.Item2.ToString().Contains(lg1.Key.Item2))
+                                                    .Where(w => w.Key.Item2.ToString() == lg1.Key.Item2).Count();
+                    var _builtAreaType = listGroup.Where(w => w.Key.Item2.ToString() == lg1.Key.Item2)
                                                   .Sum(s => s.Value);
                     // The built area is averaged per unit, e.g. three units totalling 210 give 70.
                     // A total of 0 or less is sent as 0.
                     unidDataToAdd.builtAreaType = _builtAreaType > 0 ? _builtAreaType / unidDataToAdd.countTypes : 0;
-                    // Takes the first residence IFC group whose ObjectType contains the type name,
+                    // Takes the first residence IFC group whose ObjectType is the type name,
                     // and collects its products.
                     var group = ObjectRepository.GetListProductsByGroup(listIfcGroup.Where(w =>
-                        w.ObjectType.Value.ToString().Contains(lg1.Key.Item2)).ToList().FirstOrDefault());
+                        w.ObjectType.Value.ToString() == lg1.Key.Item2).ToList().FirstOrDefault());
                     if (group != null)
                     {
                         // Adds the Z-projected area of the group's spaces into areatypes. Without
