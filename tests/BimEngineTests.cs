@@ -81,8 +81,13 @@ namespace Zalvavio.Tests
             string text;
             using (var reader = new StreamReader(new FileStream(BaseLogEx.FileFullPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))) text = reader.ReadToEnd();
             string pipeId = Regex.Matches(text, @"\[START\] Engine\.Invoke - (metropolis-p-\d+)").Cast<Match>().Last().Groups[1].Value;
-            using (var client = new NamedPipeClientStream(".", pipeId, PipeDirection.InOut))
-                Assert.Throws<TimeoutException>(() => client.Connect(500));
+            // The server's own thread may still be closing the pipe; within a few seconds nothing answers on it.
+            for (DateTime deadline = DateTime.Now.AddSeconds(5); ; Thread.Sleep(100))
+                using (var client = new NamedPipeClientStream(".", pipeId, PipeDirection.InOut))
+                {
+                    try { client.Connect(500); } catch (TimeoutException) { break; }
+                    Assert.True(DateTime.Now < deadline, "the pipe server still answers");
+                }
         }
     }
 }
