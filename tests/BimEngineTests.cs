@@ -14,7 +14,7 @@ using Zalvavio.Core;
 namespace Zalvavio.Tests
 {
     /// <summary>
-    /// 001's BimEngine driving the BIMEngine stand-in over the Atlas pipe. FrontletData.FromJson needs
+    /// Zalvavio.Bim's BimEngine driving the BIMEngine stand-in over the Atlas pipe. FrontletData.FromJson needs
     /// Point3D (PresentationCore), which Mono lacks, so the engine's JSON is read with JArray here.
     /// </summary>
     public class BimEngineTests : IDisposable

@@ -14,13 +14,13 @@ using Xunit;
 using Zalvavio.Bim;
 using Zalvavio.Core;
 
-// 001's ObjectRepository fills one static list per query, as the program's single UI thread expects, so
+// Zalvavio.Bim's ObjectRepository fills one static list per query, as the program's single UI thread expects, so
 // the test classes that query models run one after another.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Zalvavio.Tests
 {
-    /// <summary>001's model queries on tests/Data/sample.ifc, a hand-written IFC4 model.</summary>
+    /// <summary>Zalvavio.Bim's model queries on tests/Data/sample.ifc, a hand-written IFC4 model.</summary>
     public class BimModelTests
     {
         static readonly string SamplePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "sample.ifc");

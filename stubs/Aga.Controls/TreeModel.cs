@@ -1,5 +1,5 @@
 // Stands in for the model side of Aga.Controls' TreeViewAdv, which no registry here serves: the tree
-// model base, paths, nodes, columns and event arguments that 008's IfcTree and its tree models use.
+// model base, paths, nodes, columns and event arguments that XbimXplorer's IfcTree and its tree models use.
 using System;
 using System.Collections;
 using System.Collections.Generic;

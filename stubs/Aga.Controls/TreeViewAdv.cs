@@ -1,5 +1,5 @@
 // Stands in for Aga.Controls' TreeViewAdv, a WinForms tree grid that no registry here serves: the
-// members 008's IfcTree and its tree models use, built on a WinForms TreeView under a column header.
+// members XbimXplorer's IfcTree and its tree models use, built on a WinForms TreeView under a column header.
 // Each row draws its node's bound texts in the visible columns; a NodeCheckBox shows as the row's
 // check box. Selection (single or multiple) is kept and drawn here.
 using System;

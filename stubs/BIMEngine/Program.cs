@@ -1,9 +1,9 @@
-// Stand-in for the maker's BIM engine, the separate program BIMEngine\BIMEngine.exe that 001's BimEngine
+// Stand-in for the maker's BIM engine, the separate program BIMEngine\BIMEngine.exe that Zalvavio.Bim's BimEngine
 // starts with --remote-id=PIPE. It talks to BimEngine over the Atlas named pipe: sends OnReady, gets
 // [command, ifcPath, logPath], reports each step (OnStepStart / OnStepFinish), writes BIMEngine.log into
 // logPath and sends OnFinished with [true, json, terrainHeight] (GetFrontletData), [true, json]
 // (GetPermeabilityData) or [false, message]. No zoning rules: the figures are read off the IFC file through
-// the Xbim stand-in, from the products 001 classifies (ABNT codes) and the meshes of their shapes.
+// the Xbim stand-in, from the products Zalvavio.Bim classifies (ABNT codes) and the meshes of their shapes.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

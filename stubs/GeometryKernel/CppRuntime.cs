@@ -1,6 +1,6 @@
 // Stands in for the C++ runtime glue that the C++/CLI compiler links into the geometry engine
 // (standard library types, the CRT startup state, the module load/unload support classes):
-// declarations only, so that 009's Module1 compiles.
+// declarations only, so that Xbim.Geometry.Engine's Module1 compiles.
 using System;
 
 public enum __scrt_native_startup_state

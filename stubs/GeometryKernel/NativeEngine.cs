@@ -1,4 +1,4 @@
-// Stands in for the native half of the geometry engine that 009 calls: the native functions and the
+// Stands in for the native half of the geometry engine that Xbim.Geometry.Engine calls: the native functions and the
 // module's native globals, which no shipped file declares. Declarations only: each function is bound
 // to the engine's native library (absent here, so nothing of it runs), EncodePointer to kernel32.
 using System.Runtime.InteropServices;

@@ -1,6 +1,6 @@
 // Stands in for the OpenCascade C++ classes that the native half of the geometry engine is built on
 // (and the engine's own native XbimProgressIndicator): opaque value types, declared only so that
-// 009's pointers to them compile. Their data lives in the engine's native library, absent here.
+// Xbim.Geometry.Engine's pointers to them compile. Their data lives in the engine's native library, absent here.
 
 public struct BRepBuilderAPI_Copy { }
 public struct BRepBuilderAPI_ModifyShape { }

@@ -1,4 +1,4 @@
-// Stands in for the HelixToolkit-side viewport that hands 007's command buckets to the renderer: it names the
+// Stands in for the HelixToolkit-side viewport that hands Zalvavio.SharpDX's command buckets to the renderer: it names the
 // render technique whose effect the buckets' shader commands set.
 namespace HelixToolkit.Wpf.SharpDX
 {

@@ -1,4 +1,4 @@
-// Stands in for the HelixToolkit-side offscreen render target that 007's BackendRenderer keeps: a texture made
+// Stands in for the HelixToolkit-side offscreen render target that Zalvavio.SharpDX's BackendRenderer keeps: a texture made
 // on the given device from the given description.
 using SharpDX.Direct3D11;
 

@@ -1,4 +1,4 @@
-// Stands in for the presentation library's back-end renderers (subclasses of 007's BackendRenderer): the 3D
+// Stands in for the presentation library's back-end renderers (subclasses of Zalvavio.SharpDX's BackendRenderer): the 3D
 // scene's, taking the counts of its opaque, translucent and space fragments and the background gradient, and the
 // blueprint's. Nothing here asks them for a frame, so they keep nothing and draw nothing.
 using HelixToolkit.Wpf.SharpDX;

@@ -1,8 +1,8 @@
 // Stands in for the presentation library's DrawingControlGlobalCaches: the figures of a loaded model that the
 // program's trees, panels, inspector and workflow JSON read. They are computed when DrawingControl3D.LoadModel
-// loads a model: spatial and classification data through 001's ObjectRepository / XbimExtensions lookups and the
-// ABNT lists, areas from the Z projections of the product meshes (003 Projection2D), surface areas through
-// 005 Util3D. Lengths are in metres, in the model's own coordinates.
+// loads a model: spatial and classification data through Zalvavio.Bim's ObjectRepository / XbimExtensions lookups and the
+// ABNT lists, areas from the Z projections of the product meshes (Projection2D), surface areas through
+// Util3D. Lengths are in metres, in the model's own coordinates.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,5 +1,5 @@
 // Stands in for the presentation library's scene geometry: the product meshes a layer styler builds from the
-// model's geometry store (IfcProductsGeometries, IfcProductMeshGeometry3D — a 007 HoverableGeometryModel3D — and
+// model's geometry store (IfcProductsGeometries, IfcProductMeshGeometry3D — a Zalvavio.SharpDX HoverableGeometryModel3D — and
 // its fragments) and the loaded models' positioning.
 // Meshes keep their triangles in metres, in model coordinates, for the caches' projections and measures; nothing
 // is drawn.
@@ -101,8 +101,8 @@ namespace Xbim.Presentation
         }
 
         /// <summary>
-        /// Surface area and volume of the mesh (005 Util3D), and the area and perimeter of its Z projection
-        /// (003 Projection2D); sizes are those of its bounding box.
+        /// Surface area and volume of the mesh (Util3D), and the area and perimeter of its Z projection
+        /// (Projection2D); sizes are those of its bounding box.
         /// </summary>
         public void GetMeasures(out double surfaceArea, out double projectedNetArea, out double projectedGrossArea, out double projectedPerimeter,
             out double volume, out double sizeX, out double sizeY, out double sizeZ)
