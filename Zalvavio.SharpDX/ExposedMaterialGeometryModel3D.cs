@@ -15,11 +15,10 @@ namespace Zalvavio.SharpDX
     public abstract class ExposedMaterialGeometryModel3D : MaterialGeometryModel3D
     {
         /// <summary>
-        /// Element size is a literal, not computed. It must equal the byte size of one
-        /// HoverableGeometryModel3DVertex, the way the index buffer uses sizeof(int). Change both
-        /// together if the vertex layout changes.
+        /// Element size is the byte size of one HoverableGeometryModel3DVertex, the way the index
+        /// buffer uses sizeof(int).
         /// </summary>
-        protected readonly ImmutableBufferProxy<HoverableGeometryModel3DVertex> _vertexBuffer = new ImmutableBufferProxy<HoverableGeometryModel3DVertex>(92, BindFlags.VertexBuffer);
+        protected readonly ImmutableBufferProxy<HoverableGeometryModel3DVertex> _vertexBuffer = new ImmutableBufferProxy<HoverableGeometryModel3DVertex>(HoverableGeometryModel3DVertex.SizeInBytes, BindFlags.VertexBuffer);
         /// <summary>
         /// Indices are 32-bit ints.
         /// </summary>
