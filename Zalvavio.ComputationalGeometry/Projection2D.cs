@@ -50,8 +50,7 @@ namespace Zalvavio.ComputationalGeometry
             // same polygons and turns the result into a list.
             if (minArea != 0)
             {
-                var unionPresultsWithMinArea = GetPolygonsWithMinArea(unionPresults, minArea).ToList();
-                return unionPresultsWithMinArea;
+                return GetPolygonsWithMinArea(unionPresults, minArea).ToList();
             }
 
             return unionPresults;
@@ -92,8 +91,7 @@ namespace Zalvavio.ComputationalGeometry
             var unionPresults = GetPolygonsUnion(subjects, filltype, simplifyPolygon, cleanPolygonDistance, minArea, deflateOffset, inflateOffset);
             if (minArea != 0)
             {
-                var unionPresultsWithMinArea = GetPolygonsWithMinArea(unionPresults, minArea).ToList();
-                return unionPresultsWithMinArea;
+                return GetPolygonsWithMinArea(unionPresults, minArea).ToList();
             }
             return unionPresults;
         }
@@ -146,9 +144,7 @@ namespace Zalvavio.ComputationalGeometry
             // The area test uses unscaled model units, after conversion back from integers.
             if (minArea != 0)
             {
-                var projectionPresultWithMinArea =
-                    GetPolygonsWithMinArea(projectionPresults, minArea).ToList();
-                return projectionPresultWithMinArea;
+                return GetPolygonsWithMinArea(projectionPresults, minArea).ToList();
             }
 
             return projectionPresults;
@@ -277,9 +273,7 @@ namespace Zalvavio.ComputationalGeometry
             var projectionPresults = result.Select(p => p.Select(v => new Point(v.X / scaleFactor, v.Y / scaleFactor)).ToArray()).ToList();
             if (minArea != 0)
             {
-                var projectionPresultWithMinArea =
-                    GetPolygonsWithMinArea(projectionPresults, minArea).ToList();
-                return projectionPresultWithMinArea;
+                return GetPolygonsWithMinArea(projectionPresults, minArea).ToList();
             }
 
             return projectionPresults;
