@@ -19,7 +19,7 @@ namespace Zalvavio.Core.Diagnostics {
         private string _appMode;
 
         private bool _logContextHeader;
-        private int _rotateSizeMb;
+        private int _rotateSizeBytes;
 
         private DateTime _lastEntryTime;
         private LogLevel _level;
@@ -48,9 +48,9 @@ namespace Zalvavio.Core.Diagnostics {
             _appName = appName;
             _appVersion = appVersion;
             _appMode = appMode;
-            // Holds bytes, not megabytes, despite the field name. For example, 5 gives 5 * 1024 *
+            // The size is given in megabytes and kept in bytes. For example, 5 gives 5 * 1024 *
             // 1024 = 5242880. Zero or negative gives -1, which turns rotation off.
-            _rotateSizeMb = rotateSizeMb > 0 ? rotateSizeMb * 1024 * 1024 : -1;
+            _rotateSizeBytes = rotateSizeMb > 0 ? rotateSizeMb * 1024 * 1024 : -1;
             _level = level;
         }
 
@@ -260,10 +260,10 @@ namespace Zalvavio.Core.Diagnostics {
 
         private bool RotateSize()
         {
-            if (_rotateSizeMb <= 0)
+            if (_rotateSizeBytes <= 0)
                 return false;
 
-            if (_file.BaseStream.Length < _rotateSizeMb)
+            if (_file.BaseStream.Length < _rotateSizeBytes)
                 return false;
 
             _file.Close();
