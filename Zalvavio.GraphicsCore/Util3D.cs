@@ -23,17 +23,17 @@ namespace Zalvavio.GraphicsCore
         /// <returns>The area of a triangle.</returns>
         public static double ComputeTriangleArea(System.Windows.Media.Media3D.Point3D point1, System.Windows.Media.Media3D.Point3D point2, System.Windows.Media.Media3D.Point3D point3)
         {
-            var tmp1 = point2.X - point1.X;
-            var tmp2 = point2.Y - point1.Y;
-            var tmp3 = point2.Z - point1.Z;
-            var tmp4 = point3.X - point1.X;
-            var tmp5 = point3.Y - point1.Y;
-            var tmp6 = point3.Z - point1.Z;
+            var edge1X = point2.X - point1.X;
+            var edge1Y = point2.Y - point1.Y;
+            var edge1Z = point2.Z - point1.Z;
+            var edge2X = point3.X - point1.X;
+            var edge2Y = point3.Y - point1.Y;
+            var edge2Z = point3.Z - point1.Z;
             // Components of the cross product of the two edge vectors from point1; its length is
             // the area of the parallelogram, which is twice the triangle area.
-            var crossProduct1 = tmp2 * tmp6 - tmp3 * tmp5;
-            var crossProduct2 = tmp3 * tmp4 - tmp1 * tmp6;
-            var crossProduct3 = tmp1 * tmp5 - tmp2 * tmp4;
+            var crossProduct1 = edge1Y * edge2Z - edge1Z * edge2Y;
+            var crossProduct2 = edge1Z * edge2X - edge1X * edge2Z;
+            var crossProduct3 = edge1X * edge2Y - edge1Y * edge2X;
             // Unlike the 2D version this has no sign, since a length is always non-negative.
             // Example: (0,0,0), (2,0,0), (0,2,0) gives 4 / 2 = 2.
             return Math.Sqrt(crossProduct1 * crossProduct1 + crossProduct2 * crossProduct2 + crossProduct3 * crossProduct3) / 2.0;
