@@ -317,10 +317,9 @@ namespace Zalvavio.RenderDoc
             IntPtr pAPISetPtr;
             // The requested version must match the layout of RENDERDOC_API_1_1_2, because the
             // returned pointer is read with that struct.
-            int result = RENDERDOC_GetAPI(version, out pAPISetPtr);
             // A zero result means the host does not serve the requested version; this fails the
             // type initialisation as a missing library does.
-            if (result == 0)
+            if (RENDERDOC_GetAPI(version, out pAPISetPtr) == 0)
                 throw new NotSupportedException("RenderDoc does not support API version " + version);
             // The struct is copied once. Delegates are built from that copy, so later changes to
             // the native table are not seen.
