@@ -50,7 +50,7 @@ using XbimXplorer.LogViewer;
 namespace XbimXplorer
 {
     /// <summary>
-    /// Interaction logic for XbimExplorer.xaml
+    /// Interaction logic for XBimExplorerControl.xaml
     /// </summary>
     public partial class XBimExplorerControl : UserControl, INotifyPropertyChanged
     {

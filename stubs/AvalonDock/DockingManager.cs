@@ -1,5 +1,5 @@
 // Stands in for AvalonDock (xmlns http://schemas.xceed.com/wpf/xaml/avalondock), which no registry
-// here serves: the docking manager and layout elements that XbimXplorerControl.xaml nests, as plain
+// here serves: the docking manager and layout elements that XBimExplorerControl.xaml nests, as plain
 // WPF elements built on WPF's own (panes are tab controls, anchorables and documents their tabs).
 using System.Windows;
 using System.Windows.Controls;
