@@ -222,8 +222,7 @@ namespace XbimXplorer
                 // made only of spaces are not matched by this predicate.
                 this.XBimExplorer.DrawingControl.ViewModel.SetIfcProductsVisibility(true, p =>
                 {
-                    var result = p.IfcEntities.Any(ent => !(ent is IIfcSpace));
-                    return result;
+                    return p.IfcEntities.Any(ent => !(ent is IIfcSpace));
                 }, true);
                 return;
             }
@@ -379,8 +378,8 @@ namespace XbimXplorer
             // Emphasis follows what OnShowProjection reports as visible, not just the check marks,
             // so a checked type with nothing to draw does not dim the model.
             bool anyProjectionVisible = false;
-            var values2 = Enum.GetValues(typeof(DrawingControl3DViewModel.DecoratorGeometryTypes));
-            foreach (var value in values2)
+            var decoratorTypes = Enum.GetValues(typeof(DrawingControl3DViewModel.DecoratorGeometryTypes));
+            foreach (var value in decoratorTypes)
             {
                 var decoratorType = (DrawingControl3DViewModel.DecoratorGeometryTypes)value;
                 var menuItem = this.GetMenuItemByDecoratorType(decoratorType);
@@ -401,8 +400,8 @@ namespace XbimXplorer
         private bool HasAnyProjectionsOnScene()
         {
             bool anyProjectionVisible = false;
-            var values2 = Enum.GetValues(typeof(DrawingControl3DViewModel.DecoratorGeometryTypes));
-            foreach (var value in values2)
+            var values = Enum.GetValues(typeof(DrawingControl3DViewModel.DecoratorGeometryTypes));
+            foreach (var value in values)
             {
                 var decoratorType = (DrawingControl3DViewModel.DecoratorGeometryTypes)value;
                 anyProjectionVisible |= this.XBimExplorer.DrawingControl.ViewModel.DecoratorGeometries[decoratorType].Any();
@@ -915,9 +914,9 @@ namespace XbimXplorer
 
         private void DebugEstractParametersToLog_Click(object sender, RoutedEventArgs e)
         {
-            JObject r = BuildWorkflowParametersJson.Build(this.XBimExplorer.Model,
-                                                          this.XBimExplorer.DrawingControl);
-            File.WriteAllText(DrawingControl3D.TempPath + @"\Metropolis.Estratification.json", r.ToString());
+            JObject parameters = BuildWorkflowParametersJson.Build(this.XBimExplorer.Model,
+                                                                   this.XBimExplorer.DrawingControl);
+            File.WriteAllText(DrawingControl3D.TempPath + @"\Metropolis.Estratification.json", parameters.ToString());
         }
 
         /// <summary>
