@@ -177,7 +177,7 @@ namespace XbimXplorer
                 case BimEngineProgressType.Finished:
                     _currentEngineOperationCancelation = null;
 
-                    _dialogWindow?.AlterSecundaryText(!progressData.Result.Success ? $"Erro {(int)progressData.Result.Error.Code} - {((int)progressData.Result.Error.Code == 256 ? "Falha de comunicação com a BIM Engine." : progressData.Result.Error.Description)}" : "Operação realizada com sucesso!");
+                    _dialogWindow?.AlterSecundaryText(!progressData.Result.Success ? $"Erro {(int)progressData.Result.Error.Code} - {(progressData.Result.Error.Code == Zalvavio.Core.ErrorCode.InvokeFail ? "Falha de comunicação com a BIM Engine." : progressData.Result.Error.Description)}" : "Operação realizada com sucesso!");
 
 
                     if (progressData.Operation != null)
@@ -315,11 +315,11 @@ namespace XbimXplorer
                 var sb = new StringBuilder();
                 sb.AppendLine("Error opening '" + filename + "' " + e.StackTrace + ".");
 
-                var message = new Exception(sb.ToString(), e);
+                var loadException = new Exception(sb.ToString(), e);
                 Log.Error(sb.ToString(), e);
                 model?.Close();
 
-                args.Result = message;
+                args.Result = loadException;
             }
         }
 
@@ -512,7 +512,7 @@ namespace XbimXplorer
             }
         }
 
-        private void OnLoadModelCompleted(object obj, RunWorkerCompletedEventArgs args)
+        private void OnLoadModelCompleted(object sender, RunWorkerCompletedEventArgs args)
         {
             SetupDrawingControl(_ifcProductsGeometries.CountAllNonTranslucidValues
                 , _ifcProductsGeometries.CountAllTranslucidValues
@@ -593,7 +593,7 @@ namespace XbimXplorer
                 _onCacheDataChangeAdded = true;
             }
 
-            FileLoadCompletedFinish(obj, args);
+            FileLoadCompletedFinish(sender, args);
 
             ProgressStatusBar.Visibility = Visibility.Hidden;
             SetGlobalProgress(false);
