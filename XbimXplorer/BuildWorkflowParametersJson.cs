@@ -1109,7 +1109,7 @@ namespace XbimXplorer
                         value = depthConstruction
                     }
                 };
-                JObject frontLetToken = (JObject)JObject.FromObject(frontLetexpando);
+                JObject frontLetToken = JObject.FromObject(frontLetexpando);
                 // Each optional block wraps one property in a temporary object and moves its first
                 // child into the body.
                 body.Add(frontLetToken.Children().First());
@@ -1125,7 +1125,7 @@ namespace XbimXplorer
                     }
                 };
 
-                JObject aulaToken = (JObject)JObject.FromObject(aulaRow);
+                JObject aulaToken = JObject.FromObject(aulaRow);
 
                 body.Add(aulaToken.Children().First());
 
@@ -1141,7 +1141,7 @@ namespace XbimXplorer
                     }
                 };
 
-                JObject unpavedAreaToken = (JObject)JObject.FromObject(unpavedAreaRow);
+                JObject unpavedAreaToken = JObject.FromObject(unpavedAreaRow);
 
                 body.Add(unpavedAreaToken.Children().First());
             }
@@ -1158,7 +1158,7 @@ namespace XbimXplorer
                     }
                 };
 
-                JObject semiPermeableToken = (JObject)JObject.FromObject(semiPermeableRow);
+                JObject semiPermeableToken = JObject.FromObject(semiPermeableRow);
 
                 body.Add(semiPermeableToken.Children().First());
             }
@@ -1178,7 +1178,7 @@ namespace XbimXplorer
                         }
                     };
 
-                    JObject zHallToken = (JObject)JObject.FromObject(zHallExpando);
+                    JObject zHallToken = JObject.FromObject(zHallExpando);
 
                     body.Add(zHallToken.Children().First());
                 }
@@ -1195,7 +1195,7 @@ namespace XbimXplorer
                     }
                 };
 
-                JObject zZeroToken = (JObject)JObject.FromObject(zZeroExpando);
+                JObject zZeroToken = JObject.FromObject(zZeroExpando);
 
                 body.Add(zZeroToken.Children().First());
 
@@ -1211,7 +1211,7 @@ namespace XbimXplorer
                     }
                 };
 
-                JObject zToken = (JObject)JObject.FromObject(zExpando);
+                JObject zToken = JObject.FromObject(zExpando);
 
                 body.Add(zToken.Children().First());
             }

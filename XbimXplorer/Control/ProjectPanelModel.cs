@@ -296,7 +296,7 @@ namespace XbimXplorer.Control
                 var calcaWidth = (frontlet.SidewalkWidth == null ? "-" : XbimExtensions.FormatDoubleWithUnits((double)frontlet.SidewalkWidth));
                 // The label comes from the first product among the sidewalk entities, so each
                 // frontage is expected to have at least one.
-                var testadaName = ((string)((IIfcRoot)frontlet.SidewalkEntities.OfType<IIfcProduct>().First()).Name?.Value).FormatUILabelText(true);
+                var testadaName = ((string)frontlet.SidewalkEntities.OfType<IIfcProduct>().First().Name?.Value).FormatUILabelText(true);
 
                 _currentDataSet.Add(
                     new PropertyItem()
