@@ -684,8 +684,6 @@ namespace XbimXplorer
 
                 var frontLetExt = xbimXplorer.DrawingControl.Cache.Frontlet.Items.Where(i => i.SidewalkEntities.Where(s => s.EntityLabel == slabEntityLabel).Count() > 0).FirstOrDefault();
 
-                var frontLet = xbimXplorer.DrawingControl.Cache.Frontlet.Items.Where(i => i.MainAccess).FirstOrDefault();
-
                 frontLetExtension = frontLetExt.Length;
 
                 // Only a positive site length is used, rounded to 2 decimals. Anything else
@@ -762,8 +760,6 @@ namespace XbimXplorer
 
             // A missing maximum Z is sent as 0.
             zMax = ga.ZMax is double maxZposition ? maxZposition : 0;
-
-            var site = xbimXplorer.DrawingControl.Cache.Site;
 
             // The reference elevation is the Z of the site centroid.
             centerSiteElevation = xbimXplorer.DrawingControl.Cache.Site.centroid.Z;

@@ -122,8 +122,6 @@ namespace XbimXplorer.Explorer.WebApi.Commands
             foreach (XbimShapeInstance shapeInstance in aShapes)
             {
 
-                string shapeTyppe = shapeInstance.ToString();
-
                 XbimRect3D bbTransformed = XbimRect3D.TransformBy(shapeInstance.BoundingBox, shapeInstance.Transformation);
                 bb.Union(bbTransformed);
             }
