@@ -524,17 +524,17 @@ namespace XbimXplorer
         public static Dictionary<IPersistEntity, double> GetBuiltAreaPropertyFloors(List<IIfcBuildingStorey> floors)
         {
           Dictionary<IPersistEntity, StoreyDataItem> cacheStorey = xbimXplorer.DrawingControl != null && xbimXplorer.DrawingControl.Cache != null ? xbimXplorer.DrawingControl.Cache.Storeys.Working : null;
-          var areaProjFloor = new Dictionary<IPersistEntity, double>();
+          var areaBuiltFloor = new Dictionary<IPersistEntity, double>();
           foreach (var floor in floors)
           {
             if (cacheStorey.ContainsKey(floor))
             {
               StoreyDataItem storey = cacheStorey[floor];
-              areaProjFloor.Add(floor, storey.BuiltArea);
+              areaBuiltFloor.Add(floor, storey.BuiltArea);
             }
           }
 
-          return areaProjFloor;
+          return areaBuiltFloor;
         }
 
         /// <summary>
@@ -545,17 +545,17 @@ namespace XbimXplorer
         public static Dictionary<IPersistEntity, double> GetCoveredAreaPropertyFloors(List<IIfcBuildingStorey> floors)
         {
           Dictionary<IPersistEntity, StoreyDataItem> cacheStorey = xbimXplorer.DrawingControl != null && xbimXplorer.DrawingControl.Cache != null ? xbimXplorer.DrawingControl.Cache.Storeys.Working : null;
-          var areaProjFloor = new Dictionary<IPersistEntity, double>();
+          var areaCoveredFloor = new Dictionary<IPersistEntity, double>();
           foreach (var floor in floors)
           {
             if (cacheStorey.ContainsKey(floor))
             {
               StoreyDataItem storey = cacheStorey[floor];
-              areaProjFloor.Add(floor, storey.CoveredArea);
+              areaCoveredFloor.Add(floor, storey.CoveredArea);
             }
           }
           
-          return areaProjFloor;
+          return areaCoveredFloor;
         }
 
         /// <summary>
@@ -573,20 +573,20 @@ namespace XbimXplorer
             var listGroup = xbimXplorer.DrawingControl.Cache.Built.housingAreas != null && xbimXplorer.DrawingControl.Cache.Built.housingAreas.HousingAreasFullBuilding != null ? 
                             xbimXplorer.DrawingControl.Cache.Built.housingAreas.HousingAreasFullBuilding : new Dictionary<Tuple<int, string>, double>();
             countResidence = listGroup.Count();
-            listGroup.ToList().ForEach(lg1 =>
+            listGroup.ToList().ForEach(housingUnit =>
             {
                 var unidDataToAdd = new XbimExtensions.GroupStruct();
                 // A type is added only once; types are matched by their whole name.
                 if (structReturn.Count() == 0 ||
                     (structReturn.Count() > 0 &&
-                        structReturn.Where(s => s.typeGroup == lg1.Key.Item2).Count() == 0))
+                        structReturn.Where(s => s.typeGroup == housingUnit.Key.Item2).Count() == 0))
                 {
                     double areatypes = 0;
 
-                    unidDataToAdd.typeGroup = lg1.Key.Item2;
+                    unidDataToAdd.typeGroup = housingUnit.Key.Item2;
                     unidDataToAdd.countTypes = listGroup
-                                                    .Where(w => w.Key.Item2.ToString() == lg1.Key.Item2).Count();
-                    var _builtAreaType = listGroup.Where(w => w.Key.Item2.ToString() == lg1.Key.Item2)
+                                                    .Where(w => w.Key.Item2.ToString() == housingUnit.Key.Item2).Count();
+                    var _builtAreaType = listGroup.Where(w => w.Key.Item2.ToString() == housingUnit.Key.Item2)
                                                   .Sum(s => s.Value);
                     // The built area is averaged per unit, e.g. three units totalling 210 give 70.
                     // A total of 0 or less is sent as 0.
@@ -594,7 +594,7 @@ namespace XbimXplorer
                     // Takes the first residence IFC group whose ObjectType is the type name,
                     // and collects its products.
                     var group = ObjectRepository.GetListProductsByGroup(listIfcGroup.Where(w =>
-                        w.ObjectType.Value.ToString() == lg1.Key.Item2).ToList().FirstOrDefault());
+                        w.ObjectType.Value.ToString() == housingUnit.Key.Item2).ToList().FirstOrDefault());
                     if (group != null)
                     {
                         // Adds the Z-projected area of the group's spaces into areatypes. Without
@@ -658,7 +658,7 @@ namespace XbimXplorer
             // All outputs keep their defaults (0, 0, empty string, 0) when there are no frontlets.
             var hasFrontlet = xbimXplorer.DrawingControl.Cache.Frontlet.Items != null && xbimXplorer.DrawingControl.Cache.Frontlet.Items.Count > 0;
 
-            var SidewalkEntityLabels = xbimXplorer.DrawingControl.Cache.Frontlet.Items.SelectMany(s => s.SidewalkEntities).OfType<IIfcProduct>().ToList();
+            var sidewalkProducts = xbimXplorer.DrawingControl.Cache.Frontlet.Items.SelectMany(s => s.SidewalkEntities).OfType<IIfcProduct>().ToList();
 
             frontLetExtension = 0;
 
@@ -680,7 +680,7 @@ namespace XbimXplorer
 
                 // This label selects the frontlet whose sidewalk holds the reference slab. The
                 // measurements below are read from that frontlet.
-                var slabEntityLabel = XbimExtensions.GetFrontLetExtensionReference(storeyRefFrontlet, SidewalkEntityLabels);
+                var slabEntityLabel = XbimExtensions.GetFrontLetExtensionReference(storeyRefFrontlet, sidewalkProducts);
 
                 var frontLetExt = xbimXplorer.DrawingControl.Cache.Frontlet.Items.Where(i => i.SidewalkEntities.Where(s => s.EntityLabel == slabEntityLabel).Count() > 0).FirstOrDefault();
 
@@ -874,11 +874,11 @@ namespace XbimXplorer
             RainwaterTank.ForEach(r =>
             {
 
-                var sceneKey = RainwaterTank != null ? xbimXplorer.DrawingControl.ViewModel.SceneGeometry.OfType<IfcProductMeshGeometry3D>().Where(i => i.IfcEntities.Any(e => e.EntityLabel == r.EntityLabel)).FirstOrDefault() : null;
+                var tankMesh = RainwaterTank != null ? xbimXplorer.DrawingControl.ViewModel.SceneGeometry.OfType<IfcProductMeshGeometry3D>().Where(i => i.IfcEntities.Any(e => e.EntityLabel == r.EntityLabel)).FirstOrDefault() : null;
                 
-                if (sceneKey != null)
+                if (tankMesh != null)
                 {
-                    sceneKey.GetMeasures(out var _, out var _, out var _, out double _, out double volume, out var _, out var _, out var _);
+                    tankMesh.GetMeasures(out var _, out var _, out var _, out double _, out double volume, out var _, out var _, out var _);
                     volumeTank += volume;
                 }
             });
@@ -936,7 +936,7 @@ namespace XbimXplorer
             // its elevation is missing.
             var zeroElevation = (double)(drawingControl.Cache.Storeys.PBZPAStorey?.Elevation?.Value ?? 0d);
 
-            var aulaArea = GetAreaOcupadaIO();
+            var occupationArea = GetAreaOcupadaIO();
 
             double frontLetExtension;
             double depthConstruction;
@@ -945,7 +945,7 @@ namespace XbimXplorer
             
             GetFrontLetInfo(out frontLetExtension, out depthConstruction, out slopeName, out slopeValue, groundFloor?.Storey, model);
             // Whether any product is classified as fire control center is sent as the incineratorRoom value.
-            var slabs = XbimExtensions.GetProductsByClassification(model, ABNTClassifications.FireControlCenter.Code);
+            var fireControlCenters = XbimExtensions.GetProductsByClassification(model, ABNTClassifications.FireControlCenter.Code);
             #endregion
 
             #region DocumentacaoAuxiliar
@@ -1012,7 +1012,7 @@ namespace XbimXplorer
                 unidHabitacional = GetUnidHabitacional(listGroupsResidence),
                 incineratorRoom = new
                 {
-                    value = slabs.Count() > 0
+                    value = fireControlCenters.Count() > 0
                 },
                 parkingException = new {
                     value = CountParkingSpaceByCategory(parkingData, "invalidParkingSpaces") > 0
@@ -1111,19 +1111,19 @@ namespace XbimXplorer
                 body.Add(frontLetToken.Children().First());
             }
 
-            if (aulaArea > 0)
+            if (occupationArea > 0)
             {
-                var aulaRow = new
+                var occupationAreaRow = new
                 {
                     areaOccupada = new
                     {
-                        value = aulaArea
+                        value = occupationArea
                     }
                 };
 
-                JObject aulaToken = JObject.FromObject(aulaRow);
+                JObject occupationAreaToken = JObject.FromObject(occupationAreaRow);
 
-                body.Add(aulaToken.Children().First());
+                body.Add(occupationAreaToken.Children().First());
 
             }
 
@@ -1166,7 +1166,7 @@ namespace XbimXplorer
 
                 if (z > 0)
                 {
-                    var zHallExpando = new
+                    var zTopFloorExpando = new
                     {
                         cotaR15 = new
                         {
@@ -1174,9 +1174,9 @@ namespace XbimXplorer
                         }
                     };
 
-                    JObject zHallToken = JObject.FromObject(zHallExpando);
+                    JObject zTopFloorToken = JObject.FromObject(zTopFloorExpando);
 
-                    body.Add(zHallToken.Children().First());
+                    body.Add(zTopFloorToken.Children().First());
                 }
             }
 
