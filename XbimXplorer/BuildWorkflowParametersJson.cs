@@ -441,8 +441,8 @@ namespace XbimXplorer
                     // The code is 0 for ground, 1 above and -1 below, by exact comparison with the
                     // ground elevation. Without a ground floor every garage gets code 0 and an
                     // empty type name.
-                    var typeCod = groundFloor != null ? parking.Value.Elevation == groundFloorElevation ? 0 :
-                                                        parking.Value.Elevation > groundFloorElevation  ? 1 : -1 : 0;
+                    var typeCod = groundFloor != null ? parking.Value.Elevation == groundFloorElevation ? (int)PavimentoTypeCode.Terreo :
+                                                        parking.Value.Elevation > groundFloorElevation  ? (int)PavimentoTypeCode.Andar : (int)PavimentoTypeCode.Subsolo : 0;
                     var type = groundFloor != null ? parking.Value.Elevation == groundFloorElevation ? "terreo" :
                                                      parking.Value.Elevation > groundFloorElevation  ? "andar" : "subsolo" : "";
                     // Only supplies the name and label. A garage storey missing from floors gets
