@@ -376,7 +376,7 @@ namespace XbimXplorer.Control
 
                     var pavArea = storey.ProjectedArea;
 
-                    var item1 = new PropertyItem()
+                    var totalAreaItem = new PropertyItem()
                     {
                         PropertySetName = _storeysTotalAreaText,
                         Name = storeyName,
@@ -387,17 +387,17 @@ namespace XbimXplorer.Control
                     // The ground floor is matched by entity label, and each of its five rows gets
                     // "(Térreo)" appended.
                     if (groundFloorDataItem?.EntityLabel == ifcStorey.EntityLabel)
-                        item1.Value += " (Térreo)";
+                        totalAreaItem.Value += " (Térreo)";
 
                     totalPavArea += storey.ProjectedArea;
 
-                    storeysDataSetCacheLocal.Add(item1);
+                    storeysDataSetCacheLocal.Add(totalAreaItem);
                     // The dictionaries are keyed by storey entity label. Add throws on a repeated
                     // key, so each working storey must carry a distinct label.
                     _storeyTotalArea.Add(ifcStorey.EntityLabel, storey.ProjectedArea);
 
 
-                    var item2 = new PropertyItem()
+                    var builtAreaItem = new PropertyItem()
                     {
                         PropertySetName = _storeysBuiltAreaText,
                         Name = storeyName,
@@ -405,14 +405,14 @@ namespace XbimXplorer.Control
                     };
 
                     if (groundFloorDataItem?.EntityLabel == ifcStorey.EntityLabel)
-                        item2.Value += " (Térreo)";
+                        builtAreaItem.Value += " (Térreo)";
 
                     totalBuiltArea += storey.BuiltArea;
 
-                    storeysDataSetCacheLocal.Add(item2);
+                    storeysDataSetCacheLocal.Add(builtAreaItem);
                     _storeyBuiltArea.Add(ifcStorey.EntityLabel, storey.BuiltArea);
 
-                    var item3 = new PropertyItem()
+                    var exceptionAreaItem = new PropertyItem()
                     {
                         PropertySetName = _storeysBuiltExceptionAreaText,
                         Name = storeyName,
@@ -420,15 +420,15 @@ namespace XbimXplorer.Control
                     };
 
                     if (groundFloorDataItem?.EntityLabel == ifcStorey.EntityLabel)
-                        item3.Value += " (Térreo)";
+                        exceptionAreaItem.Value += " (Térreo)";
 
                     totalBuiltExceptionArea += storey.ExceptionBuiltArea;
 
-                    storeysDataSetCacheLocal.Add(item3);
+                    storeysDataSetCacheLocal.Add(exceptionAreaItem);
                     _storeyAccExceptionArea.Add(ifcStorey.EntityLabel, storey.ExceptionBuiltArea);
 
                     var accArea = storey.AccArea;
-                    var item4 = new PropertyItem()
+                    var accAreaItem = new PropertyItem()
                     {
                         PropertySetName = _storeyAccAreaText,
                         Name = storeyName,
@@ -436,15 +436,15 @@ namespace XbimXplorer.Control
                     };
 
                     if (groundFloorDataItem?.EntityLabel == ifcStorey.EntityLabel)
-                        item4.Value += " (Térreo)";
+                        accAreaItem.Value += " (Térreo)";
 
                     totalAccArea += storey.AccArea;
 
-                    storeysDataSetCacheLocal.Add(item4);
+                    storeysDataSetCacheLocal.Add(accAreaItem);
                     _storeyAccArea.Add(ifcStorey.EntityLabel, accArea);
 
 
-                    var item5 = new PropertyItem()
+                    var coveredAreaItem = new PropertyItem()
                     {
                         PropertySetName = _storeysCoveredAreaText,
                         Name = storeyName,
@@ -453,11 +453,11 @@ namespace XbimXplorer.Control
                     };
 
                     if (groundFloorDataItem?.EntityLabel == ifcStorey.EntityLabel)
-                        item5.Value += " (Térreo)";
+                        coveredAreaItem.Value += " (Térreo)";
 
                     totalCoveredArea += storey.CoveredArea;
 
-                    storeysDataSetCacheLocal.Add(item5);
+                    storeysDataSetCacheLocal.Add(coveredAreaItem);
                     _storeyCoveredArea.Add(ifcStorey.EntityLabel, storey.CoveredArea);
                 }
                 //Insert total areas at the end 
@@ -810,8 +810,8 @@ namespace XbimXplorer.Control
             // methods divide by this value.
             var siteArea = calculatedGlobals.Site.scriptureArea ?? calculatedGlobals.Site.polygonalArea;
 
-            var i = _currentDataSet.Find(item => item.PropertySetName == _ucText && item.Name == "Área do Terreno Escriturada");
-            if (i == null)
+            var foundItem = _currentDataSet.Find(item => item.PropertySetName == _ucText && item.Name == "Área do Terreno Escriturada");
+            if (foundItem == null)
             {
                 _currentDataSet.Add(
                     new PropertyItem()
@@ -824,13 +824,13 @@ namespace XbimXplorer.Control
             }
             else
             {
-                i.Value = XbimExtensions.FormatDoubleWithUnits(siteArea, FormatDoubleType.MetterSquares);
+                foundItem.Value = XbimExtensions.FormatDoubleWithUnits(siteArea, FormatDoubleType.MetterSquares);
             }
 
             // This test reuses the lookup for the deed-area row. The three built-area totals are
             // therefore added only in the call that created that row, and later calls leave their
             // values as they were.
-            if (i == null)
+            if (foundItem == null)
             {
                 _currentDataSet.Add(
                     new PropertyItem()
@@ -860,8 +860,8 @@ namespace XbimXplorer.Control
                 );
             }
 
-            i = _currentDataSet.Find(item => item.PropertySetName == _ucText && item.Name == "CAE");
-            if (i == null)
+            foundItem = _currentDataSet.Find(item => item.PropertySetName == _ucText && item.Name == "CAE");
+            if (foundItem == null)
             {
                 _currentDataSet.Add(
                     new PropertyItem()
@@ -874,7 +874,7 @@ namespace XbimXplorer.Control
             }
             else
             {
-                i.Value = XbimExtensions.FormatDoubleWithUnits((builtTotalArea - exceptionBuiltTotalArea) / siteArea, FormatDoubleType.Index);
+                foundItem.Value = XbimExtensions.FormatDoubleWithUnits((builtTotalArea - exceptionBuiltTotalArea) / siteArea, FormatDoubleType.Index);
             }
 
         }
@@ -888,8 +888,8 @@ namespace XbimXplorer.Control
             var occupationArea = calculatedGlobals.Built.occupationArea.Area;
             var siteArea = calculatedGlobals.Site.scriptureArea ?? calculatedGlobals.Site.polygonalArea;
 
-            var i = _currentDataSet.Find(item => item.PropertySetName == _oiText && item.Name == "Índice de Ocupação");
-            if (i == null)
+            var foundItem = _currentDataSet.Find(item => item.PropertySetName == _oiText && item.Name == "Índice de Ocupação");
+            if (foundItem == null)
             {
                 _currentDataSet.Add(
                     new PropertyItem()
@@ -911,7 +911,7 @@ namespace XbimXplorer.Control
             }
             else
             {
-                i.Value = XbimExtensions.FormatDoubleWithUnits(occupationArea / siteArea, FormatDoubleType.Index);
+                foundItem.Value = XbimExtensions.FormatDoubleWithUnits(occupationArea / siteArea, FormatDoubleType.Index);
             }
         }
         /// <summary>
@@ -923,8 +923,8 @@ namespace XbimXplorer.Control
             var occupationArea = calculatedGlobals.Built.occupationArea.Area;
             var siteArea = calculatedGlobals.Site.scriptureArea ?? calculatedGlobals.Site.polygonalArea;
 
-            var i = _currentDataSet.Find(item => item.PropertySetName == _housingText && item.Name == "Índice de Ocupação");
-            if (i == null)
+            var foundItem = _currentDataSet.Find(item => item.PropertySetName == _housingText && item.Name == "Índice de Ocupação");
+            if (foundItem == null)
             {
                 _currentDataSet.Add(
                     new PropertyItem()
@@ -946,7 +946,7 @@ namespace XbimXplorer.Control
             }
             else
             {
-                i.Value = XbimExtensions.FormatDoubleWithUnits(occupationArea / siteArea, FormatDoubleType.Index);
+                foundItem.Value = XbimExtensions.FormatDoubleWithUnits(occupationArea / siteArea, FormatDoubleType.Index);
             }
         }
         #endregion
