@@ -441,8 +441,8 @@ namespace XbimXplorer
                     // The code is 0 for ground, 1 above and -1 below, by exact comparison with the
                     // ground elevation. Without a ground floor every garage gets code 0 and an
                     // empty type name.
-                    var typeCod = groundFloor != null ? parking.Value.Elevation == groundFloorElevation ? 0 :
-                                                        parking.Value.Elevation > groundFloorElevation  ? 1 : -1 : 0;
+                    var typeCod = groundFloor != null ? parking.Value.Elevation == groundFloorElevation ? (int)PavimentoTypeCode.Terreo :
+                                                        parking.Value.Elevation > groundFloorElevation  ? (int)PavimentoTypeCode.Andar : (int)PavimentoTypeCode.Subsolo : 0;
                     var type = groundFloor != null ? parking.Value.Elevation == groundFloorElevation ? "terreo" :
                                                      parking.Value.Elevation > groundFloorElevation  ? "andar" : "subsolo" : "";
                     // Only supplies the name and label. A garage storey missing from floors gets
@@ -524,17 +524,17 @@ namespace XbimXplorer
         public static Dictionary<IPersistEntity, double> GetBuiltAreaPropertyFloors(List<IIfcBuildingStorey> floors)
         {
           Dictionary<IPersistEntity, StoreyDataItem> cacheStorey = xbimXplorer.DrawingControl != null && xbimXplorer.DrawingControl.Cache != null ? xbimXplorer.DrawingControl.Cache.Storeys.Working : null;
-          var areaProjFloor = new Dictionary<IPersistEntity, double>();
+          var areaBuiltFloor = new Dictionary<IPersistEntity, double>();
           foreach (var floor in floors)
           {
             if (cacheStorey.ContainsKey(floor))
             {
               StoreyDataItem storey = cacheStorey[floor];
-              areaProjFloor.Add(floor, storey.BuiltArea);
+              areaBuiltFloor.Add(floor, storey.BuiltArea);
             }
           }
 
-          return areaProjFloor;
+          return areaBuiltFloor;
         }
 
         /// <summary>
@@ -545,17 +545,17 @@ namespace XbimXplorer
         public static Dictionary<IPersistEntity, double> GetCoveredAreaPropertyFloors(List<IIfcBuildingStorey> floors)
         {
           Dictionary<IPersistEntity, StoreyDataItem> cacheStorey = xbimXplorer.DrawingControl != null && xbimXplorer.DrawingControl.Cache != null ? xbimXplorer.DrawingControl.Cache.Storeys.Working : null;
-          var areaProjFloor = new Dictionary<IPersistEntity, double>();
+          var areaCoveredFloor = new Dictionary<IPersistEntity, double>();
           foreach (var floor in floors)
           {
             if (cacheStorey.ContainsKey(floor))
             {
               StoreyDataItem storey = cacheStorey[floor];
-              areaProjFloor.Add(floor, storey.CoveredArea);
+              areaCoveredFloor.Add(floor, storey.CoveredArea);
             }
           }
           
-          return areaProjFloor;
+          return areaCoveredFloor;
         }
 
         /// <summary>
@@ -573,20 +573,20 @@ namespace XbimXplorer
             var listGroup = xbimXplorer.DrawingControl.Cache.Built.housingAreas != null && xbimXplorer.DrawingControl.Cache.Built.housingAreas.HousingAreasFullBuilding != null ? 
                             xbimXplorer.DrawingControl.Cache.Built.housingAreas.HousingAreasFullBuilding : new Dictionary<Tuple<int, string>, double>();
             countResidence = listGroup.Count();
-            listGroup.ToList().ForEach(lg1 =>
+            listGroup.ToList().ForEach(housingUnit =>
             {
                 var unidDataToAdd = new XbimExtensions.GroupStruct();
                 // A type is added only once; types are matched by their whole name.
                 if (structReturn.Count() == 0 ||
                     (structReturn.Count() > 0 &&
-                        structReturn.Where(s => s.typeGroup == lg1.Key.Item2).Count() == 0))
+                        structReturn.Where(s => s.typeGroup == housingUnit.Key.Item2).Count() == 0))
                 {
                     double areatypes = 0;
 
-                    unidDataToAdd.typeGroup = lg1.Key.Item2;
+                    unidDataToAdd.typeGroup = housingUnit.Key.Item2;
                     unidDataToAdd.countTypes = listGroup
-                                                    .Where(w => w.Key.Item2.ToString() == lg1.Key.Item2).Count();
-                    var _builtAreaType = listGroup.Where(w => w.Key.Item2.ToString() == lg1.Key.Item2)
+                                                    .Where(w => w.Key.Item2.ToString() == housingUnit.Key.Item2).Count();
+                    var _builtAreaType = listGroup.Where(w => w.Key.Item2.ToString() == housingUnit.Key.Item2)
                                                   .Sum(s => s.Value);
                     // The built area is averaged per unit, e.g. three units totalling 210 give 70.
                     // A total of 0 or less is sent as 0.
@@ -594,7 +594,7 @@ namespace XbimXplorer
                     // Takes the first residence IFC group whose ObjectType is the type name,
                     // and collects its products.
                     var group = ObjectRepository.GetListProductsByGroup(listIfcGroup.Where(w =>
-                        w.ObjectType.Value.ToString() == lg1.Key.Item2).ToList().FirstOrDefault());
+                        w.ObjectType.Value.ToString() == housingUnit.Key.Item2).ToList().FirstOrDefault());
                     if (group != null)
                     {
                         // Adds the Z-projected area of the group's spaces into areatypes. Without
@@ -658,7 +658,7 @@ namespace XbimXplorer
             // All outputs keep their defaults (0, 0, empty string, 0) when there are no frontlets.
             var hasFrontlet = xbimXplorer.DrawingControl.Cache.Frontlet.Items != null && xbimXplorer.DrawingControl.Cache.Frontlet.Items.Count > 0;
 
-            var SidewalkEntityLabels = xbimXplorer.DrawingControl.Cache.Frontlet.Items.SelectMany(s => s.SidewalkEntities).OfType<IIfcProduct>().ToList();
+            var sidewalkProducts = xbimXplorer.DrawingControl.Cache.Frontlet.Items.SelectMany(s => s.SidewalkEntities).OfType<IIfcProduct>().ToList();
 
             frontLetExtension = 0;
 
@@ -680,11 +680,9 @@ namespace XbimXplorer
 
                 // This label selects the frontlet whose sidewalk holds the reference slab. The
                 // measurements below are read from that frontlet.
-                var slabEntityLabel = XbimExtensions.GetFrontLetExtensionReference(storeyRefFrontlet, SidewalkEntityLabels);
+                var slabEntityLabel = XbimExtensions.GetFrontLetExtensionReference(storeyRefFrontlet, sidewalkProducts);
 
                 var frontLetExt = xbimXplorer.DrawingControl.Cache.Frontlet.Items.Where(i => i.SidewalkEntities.Where(s => s.EntityLabel == slabEntityLabel).Count() > 0).FirstOrDefault();
-
-                var frontLet = xbimXplorer.DrawingControl.Cache.Frontlet.Items.Where(i => i.MainAccess).FirstOrDefault();
 
                 frontLetExtension = frontLetExt.Length;
 
@@ -762,8 +760,6 @@ namespace XbimXplorer
 
             // A missing maximum Z is sent as 0.
             zMax = ga.ZMax is double maxZposition ? maxZposition : 0;
-
-            var site = xbimXplorer.DrawingControl.Cache.Site;
 
             // The reference elevation is the Z of the site centroid.
             centerSiteElevation = xbimXplorer.DrawingControl.Cache.Site.centroid.Z;
@@ -878,11 +874,11 @@ namespace XbimXplorer
             RainwaterTank.ForEach(r =>
             {
 
-                var sceneKey = RainwaterTank != null ? xbimXplorer.DrawingControl.ViewModel.SceneGeometry.OfType<IfcProductMeshGeometry3D>().Where(i => i.IfcEntities.Any(e => e.EntityLabel == r.EntityLabel)).FirstOrDefault() : null;
+                var tankMesh = RainwaterTank != null ? xbimXplorer.DrawingControl.ViewModel.SceneGeometry.OfType<IfcProductMeshGeometry3D>().Where(i => i.IfcEntities.Any(e => e.EntityLabel == r.EntityLabel)).FirstOrDefault() : null;
                 
-                if (sceneKey != null)
+                if (tankMesh != null)
                 {
-                    sceneKey.GetMeasures(out var _, out var _, out var _, out double _, out double volume, out var _, out var _, out var _);
+                    tankMesh.GetMeasures(out var _, out var _, out var _, out double _, out double volume, out var _, out var _, out var _);
                     volumeTank += volume;
                 }
             });
@@ -940,7 +936,7 @@ namespace XbimXplorer
             // its elevation is missing.
             var zeroElevation = (double)(drawingControl.Cache.Storeys.PBZPAStorey?.Elevation?.Value ?? 0d);
 
-            var aulaArea = GetAreaOcupadaIO();
+            var occupationArea = GetAreaOcupadaIO();
 
             double frontLetExtension;
             double depthConstruction;
@@ -949,7 +945,7 @@ namespace XbimXplorer
             
             GetFrontLetInfo(out frontLetExtension, out depthConstruction, out slopeName, out slopeValue, groundFloor?.Storey, model);
             // Whether any product is classified as fire control center is sent as the incineratorRoom value.
-            var slabs = XbimExtensions.GetProductsByClassification(model, ABNTClassifications.FireControlCenter.Code);
+            var fireControlCenters = XbimExtensions.GetProductsByClassification(model, ABNTClassifications.FireControlCenter.Code);
             #endregion
 
             #region DocumentacaoAuxiliar
@@ -1016,7 +1012,7 @@ namespace XbimXplorer
                 unidHabitacional = GetUnidHabitacional(listGroupsResidence),
                 incineratorRoom = new
                 {
-                    value = slabs.Count() > 0
+                    value = fireControlCenters.Count() > 0
                 },
                 parkingException = new {
                     value = CountParkingSpaceByCategory(parkingData, "invalidParkingSpaces") > 0
@@ -1109,25 +1105,25 @@ namespace XbimXplorer
                         value = depthConstruction
                     }
                 };
-                JObject frontLetToken = (JObject)JObject.FromObject(frontLetexpando);
+                JObject frontLetToken = JObject.FromObject(frontLetexpando);
                 // Each optional block wraps one property in a temporary object and moves its first
                 // child into the body.
                 body.Add(frontLetToken.Children().First());
             }
 
-            if (aulaArea > 0)
+            if (occupationArea > 0)
             {
-                var aulaRow = new
+                var occupationAreaRow = new
                 {
                     areaOccupada = new
                     {
-                        value = aulaArea
+                        value = occupationArea
                     }
                 };
 
-                JObject aulaToken = (JObject)JObject.FromObject(aulaRow);
+                JObject occupationAreaToken = JObject.FromObject(occupationAreaRow);
 
-                body.Add(aulaToken.Children().First());
+                body.Add(occupationAreaToken.Children().First());
 
             }
 
@@ -1141,7 +1137,7 @@ namespace XbimXplorer
                     }
                 };
 
-                JObject unpavedAreaToken = (JObject)JObject.FromObject(unpavedAreaRow);
+                JObject unpavedAreaToken = JObject.FromObject(unpavedAreaRow);
 
                 body.Add(unpavedAreaToken.Children().First());
             }
@@ -1158,7 +1154,7 @@ namespace XbimXplorer
                     }
                 };
 
-                JObject semiPermeableToken = (JObject)JObject.FromObject(semiPermeableRow);
+                JObject semiPermeableToken = JObject.FromObject(semiPermeableRow);
 
                 body.Add(semiPermeableToken.Children().First());
             }
@@ -1170,7 +1166,7 @@ namespace XbimXplorer
 
                 if (z > 0)
                 {
-                    var zHallExpando = new
+                    var zTopFloorExpando = new
                     {
                         cotaR15 = new
                         {
@@ -1178,9 +1174,9 @@ namespace XbimXplorer
                         }
                     };
 
-                    JObject zHallToken = (JObject)JObject.FromObject(zHallExpando);
+                    JObject zTopFloorToken = JObject.FromObject(zTopFloorExpando);
 
-                    body.Add(zHallToken.Children().First());
+                    body.Add(zTopFloorToken.Children().First());
                 }
             }
 
@@ -1195,7 +1191,7 @@ namespace XbimXplorer
                     }
                 };
 
-                JObject zZeroToken = (JObject)JObject.FromObject(zZeroExpando);
+                JObject zZeroToken = JObject.FromObject(zZeroExpando);
 
                 body.Add(zZeroToken.Children().First());
 
@@ -1211,7 +1207,7 @@ namespace XbimXplorer
                     }
                 };
 
-                JObject zToken = (JObject)JObject.FromObject(zExpando);
+                JObject zToken = JObject.FromObject(zExpando);
 
                 body.Add(zToken.Children().First());
             }
