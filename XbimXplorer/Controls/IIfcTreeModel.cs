@@ -371,9 +371,9 @@ namespace XbimXplorer.Controls
                     }
                 }
                 else {
-                    List<IfcTreeNodeData> brother = new List<IfcTreeNodeData>();
-                    this.BuildChildren(treeNodeData, brother);
-                    foreach (var nodeData in brother) {
+                    List<IfcTreeNodeData> children = new List<IfcTreeNodeData>();
+                    this.BuildChildren(treeNodeData, children);
+                    foreach (var nodeData in children) {
                         // As with loaded children, only products are taken; nested groups are skipped.
                         if (nodeData.IfcObject is IIfcProduct childProduct) {
                             products.Add(childProduct);
@@ -392,13 +392,13 @@ namespace XbimXplorer.Controls
                     }
                 }
                 else {
-                    List<IfcTreeNodeData> brother = new List<IfcTreeNodeData>();
-                    this.BuildChildren(treeNodeData, brother);
-                    foreach (var nodeData in brother) {
+                    List<IfcTreeNodeData> children = new List<IfcTreeNodeData>();
+                    this.BuildChildren(treeNodeData, children);
+                    foreach (var nodeData in children) {
                         if (nodeData.IfcObject is IIfcGroup) {
-                            List<IfcTreeNodeData> llr = new List<IfcTreeNodeData>();
-                            this.BuildChildren(nodeData, llr);
-                            foreach (var childData in llr) {
+                            List<IfcTreeNodeData> groupChildren = new List<IfcTreeNodeData>();
+                            this.BuildChildren(nodeData, groupChildren);
+                            foreach (var childData in groupChildren) {
                                 // Only the group's products are gathered; its nested groups are skipped.
                                 if (childData.IfcObject is IIfcProduct childProduct) {
                                     products.Add(childProduct);
