@@ -150,7 +150,7 @@ namespace XbimXplorer.Controls
 
                 // All spaces share one placeholder, typed by the first space met and opened later
                 // through the IfcSpace branch above.
-                var gSpaceFlag = false;
+                var spacePlaceholderAdded = false;
                 // Any object node reaching here must be an IIfcProduct, or the cast throws.
                 var product = (IIfcProduct)nodeData.IfcObject;
                 // Runs after the type placeholders, so contained types list before spatial
@@ -159,9 +159,9 @@ namespace XbimXplorer.Controls
                 {
                     if (item as IIfcSpace != null)
                     {
-                        if (gSpaceFlag) continue; //NN Group Space into 1
+                        if (spacePlaceholderAdded) continue; //NN Group Space into 1
                         items.Add(GetTreeNodeData(null, product, item.ExpressType, true)); //Placeholder for IIfcSpaces
-                        gSpaceFlag = true;
+                        spacePlaceholderAdded = true;
                     }
                     else
                     {
