@@ -236,11 +236,11 @@ namespace XbimXplorer.Controls
             // the columns before each display.
             _typeColMenuItem.Text = _typeCol.Header;
             _nameColMenuItem.Text = _nameCol.Header;
-            _idColMenuItem.Text = _id.Header;
+            _idColMenuItem.Text = _idCol.Header;
 
             _typeColMenuItem.Checked = _typeCol.IsVisible;
             _nameColMenuItem.Checked = _nameCol.IsVisible;
-            _idColMenuItem.Checked = _id.IsVisible;
+            _idColMenuItem.Checked = _idCol.IsVisible;
 
             _contextMenu.Show(pos);
         }
@@ -251,7 +251,7 @@ namespace XbimXplorer.Controls
             // event, including when ShowContextMenu sets Checked.
             _typeCol.IsVisible = _typeColMenuItem.Checked;
             _nameCol.IsVisible = _nameColMenuItem.Checked;
-            _id.IsVisible = _idColMenuItem.Checked;
+            _idCol.IsVisible = _idColMenuItem.Checked;
         }
 
         private void ExpandAllButton_Click(object sender, EventArgs e)

@@ -33,7 +33,7 @@ namespace XbimXplorer.Controls
             this._tree = new Aga.Controls.Tree.TreeViewAdv();
             this._typeCol = new Aga.Controls.Tree.TreeColumn();
             this._nameCol = new Aga.Controls.Tree.TreeColumn();
-            this._id = new Aga.Controls.Tree.TreeColumn();
+            this._idCol = new Aga.Controls.Tree.TreeColumn();
             this._renderNode = new Aga.Controls.Tree.NodeControls.NodeCheckBox();
             this._typeNode = new Aga.Controls.Tree.NodeControls.NodeTextBox();
             this._nameNode = new Aga.Controls.Tree.NodeControls.NodeTextBox();
@@ -63,7 +63,7 @@ namespace XbimXplorer.Controls
             this._tree.BorderStyle = System.Windows.Forms.BorderStyle.None;
             this._tree.Columns.Add(this._typeCol);
             this._tree.Columns.Add(this._nameCol);
-            this._tree.Columns.Add(this._id);
+            this._tree.Columns.Add(this._idCol);
             this._tree.DefaultToolTipProvider = null;
             this._tree.Dock = System.Windows.Forms.DockStyle.Fill;
             this._tree.DragDropMarkColor = System.Drawing.Color.Black;
@@ -105,14 +105,14 @@ namespace XbimXplorer.Controls
             this._nameCol.TooltipText = null;
             this._nameCol.Width = 150;
             // 
-            // _id
+            // _idCol
             // 
-            this._id.Header = "Id";
-            this._id.IsVisible = false;
-            this._id.Sortable = true;
-            this._id.SortOrder = System.Windows.Forms.SortOrder.None;
-            this._id.TooltipText = null;
-            this._id.Width = 56;
+            this._idCol.Header = "Id";
+            this._idCol.IsVisible = false;
+            this._idCol.Sortable = true;
+            this._idCol.SortOrder = System.Windows.Forms.SortOrder.None;
+            this._idCol.TooltipText = null;
+            this._idCol.Width = 56;
             // 
             // _renderNode
             // 
@@ -143,7 +143,7 @@ namespace XbimXplorer.Controls
             this._idNode.DataPropertyName = "IfcLabel";
             this._idNode.IncrementalSearchEnabled = true;
             this._idNode.LeftMargin = 3;
-            this._idNode.ParentColumn = this._id;
+            this._idNode.ParentColumn = this._idCol;
             this._idNode.Trimming = System.Drawing.StringTrimming.EllipsisCharacter;
             // 
             // _boderPanel
@@ -308,7 +308,7 @@ namespace XbimXplorer.Controls
         private Aga.Controls.Tree.NodeControls.NodeTextBox _nameNode;
         private Aga.Controls.Tree.NodeControls.NodeCheckBox _renderNode;
         private System.Windows.Forms.Panel _boderPanel;
-        private Aga.Controls.Tree.TreeColumn _id;
+        private Aga.Controls.Tree.TreeColumn _idCol;
         private Aga.Controls.Tree.NodeControls.NodeTextBox _idNode;
         private System.Windows.Forms.ContextMenuStrip _contextMenu;
         private System.Windows.Forms.ToolStripMenuItem _colunmsMenuItem;
