@@ -65,9 +65,9 @@ namespace XbimXplorer.Controls
             else //2nd level Node
             {
                 var localRoot = (IIfcGroup)((IfcTreeNodeData)treePath.FullPath.Last()).IfcObject;
-                foreach (var group in localRoot.IsGroupedBy)
+                foreach (var assign in localRoot.IsGroupedBy)
                 {
-                    foreach (var rel in group.RelatedObjects.OfType<IIfcSpace>())
+                    foreach (var rel in assign.RelatedObjects.OfType<IIfcSpace>())
                     {
                         var itemData = GetTreeNodeData(rel, localRoot, rel.ExpressType, false);
                         // Each space is shown under its storey's name, and the storey is kept in
