@@ -206,7 +206,7 @@ namespace XbimXplorer.Controls
 
         private List<IfcTreeNodeData> SetParkingsByType(ParkingType type)
         {
-            var parkingSpacesPerCategory = new List<IfcTreeNodeData>();
+            var parkingSpacesOfType = new List<IfcTreeNodeData>();
 
             if (type != ParkingType.Categories)
             {
@@ -239,12 +239,12 @@ namespace XbimXplorer.Controls
                         // the node alone.
                         item.Custom = type;
 
-                        parkingSpacesPerCategory.Add(item);
+                        parkingSpacesOfType.Add(item);
                     }
                 }
             }
 
-            return parkingSpacesPerCategory;
+            return parkingSpacesOfType;
         }
 
         public override TreeNodeAdv GetOrLoadTreeNode(TreeViewAdv tree, IIfcObject ifcObject)
