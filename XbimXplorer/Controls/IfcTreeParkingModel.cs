@@ -128,7 +128,7 @@ namespace XbimXplorer.Controls
                 switch (nodeData.Custom)
                 {
                     case ParkingType pt:
-                        parkingType = (ParkingType) pt;
+                        parkingType = pt;
 
                         if (parkingType == ParkingType.Uncovered)
                         {
@@ -283,7 +283,7 @@ namespace XbimXplorer.Controls
                 {
                     case ParkingType pt:
 
-                        switch ((ParkingType) pt)
+                        switch (pt)
                         {
                             case ParkingType.Uncovered:
                                 nodeList = _uncoveredTreeNodeData;
