@@ -202,8 +202,7 @@ namespace XbimXplorer.Controls
         public override int GetTotal()
         {
             var keys = new List<string>();
-            var classification = ABNTClassifications.Residence;
-            keys.Add(classification.Code);
+            keys.Add(ABNTClassifications.Residence.Code);
             // Grouping and then summing the group sizes returns the plain count of residential
             // groups. Unlike GetChildren, it also counts groups whose ObjectType is null or empty.
             return ObjectRepository
@@ -220,8 +219,7 @@ namespace XbimXplorer.Controls
 
             if (treePath.IsEmpty()) {
                 var keys = new List<string>();
-                var classification = ABNTClassifications.Residence;
-                keys.Add(classification.Code);
+                keys.Add(ABNTClassifications.Residence.Code);
                 var ifcGroupsWithObjectsType = ObjectRepository
                     .GetListElementByClassification(keys, this._ifcModel as IfcStore)
                     .OfType<IIfcGroup>()
@@ -259,8 +257,7 @@ namespace XbimXplorer.Controls
             // equals the stored key.
             if (nodeData.IfcObject == null && nodeData.IfcParentObject == null) {
                 var keys = new List<string>();
-                var classification = ABNTClassifications.Residence;
-                keys.Add(classification.Code);
+                keys.Add(ABNTClassifications.Residence.Code);
                 var ifcElements = ObjectRepository
                     .GetListElementByClassification(keys, this._ifcModel as IfcStore)
                     .OfType<IIfcGroup>()
