@@ -97,8 +97,7 @@ namespace XbimXplorer.Controls
         /// </summary>
         public override TreeNodeAdv GetOrLoadTreeNode(TreeViewAdv tree, IIfcObject ifcObject)
         {
-            var searchTag = GetTreeNodeDataByIfcProduct(ifcObject).FirstOrDefault();
-            return tree.FindNodeByTag(searchTag);
+            return tree.FindNodeByTag(GetTreeNodeDataByIfcProduct(ifcObject).FirstOrDefault());
         }
     }
 }

@@ -250,8 +250,7 @@ namespace XbimXplorer.Controls
         public override TreeNodeAdv GetOrLoadTreeNode(TreeViewAdv tree, IIfcObject ifcObject)
         {
             // If no node matches, null is passed to FindNodeByTag.
-            var nodeData = GetTreeNodeDataByIfcProduct(ifcObject).FirstOrDefault();
-            return tree.FindNodeByTag(nodeData);
+            return tree.FindNodeByTag(GetTreeNodeDataByIfcProduct(ifcObject).FirstOrDefault());
         }
 
         public override IIfcProduct[] GetTreeNodeRelatedProducts(TreeNodeAdv treeNode)

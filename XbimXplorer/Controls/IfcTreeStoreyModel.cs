@@ -389,8 +389,7 @@ namespace XbimXplorer.Controls
 
         public override TreeNodeAdv GetOrLoadTreeNode(TreeViewAdv tree, IIfcObject ifcObject)
         {
-            var treeNodeData = GetTreeNodeDataByIfcProduct(ifcObject).FirstOrDefault();
-            return tree.FindNodeByTag(treeNodeData);
+            return tree.FindNodeByTag(GetTreeNodeDataByIfcProduct(ifcObject).FirstOrDefault());
         }
 
         public override IIfcProduct[] GetTreeNodeRelatedProducts(TreeNodeAdv treeNode)
