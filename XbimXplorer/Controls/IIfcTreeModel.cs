@@ -202,8 +202,7 @@ namespace XbimXplorer.Controls
         public override int GetTotal()
         {
             var keys = new List<string>();
-            var classification = ABNTClassifications.Residence;
-            keys.Add(classification.Code);
+            keys.Add(ABNTClassifications.Residence.Code);
             // Grouping and then summing the group sizes returns the plain count of residential
             // groups. Unlike GetChildren, it also counts groups whose ObjectType is null or empty.
             return ObjectRepository
@@ -220,8 +219,7 @@ namespace XbimXplorer.Controls
 
             if (treePath.IsEmpty()) {
                 var keys = new List<string>();
-                var classification = ABNTClassifications.Residence;
-                keys.Add(classification.Code);
+                keys.Add(ABNTClassifications.Residence.Code);
                 var ifcGroupsWithObjectsType = ObjectRepository
                     .GetListElementByClassification(keys, this._ifcModel as IfcStore)
                     .OfType<IIfcGroup>()
@@ -259,8 +257,7 @@ namespace XbimXplorer.Controls
             // equals the stored key.
             if (nodeData.IfcObject == null && nodeData.IfcParentObject == null) {
                 var keys = new List<string>();
-                var classification = ABNTClassifications.Residence;
-                keys.Add(classification.Code);
+                keys.Add(ABNTClassifications.Residence.Code);
                 var ifcElements = ObjectRepository
                     .GetListElementByClassification(keys, this._ifcModel as IfcStore)
                     .OfType<IIfcGroup>()
@@ -371,9 +368,9 @@ namespace XbimXplorer.Controls
                     }
                 }
                 else {
-                    List<IfcTreeNodeData> brother = new List<IfcTreeNodeData>();
-                    this.BuildChildren(treeNodeData, brother);
-                    foreach (var nodeData in brother) {
+                    List<IfcTreeNodeData> children = new List<IfcTreeNodeData>();
+                    this.BuildChildren(treeNodeData, children);
+                    foreach (var nodeData in children) {
                         // As with loaded children, only products are taken; nested groups are skipped.
                         if (nodeData.IfcObject is IIfcProduct childProduct) {
                             products.Add(childProduct);
@@ -392,13 +389,13 @@ namespace XbimXplorer.Controls
                     }
                 }
                 else {
-                    List<IfcTreeNodeData> brother = new List<IfcTreeNodeData>();
-                    this.BuildChildren(treeNodeData, brother);
-                    foreach (var nodeData in brother) {
+                    List<IfcTreeNodeData> children = new List<IfcTreeNodeData>();
+                    this.BuildChildren(treeNodeData, children);
+                    foreach (var nodeData in children) {
                         if (nodeData.IfcObject is IIfcGroup) {
-                            List<IfcTreeNodeData> llr = new List<IfcTreeNodeData>();
-                            this.BuildChildren(nodeData, llr);
-                            foreach (var childData in llr) {
+                            List<IfcTreeNodeData> groupChildren = new List<IfcTreeNodeData>();
+                            this.BuildChildren(nodeData, groupChildren);
+                            foreach (var childData in groupChildren) {
                                 // Only the group's products are gathered; its nested groups are skipped.
                                 if (childData.IfcObject is IIfcProduct childProduct) {
                                     products.Add(childProduct);

@@ -128,7 +128,7 @@ namespace XbimXplorer.Controls
                 switch (nodeData.Custom)
                 {
                     case ParkingType pt:
-                        parkingType = (ParkingType) pt;
+                        parkingType = pt;
 
                         if (parkingType == ParkingType.Uncovered)
                         {
@@ -206,7 +206,7 @@ namespace XbimXplorer.Controls
 
         private List<IfcTreeNodeData> SetParkingsByType(ParkingType type)
         {
-            var parkingSpacesPerCategory = new List<IfcTreeNodeData>();
+            var parkingSpacesOfType = new List<IfcTreeNodeData>();
 
             if (type != ParkingType.Categories)
             {
@@ -239,19 +239,18 @@ namespace XbimXplorer.Controls
                         // the node alone.
                         item.Custom = type;
 
-                        parkingSpacesPerCategory.Add(item);
+                        parkingSpacesOfType.Add(item);
                     }
                 }
             }
 
-            return parkingSpacesPerCategory;
+            return parkingSpacesOfType;
         }
 
         public override TreeNodeAdv GetOrLoadTreeNode(TreeViewAdv tree, IIfcObject ifcObject)
         {
             // If no node matches, null is passed to FindNodeByTag.
-            var nodeData = GetTreeNodeDataByIfcProduct(ifcObject).FirstOrDefault();
-            return tree.FindNodeByTag(nodeData);
+            return tree.FindNodeByTag(GetTreeNodeDataByIfcProduct(ifcObject).FirstOrDefault());
         }
 
         public override IIfcProduct[] GetTreeNodeRelatedProducts(TreeNodeAdv treeNode)
@@ -283,7 +282,7 @@ namespace XbimXplorer.Controls
                 {
                     case ParkingType pt:
 
-                        switch ((ParkingType) pt)
+                        switch (pt)
                         {
                             case ParkingType.Uncovered:
                                 nodeList = _uncoveredTreeNodeData;
