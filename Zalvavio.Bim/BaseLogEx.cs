@@ -30,7 +30,7 @@ namespace Zalvavio.Bim
         /// Created during static initialization from environment settings, with a null path, so
         /// writing starts only after Intialize has been called.
         /// </summary>
-        static readonly Log log = new Log((string)null, false, ZalvavioEnvironment.Vendor, ZalvavioEnvironment.AppName, ZalvavioEnvironment.AppVersion, ZalvavioEnvironment.AppMode, ZalvavioEnvironment.LogMaxSizeMb, ZalvavioEnvironment.LogLevel);
+        static readonly Log log = new Log(null, false, ZalvavioEnvironment.Vendor, ZalvavioEnvironment.AppName, ZalvavioEnvironment.AppVersion, ZalvavioEnvironment.AppMode, ZalvavioEnvironment.LogMaxSizeMb, ZalvavioEnvironment.LogLevel);
 
         public static bool AddResult(string calee, Result result, string extraData = null)
         {

@@ -124,7 +124,7 @@ namespace Zalvavio.Bim
                         {
                             // The whole Params array becomes the success value, not just its first
                             // element. An empty array counts as an invalid result.
-                            if (((object[])request.Params).Length > 0) result.SetSuccess((object)(((object[])request.Params)));
+                            if (((object[])request.Params).Length > 0) result.SetSuccess((object[])request.Params);
                             else result.SetError(ErrorCode.InvalidResult);
                             // This is set so the Exited handler does not send a second Finished
                             // report.

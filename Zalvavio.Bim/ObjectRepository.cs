@@ -199,7 +199,7 @@ namespace Zalvavio.Bim
                     if (shell != null)
                         result.Add(shell.Faces?.SelectMany(f => f.OuterBound.Points).ToList());
 
-                    IIfcArbitraryOpenProfileDef profile = ((IIfcSurfaceOfLinearExtrusion)surface).SweptCurve as IIfcArbitraryOpenProfileDef;
+                    IIfcArbitraryOpenProfileDef profile = linearExtrusion.SweptCurve as IIfcArbitraryOpenProfileDef;
                     IIfcTrimmedCurve curvature = ((profile != null) ? profile.Curve as IIfcTrimmedCurve : null);
                     // An open profile swept along a trimmed curve is flagged as unsupported, but
                     // the points computed above are still returned.
@@ -209,7 +209,7 @@ namespace Zalvavio.Bim
                     return result;
 
                 case IIfcCurveBoundedPlane curveBoundedPlane:
-                    var face = (IXbimFace)engine.CreateFace(curveBoundedPlane);
+                    var face = engine.CreateFace(curveBoundedPlane);
                     // The face is moved into the basis plane's placement.
                     var axis = curveBoundedPlane.BasisSurface.Position.ToMatrix3D();
                     face = face.TransformShallow(axis) as IXbimFace;
@@ -408,7 +408,7 @@ namespace Zalvavio.Bim
             // Related objects that are not products are dropped. Null or empty groupings give an
             // empty list.
             var objects = group.IsGroupedBy != null && group.IsGroupedBy.Select(gb => gb.RelatedObjects.ToList()).Any()
-                ? group.IsGroupedBy.Select(r => ((IIfcRelAssigns)r).RelatedObjects.OfType<IIfcProduct>().ToList())
+                ? group.IsGroupedBy.Select(r => r.RelatedObjects.OfType<IIfcProduct>().ToList())
                 : null;
 
             List<IIfcProduct> objectReturn = new List<IIfcProduct>();
