@@ -371,8 +371,7 @@ namespace Zalvavio.Bim
 
 
             // Distinct drops an object reached through several references.
-            var ss = ListDefinitionSelectReturn.Distinct().ToList();
-            return ss;
+            return ListDefinitionSelectReturn.Distinct().ToList();
         }
 
         /// <summary>
@@ -382,8 +381,7 @@ namespace Zalvavio.Bim
         {
             // Only classification references are kept; associations to a whole classification are
             // dropped.
-            var classifications = product.HasAssociations.OfType<IIfcRelAssociatesClassification>().ToList().Select(s => s.RelatingClassification).OfType<IIfcClassificationReference>().ToList();
-            return classifications;
+            return product.HasAssociations.OfType<IIfcRelAssociatesClassification>().ToList().Select(s => s.RelatingClassification).OfType<IIfcClassificationReference>().ToList();
         }
 
         /// <summary>

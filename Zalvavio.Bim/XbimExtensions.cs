@@ -31,9 +31,7 @@ namespace Zalvavio.Bim
         {
             // Takes the first element with the ground-floor classification, or null if none has
             // it.
-            var storeys = ObjectRepository.GetListElementByClassification(new List<string> { ABNTClassifications.GroundFloor.Code }, model).FirstOrDefault();
-
-            return (IIfcBuildingStorey) storeys;
+            return (IIfcBuildingStorey)ObjectRepository.GetListElementByClassification(new List<string> { ABNTClassifications.GroundFloor.Code }, model).FirstOrDefault();
         }
 
 
@@ -43,9 +41,7 @@ namespace Zalvavio.Bim
         public static IIfcBuildingStorey GetTopFloor(IfcStore model)
         {
             // Takes the first element with the covering classification, or null if none has it.
-            var storeys = ObjectRepository.GetListElementByClassification(new List<string> { ABNTClassifications.Covering.Code }, model).FirstOrDefault();
-
-            return (IIfcBuildingStorey)storeys;
+            return (IIfcBuildingStorey)ObjectRepository.GetListElementByClassification(new List<string> { ABNTClassifications.Covering.Code }, model).FirstOrDefault();
         }
 
         /// <summary>
@@ -177,10 +173,8 @@ namespace Zalvavio.Bim
                 let x = (IIfcGeometricRepresentationContext)context
                 select x.TrueNorth;
 
-            var value = designTrueNorth;
-
             // Checks the TrueNorth of the first project only.
-            return HasProject(model) && value.FirstOrDefault()?.Dim.Value != null;
+            return HasProject(model) && designTrueNorth.FirstOrDefault()?.Dim.Value != null;
         }
 
 
@@ -214,9 +208,7 @@ namespace Zalvavio.Bim
 
         public static List<IIfcBuildingStorey> GetBuildingStoreyByClassification(Xbim.Ifc.IfcStore model, List<string> listClassification)
         {
-            var listWall = ObjectRepository.GetListElementByClassification(listClassification, model);
-
-            return listWall.OfType<IIfcBuildingStorey>().ToList();
+            return ObjectRepository.GetListElementByClassification(listClassification, model).OfType<IIfcBuildingStorey>().ToList();
         }
 
         public static List<IIfcProduct> GetProductsByClassification(Xbim.Ifc.IfcStore model, string classification)
@@ -226,16 +218,12 @@ namespace Zalvavio.Bim
 
         public static List<IIfcProduct> GetProductsByClassification(Xbim.Ifc.IfcStore model, List<string> listClassification)
         {
-            var listerProduct = ObjectRepository.GetListElementByClassification(listClassification, model);
-
-            return listerProduct.OfType<IIfcProduct>().ToList();
+            return ObjectRepository.GetListElementByClassification(listClassification, model).OfType<IIfcProduct>().ToList();
         }
 
         public static List<string> GetProductsAndClassificationsByClassification(Xbim.Ifc.IfcStore model, List<string> listClassification)
         {
-            var listClassificationsProduct = ObjectRepository.GetListElementByClassification_ReturnClassification(listClassification, model);
-
-            return listClassificationsProduct;
+            return ObjectRepository.GetListElementByClassification_ReturnClassification(listClassification, model);
         }
 
         public static string GetAddress(Xbim.Ifc.IfcStore model)
@@ -273,9 +261,7 @@ namespace Zalvavio.Bim
 
             // When the container is not itself a storey, this goes one level up through that
             // container's spatial containment.
-            var storey = container as IIfcBuildingStorey ?? (IIfcBuildingStorey)((IIfcProduct)container).IsContainedIn;
-
-            return storey;
+            return container as IIfcBuildingStorey ?? (IIfcBuildingStorey)((IIfcProduct)container).IsContainedIn;
         }
 
         public struct StoreyGroups
@@ -510,9 +496,7 @@ namespace Zalvavio.Bim
         {
             // Throws when the product has no aggregation parent that is a storey, because
             // FirstOrDefault yields null here.
-            var storey = product.Decomposes.Where(x => x.RelatingObject is IIfcBuildingStorey).FirstOrDefault().RelatingObject as IIfcBuildingStorey;
-
-            return storey;
+            return product.Decomposes.Where(x => x.RelatingObject is IIfcBuildingStorey).FirstOrDefault().RelatingObject as IIfcBuildingStorey;
         }
 
 
