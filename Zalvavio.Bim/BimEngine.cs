@@ -168,7 +168,7 @@ namespace Zalvavio.Bim
 
                 BaseLogEx.AddInfo("[START] BIMEngine.Start - {0}, {1}", bimEnginePath, bimEngineArgs);
 
-                Result result2;
+                Result taskResult;
                 CancellationTokenRegistration registration = default(CancellationTokenRegistration);
                 try
                 {
@@ -181,7 +181,7 @@ namespace Zalvavio.Bim
                         engineProcess.Kill();
                     });
 
-                    result2 = await taskSource.Task;
+                    taskResult = await taskSource.Task;
                 }
                 finally
                 {
@@ -194,7 +194,7 @@ namespace Zalvavio.Bim
 
                 BaseLogEx.AddInfo("[END] Engine.Invoke - {0}, {1}", pipeId, command);
                 
-                return result2;
+                return taskResult;
             }, ct);
         }
 

@@ -35,28 +35,28 @@ namespace Zalvavio.Bim
             }
 
             JArray frontletsArray = JsonConvert.DeserializeObject<JArray>(frontletDataJson);
-            foreach (JToken frontlets in frontletsArray.Children())
+            foreach (JToken frontlet in frontletsArray.Children())
             {
                 FrontletData frontletData = new FrontletData
                 {
-                    AdjacentStreetLabel = frontlets.Value<int>("adjacentStreetLabel"),
-                    Length = frontlets.Value<double>("length"),
-                    MidPointElevation = frontlets.Value<double>("midPointElevation"),
-                    AdjacentStreetMidPointElevation = frontlets.Value<double>("adjacentStreetMidPointElevation"),
-                    SlopeInDegrees = frontlets.Value<double>("slopeInDegrees")
+                    AdjacentStreetLabel = frontlet.Value<int>("adjacentStreetLabel"),
+                    Length = frontlet.Value<double>("length"),
+                    MidPointElevation = frontlet.Value<double>("midPointElevation"),
+                    AdjacentStreetMidPointElevation = frontlet.Value<double>("adjacentStreetMidPointElevation"),
+                    SlopeInDegrees = frontlet.Value<double>("slopeInDegrees")
                 };
 
                 // midPoint and adjacentStreetMidPoint are required. If either is missing, indexing
                 // the null token throws, and each must hold at least three numbers.
-                JToken midPoint = frontlets.SelectToken("midPoint");
+                JToken midPoint = frontlet.SelectToken("midPoint");
                 frontletData.MidPoint = new Point3D((double)midPoint[0], (double)midPoint[1], (double)midPoint[2]);
-                JToken adjacentStreetMidPoint = frontlets.SelectToken("adjacentStreetMidPoint");
+                JToken adjacentStreetMidPoint = frontlet.SelectToken("adjacentStreetMidPoint");
                 frontletData.AdjacentStreetMidPoint = new Point3D((double)adjacentStreetMidPoint[0], (double)adjacentStreetMidPoint[1], (double)adjacentStreetMidPoint[2]);
 
                 // Geometry is always a list, empty when the key is absent. Errors, by contrast,
                 // stays null when the key is absent.
                 frontletData.Geometry = new List<Point3D>();
-                JToken geometry = frontlets.SelectToken("geometry");
+                JToken geometry = frontlet.SelectToken("geometry");
                 if (geometry != null)
                 {
                     foreach (JToken geometryItem in geometry)
@@ -65,7 +65,7 @@ namespace Zalvavio.Bim
                     }
                 }
 
-                JToken errors = frontlets.SelectToken("errors");
+                JToken errors = frontlet.SelectToken("errors");
                 if (errors != null)
                 {
                     frontletData.Errors = new List<Error>();

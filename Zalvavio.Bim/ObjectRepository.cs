@@ -200,10 +200,10 @@ namespace Zalvavio.Bim
                         result.Add(shell.Faces?.SelectMany(f => f.OuterBound.Points).ToList());
 
                     IIfcArbitraryOpenProfileDef profile = linearExtrusion.SweptCurve as IIfcArbitraryOpenProfileDef;
-                    IIfcTrimmedCurve curvature = ((profile != null) ? profile.Curve as IIfcTrimmedCurve : null);
+                    IIfcTrimmedCurve trimmedCurve = ((profile != null) ? profile.Curve as IIfcTrimmedCurve : null);
                     // An open profile swept along a trimmed curve is flagged as unsupported, but
                     // the points computed above are still returned.
-                    if (curvature != null)
+                    if (trimmedCurve != null)
                         supportedGeometry = false;
 
                     return result;

@@ -170,8 +170,8 @@ namespace Zalvavio.Bim
                 select context.First;
 
             var designTrueNorth = from context in geoContext
-                let x = (IIfcGeometricRepresentationContext)context
-                select x.TrueNorth;
+                let geometricContext = (IIfcGeometricRepresentationContext)context
+                select geometricContext.TrueNorth;
 
             // Checks the TrueNorth of the first project only.
             return HasProject(model) && designTrueNorth.FirstOrDefault()?.Dim.Value != null;
