@@ -199,17 +199,17 @@ namespace Zalvavio.Bim
                     if (shell != null)
                         result.Add(shell.Faces?.SelectMany(f => f.OuterBound.Points).ToList());
 
-                    IIfcArbitraryOpenProfileDef profile = ((IIfcSurfaceOfLinearExtrusion)surface).SweptCurve as IIfcArbitraryOpenProfileDef;
-                    IIfcTrimmedCurve curvature = ((profile != null) ? profile.Curve as IIfcTrimmedCurve : null);
+                    IIfcArbitraryOpenProfileDef profile = linearExtrusion.SweptCurve as IIfcArbitraryOpenProfileDef;
+                    IIfcTrimmedCurve trimmedCurve = ((profile != null) ? profile.Curve as IIfcTrimmedCurve : null);
                     // An open profile swept along a trimmed curve is flagged as unsupported, but
                     // the points computed above are still returned.
-                    if (curvature != null)
+                    if (trimmedCurve != null)
                         supportedGeometry = false;
 
                     return result;
 
                 case IIfcCurveBoundedPlane curveBoundedPlane:
-                    var face = (IXbimFace)engine.CreateFace(curveBoundedPlane);
+                    var face = engine.CreateFace(curveBoundedPlane);
                     // The face is moved into the basis plane's placement.
                     var axis = curveBoundedPlane.BasisSurface.Position.ToMatrix3D();
                     face = face.TransformShallow(axis) as IXbimFace;
@@ -371,8 +371,7 @@ namespace Zalvavio.Bim
 
 
             // Distinct drops an object reached through several references.
-            var ss = ListDefinitionSelectReturn.Distinct().ToList();
-            return ss;
+            return ListDefinitionSelectReturn.Distinct().ToList();
         }
 
         /// <summary>
@@ -382,8 +381,7 @@ namespace Zalvavio.Bim
         {
             // Only classification references are kept; associations to a whole classification are
             // dropped.
-            var classifications = product.HasAssociations.OfType<IIfcRelAssociatesClassification>().ToList().Select(s => s.RelatingClassification).OfType<IIfcClassificationReference>().ToList();
-            return classifications;
+            return product.HasAssociations.OfType<IIfcRelAssociatesClassification>().ToList().Select(s => s.RelatingClassification).OfType<IIfcClassificationReference>().ToList();
         }
 
         /// <summary>
@@ -408,7 +406,7 @@ namespace Zalvavio.Bim
             // Related objects that are not products are dropped. Null or empty groupings give an
             // empty list.
             var objects = group.IsGroupedBy != null && group.IsGroupedBy.Select(gb => gb.RelatedObjects.ToList()).Any()
-                ? group.IsGroupedBy.Select(r => ((IIfcRelAssigns)r).RelatedObjects.OfType<IIfcProduct>().ToList())
+                ? group.IsGroupedBy.Select(r => r.RelatedObjects.OfType<IIfcProduct>().ToList())
                 : null;
 
             List<IIfcProduct> objectReturn = new List<IIfcProduct>();
