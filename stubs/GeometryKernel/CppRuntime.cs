@@ -21,7 +21,7 @@ namespace std
     }
 }
 
-namespace b
+namespace CrtImplementationDetails
 {
     public struct LanguageSupport { }
 

@@ -2,7 +2,7 @@
 // module's native globals, which no shipped file declares. Declarations only: each function is bound
 // to the engine's native library (absent here, so nothing of it runs), EncodePointer to kernel32.
 using System.Runtime.InteropServices;
-using b;
+using CrtImplementationDetails;
 using Xbim.Common.Geometry;
 using Xbim.Ifc4.Interfaces;
 
