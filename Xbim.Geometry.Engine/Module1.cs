@@ -424,9 +424,9 @@ internal partial class Module1
 			// starts equal to the begin pointer, so the list starts empty. The method returns 0
 			// when bbu fails.
 			IntPtr intPtr = Marshal.AllocHGlobal(256);
-			agt = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
-			agx = agt;
-			agu = 32uL;
+			__onexitbegin_m = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+			__onexitend_m = __onexitbegin_m;
+			__exit_list_size_m = 32uL;
 			result = 1;
 		}
 		return result;

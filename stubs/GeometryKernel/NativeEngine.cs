@@ -13,9 +13,9 @@ internal partial class Module1
 	// Module state of the C++ runtime glue.
 	internal unsafe static void* agv;
 	internal static int agw;
-	internal unsafe static delegate*<void>* agt;
-	internal unsafe static delegate*<void>* agx;
-	internal static ulong agu;
+	internal unsafe static delegate*<void>* __onexitbegin_m;
+	internal unsafe static delegate*<void>* __onexitend_m;
+	internal static ulong __exit_list_size_m;
 	internal unsafe static delegate*<void>* __onexitbegin_app_domain;
 	internal unsafe static delegate*<void>* __onexitend_app_domain;
 	internal static ulong __exit_list_size_app_domain;
