@@ -448,22 +448,22 @@ internal partial class Module1
 		return 1;
 	}
 
-	internal static void bbw(Exception innerException, Exception nestedException)
+	internal static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException)
 	{
 		throw new ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
 	}
 
-	internal static void bbx(string errorMessage)
+	internal static void ThrowModuleLoadException(string errorMessage)
 	{
 		throw new ModuleLoadException(errorMessage);
 	}
 
-	internal static void bbx(string errorMessage, Exception innerException)
+	internal static void ThrowModuleLoadException(string errorMessage, Exception innerException)
 	{
 		throw new ModuleLoadException(errorMessage, innerException);
 	}
 
-	internal static void bby(EventHandler handler)
+	internal static void RegisterModuleUninitializer(EventHandler handler)
 	{
 		ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
 	}
@@ -564,7 +564,7 @@ internal partial class Module1
 	{
 		// Sets the message for this stage, then registers bcz for module unload events.
 		bdf((hw*)e, "The C++ module failed to load during registration for the unload events.\n");
-		bby(bcz);
+		RegisterModuleUninitializer(bcz);
 	}
 
 	[SecurityCritical]
@@ -616,7 +616,7 @@ internal partial class Module1
 		try
 		{
 			// Undoes the increment made in bdd. Any error from this cleanup is thrown together
-			// with the original exception through bbw.
+			// with the original exception through ThrowNestedModuleLoadException.
 			int num = Interlocked.Decrement(ref ahg);
 			bcw();
 			if ((byte)((num == 0) ? 1 : 0) != 0)
@@ -626,11 +626,11 @@ internal partial class Module1
 		}
 		catch (Exception nestedException)
 		{
-			bbw(innerException, nestedException);
+			ThrowNestedModuleLoadException(innerException, nestedException);
 		}
 		catch
 		{
-			bbw(innerException, null);
+			ThrowNestedModuleLoadException(innerException, null);
 		}
 	}
 
@@ -677,7 +677,7 @@ internal partial class Module1
 			{
 				bda(e, innerException);
 			}
-			bbx(bde((hw*)e), innerException);
+			ThrowModuleLoadException(bde((hw*)e), innerException);
 		}
 		catch
 		{
@@ -685,7 +685,7 @@ internal partial class Module1
 			{
 				bda(e, null);
 			}
-			bbx(bde((hw*)e), null);
+			ThrowModuleLoadException(bde((hw*)e), null);
 		}
 	}
 
@@ -730,16 +730,16 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal static ModuleHandle bdi()
+	internal static ModuleHandle GetThisModuleHandle()
 	{
 		return typeof(ThisModule).Module.ModuleHandle;
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static delegate*<void*> bdj(delegate*<void*> methodToken)
+	internal unsafe static delegate*<void*> ResolveMethod(delegate*<void*> methodToken)
 	{
-		ModuleHandle moduleHandle = bdi();
+		ModuleHandle moduleHandle = GetThisModuleHandle();
 		// The pointer value is used as a metadata token of this module and narrowed to int before
 		// it is resolved.
 		RuntimeMethodHandle runtimeMethodHandle = moduleHandle.ResolveMethodHandle((int)(nint)methodToken);

@@ -30,7 +30,7 @@ namespace CrtImplementationDetails
         NotStarted
     }
 
-    // Its Module is the engine's module (Module1.bdi).
+    // Its Module is the engine's module (Module1.GetThisModuleHandle).
     public class ThisModule { }
 
     public class ModuleLoadException : Exception
@@ -47,7 +47,7 @@ namespace CrtImplementationDetails
         }
     }
 
-    // Runs the handlers registered through Module1.bby when the module is unloaded.
+    // Runs the handlers registered through Module1.RegisterModuleUninitializer when the module is unloaded.
     public class ModuleUninitializer
     {
         public static readonly ModuleUninitializer _ModuleUninitializer = new ModuleUninitializer();
