@@ -554,7 +554,7 @@ internal partial class Module1
 	internal unsafe static void bcq(LanguageSupport* e)
 	{
 		// The message is stored before bch runs, so a load failure reports this stage.
-		bdf((hw*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		SetRootString((StringRoot*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
 		bch();
 	}
 
@@ -563,7 +563,7 @@ internal partial class Module1
 	internal unsafe static void bcu(LanguageSupport* e)
 	{
 		// Sets the message for this stage, then registers bcz for module unload events.
-		bdf((hw*)e, "The C++ module failed to load during registration for the unload events.\n");
+		SetRootString((StringRoot*)e, "The C++ module failed to load during registration for the unload events.\n");
 		RegisterModuleUninitializer(bcz);
 	}
 
@@ -637,14 +637,14 @@ internal partial class Module1
 	[SecurityCritical]
 	internal unsafe static LanguageSupport* bdb(LanguageSupport* e)
 	{
-		bdh((hw*)e);
+		AllocStringRoot((StringRoot*)e);
 		return e;
 	}
 
 	[SecurityCritical]
 	internal unsafe static void bdc(LanguageSupport* e)
 	{
-		bdg((hw*)e);
+		FreeStringRoot((StringRoot*)e);
 	}
 
 	[SecurityCritical]
@@ -658,8 +658,8 @@ internal partial class Module1
 		bool flag = false;
 		try
 		{
-			// Sets the message before any work, so bde reports it if a later step throws.
-			bdf((hw*)e, "The C++ module failed to load.\n");
+			// Sets the message before any work, so GetRootString reports it if a later step throws.
+			SetRootString((StringRoot*)e, "The C++ module failed to load.\n");
 			System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
 			try
 			{
@@ -677,7 +677,7 @@ internal partial class Module1
 			{
 				bda(e, innerException);
 			}
-			ThrowModuleLoadException(bde((hw*)e), innerException);
+			ThrowModuleLoadException(GetRootString((StringRoot*)e), innerException);
 		}
 		catch
 		{
@@ -685,16 +685,16 @@ internal partial class Module1
 			{
 				bda(e, null);
 			}
-			ThrowModuleLoadException(bde((hw*)e), null);
+			ThrowModuleLoadException(GetRootString((StringRoot*)e), null);
 		}
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static string bde(hw* e)
+	internal unsafe static string GetRootString(StringRoot* e)
 	{
-		// The first 8 bytes of hw hold a GCHandle. It exists only between bdh, which allocates it
-		// with a null target, and bdg, which frees it and zeroes the slot. bde and bdf must only
-		// be called inside that span.
+		// The first 8 bytes of StringRoot hold a GCHandle. It exists only between AllocStringRoot,
+		// which allocates it with a null target, and FreeStringRoot, which frees it and zeroes the
+		// slot. GetRootString and SetRootString must only be called inside that span.
 		IntPtr value = new IntPtr(*(long*)e);
 		GCHandle gCHandle = (GCHandle)value;
 		return (string)gCHandle.Target;
@@ -702,7 +702,7 @@ internal partial class Module1
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	internal unsafe static hw* bdf(hw* e, string t)
+	internal unsafe static StringRoot* SetRootString(StringRoot* e, string t)
 	{
 		IntPtr value = new IntPtr(*(long*)e);
 		GCHandle gCHandle = (GCHandle)value;
@@ -712,7 +712,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void bdg(hw* e)
+	internal unsafe static void FreeStringRoot(StringRoot* e)
 	{
 		IntPtr value = new IntPtr(*(long*)e);
 		GCHandle gCHandle = (GCHandle)value;
@@ -722,7 +722,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecuritySafeCritical]
-	internal unsafe static hw* bdh(hw* e)
+	internal unsafe static StringRoot* AllocStringRoot(StringRoot* e)
 	{
 		IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
 		*(long*)e = (long)intPtr.ToPointer();

@@ -9,7 +9,7 @@ public enum __scrt_native_startup_state
 }
 
 // The gcroot holding LanguageSupport's failure message (a GCHandle in its first 8 bytes).
-public struct hw { }
+public struct StringRoot { }
 
 namespace std
 {
