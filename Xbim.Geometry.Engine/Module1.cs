@@ -153,7 +153,7 @@ internal partial class Module1
 	/// <summary>
 	/// Reads the first 8 bytes at e as an address and returns that address as a Standard_Failure*.
 	/// </summary>
-	internal unsafe static Standard_Failure* anc(opencascade.cs* e)
+	internal unsafe static Standard_Failure* anc(opencascade.Handle_Standard_Failure* e)
 	{
 		return (Standard_Failure*)(*(long*)e);
 	}

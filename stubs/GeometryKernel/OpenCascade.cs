@@ -40,8 +40,8 @@ public struct XbimProgressIndicator { }
 namespace opencascade
 {
     // Instances of OpenCascade's handle template (one pointer wide): ae holds the engine's curve,
-    // cs a failure, fi another handle.
+    // Handle_Standard_Failure a Standard_Failure, fi another handle.
     public struct ae { }
-    public struct cs { }
+    public struct Handle_Standard_Failure { }
     public struct fi { }
 }
