@@ -23,8 +23,7 @@ internal partial class XbimCurve : XbimGeometryObject, IXbimCurve
 		}
 		set
 		{
-			nint value2 = new IntPtr((void*)value);
-			ptrContainer = value2;
+			ptrContainer = new IntPtr(value);
 		}
 	}
 
@@ -36,11 +35,10 @@ internal partial class XbimCurve : XbimGeometryObject, IXbimCurve
 	{
 		// Swapping in zero first means the native curve is released at most once, even if Dispose
 		// repeats or races the finalizer.
-		nint num = Interlocked.Exchange(ref ptrContainer, IntPtr.Zero);
-		IntPtr value = num;
-		if (num != IntPtr.Zero)
+		nint previous = Interlocked.Exchange(ref ptrContainer, IntPtr.Zero);
+		if (previous != IntPtr.Zero)
 		{
-			ae* theCurve = (ae*)value.ToPointer();
+			ae* theCurve = (ae*)((IntPtr)previous).ToPointer();
 			if (theCurve != null)
 			{
 				Module1.apo(theCurve, 1u);
@@ -55,32 +53,32 @@ internal partial class XbimCurve : XbimGeometryObject, IXbimCurve
 		// is a subtype and the first matching case wins. Unlisted types throw.
 		switch (curve)
 		{
-		case IIfcPolyline curve2:
-			Init(curve2);
+		case IIfcPolyline polyline:
+			Init(polyline);
 			break;
-		case IIfcCircle curve3:
-			Init(curve3);
+		case IIfcCircle circle:
+			Init(circle);
 			break;
-		case IIfcEllipse curve4:
-			Init(curve4);
+		case IIfcEllipse ellipse:
+			Init(ellipse);
 			break;
-		case IIfcTrimmedCurve curve5:
-			Init(curve5);
+		case IIfcTrimmedCurve trimmedCurve:
+			Init(trimmedCurve);
 			break;
-		case IIfcLine curve6:
-			Init(curve6);
+		case IIfcLine line:
+			Init(line);
 			break;
-		case IIfcRationalBSplineCurveWithKnots curve7:
-			Init(curve7);
+		case IIfcRationalBSplineCurveWithKnots rationalBSplineCurve:
+			Init(rationalBSplineCurve);
 			break;
-		case IIfcBSplineCurveWithKnots curve8:
-			Init(curve8);
+		case IIfcBSplineCurveWithKnots bSplineCurve:
+			Init(bSplineCurve);
 			break;
-		case IIfcOffsetCurve3D curve9:
-			Init(curve9);
+		case IIfcOffsetCurve3D offsetCurve:
+			Init(offsetCurve);
 			break;
-		case IIfcPcurve curve10:
-			Init(curve10);
+		case IIfcPcurve pcurve:
+			Init(pcurve);
 			break;
 		default:
 			throw new Exception($"Unsupported Curve Type {curve.GetType().Name}");
