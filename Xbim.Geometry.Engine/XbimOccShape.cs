@@ -16,11 +16,11 @@ internal abstract partial class XbimOccShape : XbimGeometryObject
 	/// </summary>
 	public static void WriteIndex(BinaryWriter bw, uint index, uint maxInt)
 	{
-		if (maxInt <= 255)
+		if (maxInt <= byte.MaxValue)
 		{
 			bw.Write((byte)index);
 		}
-		else if (maxInt <= 65535)
+		else if (maxInt <= ushort.MaxValue)
 		{
 			bw.Write((ushort)index);
 		}
