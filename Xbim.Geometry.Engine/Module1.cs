@@ -217,30 +217,28 @@ internal partial class Module1
 	/// </summary>
 	internal static int awb(int _Mode)
 	{
-		int num = 0;
-		int num2;
+		int result;
 		if ((_Mode & 1) != 0)
 		{
-			num2 = num;
+			result = 0;
 		}
 		else
 		{
-			num2 = 4;
+			result = 4;
 		}
-		num = num2;
 		if ((_Mode & 2) == 0)
 		{
-			num |= 2;
+			result |= 2;
 		}
 		if ((_Mode & 8) != 0)
 		{
-			num |= 8;
+			result |= 8;
 		}
 		if ((_Mode & 4) != 0)
 		{
-			num |= 16;
+			result |= 16;
 		}
-		return num;
+		return result;
 	}
 
 	internal unsafe static void awo(void* theAddress)
@@ -347,8 +345,7 @@ internal partial class Module1
 		// Returns a boxed GCHandle built from agv, or null when agv is null.
 		if (agv != null)
 		{
-			IntPtr value = new IntPtr(agv);
-			return GCHandle.FromIntPtr(value);
+			return GCHandle.FromIntPtr(new IntPtr(agv));
 		}
 		return null;
 	}
@@ -367,7 +364,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool bbr()
 	{
-		return (byte)((bbp() != null) ? 1u : 0u) != 0;
+		return bbp() != null;
 	}
 
 	[DebuggerStepThrough]
@@ -416,15 +413,13 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static int _initatexit_m()
 	{
-		bool flag = true;
 		int result = 0;
-		if (bbu() == flag)
+		if (bbu())
 		{
 			// 256 bytes holds 32 entries of 8 bytes, which matches the size of 32. The end pointer
 			// starts equal to the begin pointer, so the list starts empty. The method returns 0
 			// when bbu fails.
-			IntPtr intPtr = Marshal.AllocHGlobal(256);
-			__onexitbegin_m = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+			__onexitbegin_m = (delegate*<void>*)EncodePointer(Marshal.AllocHGlobal(256).ToPointer());
 			__onexitend_m = __onexitbegin_m;
 			__exit_list_size_m = 32uL;
 			result = 1;
@@ -436,12 +431,10 @@ internal partial class Module1
 	[SecurityCritical]
 	internal unsafe static int _initatexit_app_domain()
 	{
-		bool flag = true;
-		if (bbu() == flag)
+		if (bbu())
 		{
 			// Same layout as in _initatexit_m, but this version returns 1 even when bbu fails.
-			IntPtr intPtr = Marshal.AllocHGlobal(256);
-			__onexitbegin_app_domain = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+			__onexitbegin_app_domain = (delegate*<void>*)EncodePointer(Marshal.AllocHGlobal(256).ToPointer());
 			__onexitend_app_domain = __onexitbegin_app_domain;
 			__exit_list_size_app_domain = 32uL;
 		}
