@@ -464,17 +464,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool __scrt_is_safe_for_managed_code()
 	{
-		int num;
-		// True only when the reason value is greater than 1.
-		if (__scrt_native_dllmain_reason > 1)
-		{
-			num = 1;
-		}
-		else
-		{
-			num = 0;
-		}
-		return (byte)num != 0;
+		return __scrt_native_dllmain_reason > 1;
 	}
 
 	[SecuritySafeCritical]
@@ -488,18 +478,18 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool bcf()
 	{
-		int num;
+		bool result;
 		if (bcd() && !ahf)
 		{
-			num = 1;
+			result = true;
 		}
 		else
 		{
 			// When the first branch fails, this also requires ahl to be false and the native
-			// startup state to be uninitialized (0).
-			num = ((bce() && !ahl && (int)__scrt_current_native_startup_state == 0) ? 1 : 0);
+			// startup state to be uninitialized.
+			result = bce() && !ahl && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized;
 		}
-		return (byte)num != 0;
+		return result;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -586,15 +576,15 @@ internal partial class Module1
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[PrePrepareMethod]
 	[SecurityCritical]
-	internal static void bcz(object _param0, EventArgs _param1)
+	internal static void bcz(object sender, EventArgs e)
 	{
 		// Only the first caller to swap agy from 0 to 1 gets through, so cleanup runs once even if
 		// several unload events fire. bcy runs only when ahg drops to zero.
 		if (ahh != 0 && Interlocked.Exchange(ref agy, 1) == 0)
 		{
-			int num = Interlocked.Decrement(ref ahg);
+			int remaining = Interlocked.Decrement(ref ahg);
 			bcw();
-			if ((byte)((num == 0) ? 1 : 0) != 0)
+			if (remaining == 0)
 			{
 				bcy();
 			}
@@ -610,9 +600,9 @@ internal partial class Module1
 		{
 			// Undoes the increment made in bdd. Any error from this cleanup is thrown together
 			// with the original exception through ThrowNestedModuleLoadException.
-			int num = Interlocked.Decrement(ref ahg);
+			int remaining = Interlocked.Decrement(ref ahg);
 			bcw();
-			if ((byte)((num == 0) ? 1 : 0) != 0)
+			if (remaining == 0)
 			{
 				bcy();
 			}
