@@ -635,10 +635,10 @@ internal partial class Module1
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	internal unsafe static void bdd(LanguageSupport* e)
 	{
-		// The increment sits in a finally inside a constrained region, so ahg and flag change
-		// together. The catch blocks undo the count only when flag is set.
+		// The increment sits in a finally inside a constrained region, so ahg and countRaised
+		// change together. The catch blocks undo the count only when countRaised is set.
 		System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
-		bool flag = false;
+		bool countRaised = false;
 		try
 		{
 			// Sets the message before any work, so GetRootString reports it if a later step throws.
@@ -650,13 +650,13 @@ internal partial class Module1
 			finally
 			{
 				Interlocked.Increment(ref ahg);
-				flag = true;
+				countRaised = true;
 			}
 			bcv(e);
 		}
 		catch (Exception innerException)
 		{
-			if (flag)
+			if (countRaised)
 			{
 				bda(e, innerException);
 			}
@@ -664,7 +664,7 @@ internal partial class Module1
 		}
 		catch
 		{
-			if (flag)
+			if (countRaised)
 			{
 				bda(e, null);
 			}
@@ -678,18 +678,16 @@ internal partial class Module1
 		// The first 8 bytes of StringRoot hold a GCHandle. It exists only between AllocStringRoot,
 		// which allocates it with a null target, and FreeStringRoot, which frees it and zeroes the
 		// slot. GetRootString and SetRootString must only be called inside that span.
-		IntPtr value = new IntPtr(*(long*)e);
-		GCHandle gCHandle = (GCHandle)value;
-		return (string)gCHandle.Target;
+		GCHandle handle = (GCHandle)new IntPtr(*(long*)e);
+		return (string)handle.Target;
 	}
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
 	internal unsafe static StringRoot* SetRootString(StringRoot* e, string t)
 	{
-		IntPtr value = new IntPtr(*(long*)e);
-		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Target = t;
+		GCHandle handle = (GCHandle)new IntPtr(*(long*)e);
+		handle.Target = t;
 		return e;
 	}
 
@@ -697,9 +695,8 @@ internal partial class Module1
 	[SecurityCritical]
 	internal unsafe static void FreeStringRoot(StringRoot* e)
 	{
-		IntPtr value = new IntPtr(*(long*)e);
-		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Free();
+		GCHandle handle = (GCHandle)new IntPtr(*(long*)e);
+		handle.Free();
 		*(long*)e = 0L;
 	}
 
@@ -707,8 +704,7 @@ internal partial class Module1
 	[SecuritySafeCritical]
 	internal unsafe static StringRoot* AllocStringRoot(StringRoot* e)
 	{
-		IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
-		*(long*)e = (long)intPtr.ToPointer();
+		*(long*)e = (long)((IntPtr)GCHandle.Alloc(null)).ToPointer();
 		return e;
 	}
 
