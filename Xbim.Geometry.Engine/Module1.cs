@@ -718,11 +718,8 @@ internal partial class Module1
 	[SecurityCritical]
 	internal unsafe static delegate*<void*> ResolveMethod(delegate*<void*> methodToken)
 	{
-		ModuleHandle moduleHandle = GetThisModuleHandle();
 		// The pointer value is used as a metadata token of this module and narrowed to int before
 		// it is resolved.
-		RuntimeMethodHandle runtimeMethodHandle = moduleHandle.ResolveMethodHandle((int)(nint)methodToken);
-		IntPtr functionPointer = runtimeMethodHandle.GetFunctionPointer();
-		return (delegate*<void*>)functionPointer.ToPointer();
+		return (delegate*<void*>)GetThisModuleHandle().ResolveMethodHandle((int)(nint)methodToken).GetFunctionPointer().ToPointer();
 	}
 }
