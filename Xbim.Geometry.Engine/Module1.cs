@@ -5,7 +5,7 @@ using System.Runtime.ConstrainedExecution;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Threading;
-using b;
+using CrtImplementationDetails;
 
 internal partial class Module1
 {
@@ -153,7 +153,7 @@ internal partial class Module1
 	/// <summary>
 	/// Reads the first 8 bytes at e as an address and returns that address as a Standard_Failure*.
 	/// </summary>
-	internal unsafe static Standard_Failure* anc(opencascade.cs* e)
+	internal unsafe static Standard_Failure* anc(opencascade.Handle_Standard_Failure* e)
 	{
 		return (Standard_Failure*)(*(long*)e);
 	}
@@ -217,30 +217,28 @@ internal partial class Module1
 	/// </summary>
 	internal static int awb(int _Mode)
 	{
-		int num = 0;
-		int num2;
+		int result;
 		if ((_Mode & 1) != 0)
 		{
-			num2 = num;
+			result = 0;
 		}
 		else
 		{
-			num2 = 4;
+			result = 4;
 		}
-		num = num2;
 		if ((_Mode & 2) == 0)
 		{
-			num |= 2;
+			result |= 2;
 		}
 		if ((_Mode & 8) != 0)
 		{
-			num |= 8;
+			result |= 8;
 		}
 		if ((_Mode & 4) != 0)
 		{
-			num |= 16;
+			result |= 16;
 		}
-		return num;
+		return result;
 	}
 
 	internal unsafe static void awo(void* theAddress)
@@ -347,8 +345,7 @@ internal partial class Module1
 		// Returns a boxed GCHandle built from agv, or null when agv is null.
 		if (agv != null)
 		{
-			IntPtr value = new IntPtr(agv);
-			return GCHandle.FromIntPtr(value);
+			return GCHandle.FromIntPtr(new IntPtr(agv));
 		}
 		return null;
 	}
@@ -367,7 +364,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool bbr()
 	{
-		return (byte)((bbp() != null) ? 1u : 0u) != 0;
+		return bbp() != null;
 	}
 
 	[DebuggerStepThrough]
@@ -416,17 +413,15 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static int _initatexit_m()
 	{
-		bool flag = true;
 		int result = 0;
-		if (bbu() == flag)
+		if (bbu())
 		{
 			// 256 bytes holds 32 entries of 8 bytes, which matches the size of 32. The end pointer
 			// starts equal to the begin pointer, so the list starts empty. The method returns 0
 			// when bbu fails.
-			IntPtr intPtr = Marshal.AllocHGlobal(256);
-			agt = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
-			agx = agt;
-			agu = 32uL;
+			__onexitbegin_m = (delegate*<void>*)EncodePointer(Marshal.AllocHGlobal(256).ToPointer());
+			__onexitend_m = __onexitbegin_m;
+			__exit_list_size_m = 32uL;
 			result = 1;
 		}
 		return result;
@@ -436,34 +431,32 @@ internal partial class Module1
 	[SecurityCritical]
 	internal unsafe static int _initatexit_app_domain()
 	{
-		bool flag = true;
-		if (bbu() == flag)
+		if (bbu())
 		{
 			// Same layout as in _initatexit_m, but this version returns 1 even when bbu fails.
-			IntPtr intPtr = Marshal.AllocHGlobal(256);
-			__onexitbegin_app_domain = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+			__onexitbegin_app_domain = (delegate*<void>*)EncodePointer(Marshal.AllocHGlobal(256).ToPointer());
 			__onexitend_app_domain = __onexitbegin_app_domain;
 			__exit_list_size_app_domain = 32uL;
 		}
 		return 1;
 	}
 
-	internal static void bbw(Exception innerException, Exception nestedException)
+	internal static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException)
 	{
 		throw new ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
 	}
 
-	internal static void bbx(string errorMessage)
+	internal static void ThrowModuleLoadException(string errorMessage)
 	{
 		throw new ModuleLoadException(errorMessage);
 	}
 
-	internal static void bbx(string errorMessage, Exception innerException)
+	internal static void ThrowModuleLoadException(string errorMessage, Exception innerException)
 	{
 		throw new ModuleLoadException(errorMessage, innerException);
 	}
 
-	internal static void bby(EventHandler handler)
+	internal static void RegisterModuleUninitializer(EventHandler handler)
 	{
 		ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
 	}
@@ -471,17 +464,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool __scrt_is_safe_for_managed_code()
 	{
-		int num;
-		// True only when the reason value is greater than 1.
-		if (__scrt_native_dllmain_reason > 1)
-		{
-			num = 1;
-		}
-		else
-		{
-			num = 0;
-		}
-		return (byte)num != 0;
+		return __scrt_native_dllmain_reason > 1;
 	}
 
 	[SecuritySafeCritical]
@@ -495,18 +478,18 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool bcf()
 	{
-		int num;
+		bool result;
 		if (bcd() && !ahf)
 		{
-			num = 1;
+			result = true;
 		}
 		else
 		{
 			// When the first branch fails, this also requires ahl to be false and the native
-			// startup state to be uninitialized (0).
-			num = ((bce() && !ahl && (int)__scrt_current_native_startup_state == 0) ? 1 : 0);
+			// startup state to be uninitialized.
+			result = bce() && !ahl && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized;
 		}
-		return (byte)num != 0;
+		return result;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -554,7 +537,7 @@ internal partial class Module1
 	internal unsafe static void bcq(LanguageSupport* e)
 	{
 		// The message is stored before bch runs, so a load failure reports this stage.
-		bdf((hw*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		SetRootString((StringRoot*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
 		bch();
 	}
 
@@ -563,8 +546,8 @@ internal partial class Module1
 	internal unsafe static void bcu(LanguageSupport* e)
 	{
 		// Sets the message for this stage, then registers bcz for module unload events.
-		bdf((hw*)e, "The C++ module failed to load during registration for the unload events.\n");
-		bby(bcz);
+		SetRootString((StringRoot*)e, "The C++ module failed to load during registration for the unload events.\n");
+		RegisterModuleUninitializer(bcz);
 	}
 
 	[SecurityCritical]
@@ -593,15 +576,15 @@ internal partial class Module1
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[PrePrepareMethod]
 	[SecurityCritical]
-	internal static void bcz(object _param0, EventArgs _param1)
+	internal static void bcz(object sender, EventArgs e)
 	{
 		// Only the first caller to swap agy from 0 to 1 gets through, so cleanup runs once even if
 		// several unload events fire. bcy runs only when ahg drops to zero.
 		if (ahh != 0 && Interlocked.Exchange(ref agy, 1) == 0)
 		{
-			int num = Interlocked.Decrement(ref ahg);
+			int remaining = Interlocked.Decrement(ref ahg);
 			bcw();
-			if ((byte)((num == 0) ? 1 : 0) != 0)
+			if (remaining == 0)
 			{
 				bcy();
 			}
@@ -616,35 +599,35 @@ internal partial class Module1
 		try
 		{
 			// Undoes the increment made in bdd. Any error from this cleanup is thrown together
-			// with the original exception through bbw.
-			int num = Interlocked.Decrement(ref ahg);
+			// with the original exception through ThrowNestedModuleLoadException.
+			int remaining = Interlocked.Decrement(ref ahg);
 			bcw();
-			if ((byte)((num == 0) ? 1 : 0) != 0)
+			if (remaining == 0)
 			{
 				bcy();
 			}
 		}
 		catch (Exception nestedException)
 		{
-			bbw(innerException, nestedException);
+			ThrowNestedModuleLoadException(innerException, nestedException);
 		}
 		catch
 		{
-			bbw(innerException, null);
+			ThrowNestedModuleLoadException(innerException, null);
 		}
 	}
 
 	[SecurityCritical]
 	internal unsafe static LanguageSupport* bdb(LanguageSupport* e)
 	{
-		bdh((hw*)e);
+		AllocStringRoot((StringRoot*)e);
 		return e;
 	}
 
 	[SecurityCritical]
 	internal unsafe static void bdc(LanguageSupport* e)
 	{
-		bdg((hw*)e);
+		FreeStringRoot((StringRoot*)e);
 	}
 
 	[SecurityCritical]
@@ -652,14 +635,14 @@ internal partial class Module1
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	internal unsafe static void bdd(LanguageSupport* e)
 	{
-		// The increment sits in a finally inside a constrained region, so ahg and flag change
-		// together. The catch blocks undo the count only when flag is set.
+		// The increment sits in a finally inside a constrained region, so ahg and countRaised
+		// change together. The catch blocks undo the count only when countRaised is set.
 		System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
-		bool flag = false;
+		bool countRaised = false;
 		try
 		{
-			// Sets the message before any work, so bde reports it if a later step throws.
-			bdf((hw*)e, "The C++ module failed to load.\n");
+			// Sets the message before any work, so GetRootString reports it if a later step throws.
+			SetRootString((StringRoot*)e, "The C++ module failed to load.\n");
 			System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
 			try
 			{
@@ -667,83 +650,76 @@ internal partial class Module1
 			finally
 			{
 				Interlocked.Increment(ref ahg);
-				flag = true;
+				countRaised = true;
 			}
 			bcv(e);
 		}
 		catch (Exception innerException)
 		{
-			if (flag)
+			if (countRaised)
 			{
 				bda(e, innerException);
 			}
-			bbx(bde((hw*)e), innerException);
+			ThrowModuleLoadException(GetRootString((StringRoot*)e), innerException);
 		}
 		catch
 		{
-			if (flag)
+			if (countRaised)
 			{
 				bda(e, null);
 			}
-			bbx(bde((hw*)e), null);
+			ThrowModuleLoadException(GetRootString((StringRoot*)e), null);
 		}
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static string bde(hw* e)
+	internal unsafe static string GetRootString(StringRoot* e)
 	{
-		// The first 8 bytes of hw hold a GCHandle. It exists only between bdh, which allocates it
-		// with a null target, and bdg, which frees it and zeroes the slot. bde and bdf must only
-		// be called inside that span.
-		IntPtr value = new IntPtr(*(long*)e);
-		GCHandle gCHandle = (GCHandle)value;
-		return (string)gCHandle.Target;
+		// The first 8 bytes of StringRoot hold a GCHandle. It exists only between AllocStringRoot,
+		// which allocates it with a null target, and FreeStringRoot, which frees it and zeroes the
+		// slot. GetRootString and SetRootString must only be called inside that span.
+		GCHandle handle = (GCHandle)new IntPtr(*(long*)e);
+		return (string)handle.Target;
 	}
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	internal unsafe static hw* bdf(hw* e, string t)
+	internal unsafe static StringRoot* SetRootString(StringRoot* e, string t)
 	{
-		IntPtr value = new IntPtr(*(long*)e);
-		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Target = t;
+		GCHandle handle = (GCHandle)new IntPtr(*(long*)e);
+		handle.Target = t;
 		return e;
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void bdg(hw* e)
+	internal unsafe static void FreeStringRoot(StringRoot* e)
 	{
-		IntPtr value = new IntPtr(*(long*)e);
-		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Free();
+		GCHandle handle = (GCHandle)new IntPtr(*(long*)e);
+		handle.Free();
 		*(long*)e = 0L;
 	}
 
 	[DebuggerStepThrough]
 	[SecuritySafeCritical]
-	internal unsafe static hw* bdh(hw* e)
+	internal unsafe static StringRoot* AllocStringRoot(StringRoot* e)
 	{
-		IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
-		*(long*)e = (long)intPtr.ToPointer();
+		*(long*)e = (long)((IntPtr)GCHandle.Alloc(null)).ToPointer();
 		return e;
 	}
 
 	[DebuggerStepThrough]
-	internal static ModuleHandle bdi()
+	internal static ModuleHandle GetThisModuleHandle()
 	{
 		return typeof(ThisModule).Module.ModuleHandle;
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static delegate*<void*> bdj(delegate*<void*> methodToken)
+	internal unsafe static delegate*<void*> ResolveMethod(delegate*<void*> methodToken)
 	{
-		ModuleHandle moduleHandle = bdi();
 		// The pointer value is used as a metadata token of this module and narrowed to int before
 		// it is resolved.
-		RuntimeMethodHandle runtimeMethodHandle = moduleHandle.ResolveMethodHandle((int)(nint)methodToken);
-		IntPtr functionPointer = runtimeMethodHandle.GetFunctionPointer();
-		return (delegate*<void*>)functionPointer.ToPointer();
+		return (delegate*<void*>)GetThisModuleHandle().ResolveMethodHandle((int)(nint)methodToken).GetFunctionPointer().ToPointer();
 	}
 }

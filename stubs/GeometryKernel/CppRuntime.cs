@@ -9,7 +9,7 @@ public enum __scrt_native_startup_state
 }
 
 // The gcroot holding LanguageSupport's failure message (a GCHandle in its first 8 bytes).
-public struct hw { }
+public struct StringRoot { }
 
 namespace std
 {
@@ -21,7 +21,7 @@ namespace std
     }
 }
 
-namespace b
+namespace CrtImplementationDetails
 {
     public struct LanguageSupport { }
 
@@ -30,7 +30,7 @@ namespace b
         NotStarted
     }
 
-    // Its Module is the engine's module (Module1.bdi).
+    // Its Module is the engine's module (Module1.GetThisModuleHandle).
     public class ThisModule { }
 
     public class ModuleLoadException : Exception
@@ -47,7 +47,7 @@ namespace b
         }
     }
 
-    // Runs the handlers registered through Module1.bby when the module is unloaded.
+    // Runs the handlers registered through Module1.RegisterModuleUninitializer when the module is unloaded.
     public class ModuleUninitializer
     {
         public static readonly ModuleUninitializer _ModuleUninitializer = new ModuleUninitializer();

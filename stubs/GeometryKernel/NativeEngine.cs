@@ -2,7 +2,7 @@
 // module's native globals, which no shipped file declares. Declarations only: each function is bound
 // to the engine's native library (absent here, so nothing of it runs), EncodePointer to kernel32.
 using System.Runtime.InteropServices;
-using b;
+using CrtImplementationDetails;
 using Xbim.Common.Geometry;
 using Xbim.Ifc4.Interfaces;
 
@@ -13,9 +13,9 @@ internal partial class Module1
 	// Module state of the C++ runtime glue.
 	internal unsafe static void* agv;
 	internal static int agw;
-	internal unsafe static delegate*<void>* agt;
-	internal unsafe static delegate*<void>* agx;
-	internal static ulong agu;
+	internal unsafe static delegate*<void>* __onexitbegin_m;
+	internal unsafe static delegate*<void>* __onexitend_m;
+	internal static ulong __exit_list_size_m;
 	internal unsafe static delegate*<void>* __onexitbegin_app_domain;
 	internal unsafe static delegate*<void>* __onexitend_app_domain;
 	internal static ulong __exit_list_size_app_domain;
